@@ -1,0 +1,9 @@
+namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
+{
+    class SolicitarNovoCartaoViewModel
+    {
+        public SolicitarNovoCartaoViewModel()
+        {
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using Melnoza.BrinoTra.Infra.Application.Controls;
+using Melnoza.BrinoTra.Infra.Application.Controls.PopUp;
+using Melnoza.BrinoTra.Infra.Application.Navigation;
+using Melnoza.BrinoTra.Application.ViewModel.Recarga;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Melnoza.BrinoTra.Application.Views.Recarga
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ExtratoUsuarioPage : SearchPage, IViewFor<ExtratoUsuarioViewModel>
+    {
+    }
+}

@@ -1,0 +1,79 @@
+using Autofac;
+using Melnoza.BrinoTra.Application.IoC;
+using Melnoza.BrinoTra.Application.ViewModel.Recarga;
+using Melnoza.BrinoTra.Infra.Application.Navigation;
+using Melnoza.BrinoTra.Infra.Platform.Services;
+using System;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Xamarin.Forms.Xaml;
+
+namespace Melnoza.BrinoTra.Application.Views.Recarga
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SegundaViaCartaoPage : IViewFor<SegundaViaCartaoViewModel>
+    {
+        private SegundaViaCartaoViewModel _vm;
+        public SegundaViaCartaoViewModel ViewModel
+        {
+            get => _vm;
+            set
+            {
+                if (Equals(_vm, value))
+                    return;
+                _vm = value;
+                OnPropertyChanged("Melnoza.BrinoTra.Infra.Application.Navigation.IViewFor.ViewModel");
+                OnPropertyChanged(nameof(ViewModel));
+                BindingContext = _vm;
+            }
+        }
+
+        object IViewFor.ViewModel
+        {
+            get => _vm;
+            set
+            {
+                if (Equals(ViewModel, value))
+                    return;
+                ViewModel = (SegundaViaCartaoViewModel)value;
+                OnPropertyChanged("Melnoza.BrinoTra.Infra.Application.Navigation.IViewFor.ViewModel");
+            }
+        }
+
+        public SegundaViaCartaoPage()
+        {
+            this.InitializeComponent();
+
+            IoCContainer.Container.Resolve<IDevice>().SetStatusBarColor((Color)Xamarin.Forms.Application.Current.Resources["Primary"]);
+            this.On<iOS>().SetLargeTitleDisplay(LargeTitleDisplayMode.Always);
+            NavigationPage.SetBackButtonTitle(this, Xamarin.Forms.Application.Current.Resources["BackButtonTitle"].ToString());
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            if (!ViewModel.PageDidLoaded)
+            {
+                Task.Run(() => ViewModel.Inicializar());
+                ViewModel.PageDidLoaded = true;
+            }
+        }
+
+        private void Entry_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            if (e != null && e.OldTextValue != null)
+            {
+                if (e.NewTextValue.ToUpper().Equals("R$ 0,0"))
+                {
+                    ((Entry)sender).Text = "R$ 0,00";
+                }
+            }
+        }
+
+        private void btnFormaPagamento_Clicked(object sender, EventArgs e)
+        {
+            pickerFormaPagamento.Focus();
+        }
+    }
+}

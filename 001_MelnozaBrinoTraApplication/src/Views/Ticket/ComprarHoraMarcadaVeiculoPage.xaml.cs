@@ -1,0 +1,95 @@
+using System;
+using System.Threading.Tasks;
+using static System.Environment;
+using Melnoza.BrinoTra.Infra.Application.Helper;
+using Melnoza.BrinoTra.Application.ViewModel.Base;
+using Melnoza.BrinoTra.Application.Helpers;
+using Melnoza.BrinoTra.Application.Session;
+using Melnoza.BrinoTra.Application.Localization;
+using Melnoza.BrinoTra.Application.ViewModel.ZonaSelecionada;
+using Melnoza.BrinoTra.Application.ViewModel.Alerta;
+
+using XF = Xamarin.Forms;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using MvvmHelpers.Commands;
+using MvvmHelpers;
+using Newtonsoft.Json;
+
+using System.Security.Cryptography;
+using Melnoza.BrinoTra.Infra.Application.Navigation;
+using Melnoza.BrinoTra.Infra.Application.Plugins.DeviceInfo;
+using Melnoza.BrinoTra.Infra.Application.Plugins.DeviceGeolocator;
+using Melnoza.BrinoTra.Infra.Application.Plugins.Toast;
+
+using Melnoza.BrinoTra.Infra.Data;
+using Melnoza.BrinoTra.Infra.Exceptions;
+using Melnoza.BrinoTra.Infra.Exceptions.Handler;
+using Melnoza.BrinoTra.Infra.Application.Plugins.KeyBoard;
+using Melnoza.BrinoTra.Infra.Util;
+using Melnoza.BrinoTra.Application.Views.Ticket;
+using Melnoza.BrinoTra.Application.ViewModel.Ticket;
+using Melnoza.BrinoTra.Infra.Application.Control.Behaviors;
+
+namespace Melnoza.BrinoTra.Application.Views.Ticket
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ComprarHoraMarcadaVeiculoPage : ContentPage, IViewFor<ComprarHoraMarcadaVeiculoViewModel>, IViewFor
+    {
+        private ComprarHoraMarcadaVeiculoViewModel _vm;
+
+        public ComprarHoraMarcadaVeiculoViewModel ViewModel
+        {
+            get
+            {
+                return _vm;
+            }
+
+            set
+            {
+                if (object.Equals(_vm, value))
+                {
+                    return;
+                }
+
+                _vm = value;
+                OnPropertyChanged("Melnoza.BrinoTra.Infra.Application.Navigation.IViewFor.ViewModel");
+                OnPropertyChanged(nameof(ViewModel));
+                this.BindingContext = _vm;
+            }
+        }
+
+        object IViewFor.ViewModel
+        {
+            get
+            {
+                return _vm;
+            }
+            set
+            {
+                if (object.Equals(this.ViewModel, value)) { return; }
+
+                this.ViewModel = (ComprarHoraMarcadaVeiculoViewModel)value;
+                OnPropertyChanged("Melnoza.BrinoTra.Infra.Application.Navigation.IViewFor.ViewModel");
+            }
+        }
+        
+        public ComprarHoraMarcadaVeiculoPage()
+        {
+            InitializeComponent();
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+
+            if (!ViewModel.PageDidLoaded)
+            {
+                Task.Run(() => ViewModel.Inicializar());
+                ViewModel.PageDidLoaded = true;
+            }
+        }
+    }
+
+
+}

@@ -1,0 +1,18 @@
+using Melnoza.BrinoTra.Application.Services;
+using Melnoza.BrinoTra.Application.Services.Helpers;
+using Melnoza.BrinoTra.Application.ViewModel;
+using Melnoza.BrinoTra.Application.ViewModel.Ticket;
+using Melnoza.BrinoTra.Infra.Application.Controls;
+using Melnoza.BrinoTra.Infra.Application.Navigation;
+using Melnoza.BrinoTra.Infra.Application.Services.Helpers;
+using Rg.Plugins.Popup.Services;
+using Telerik.XamarinForms.DataControls;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Melnoza.BrinoTra.Application.Views.Ticket {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class MeusTicketsPage : SearchPage, IViewFor<MeusTicketsViewModel> {
+
+    }
+}

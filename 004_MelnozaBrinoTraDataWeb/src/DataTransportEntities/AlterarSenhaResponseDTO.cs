@@ -1,0 +1,24 @@
+using Melnoza.BrinoTra.Infra.Business.Entities;
+using System.Collections.Generic;
+
+namespace Melnoza.BrinoTra.Data.Web.DataTransportEntities
+{
+    /// <summary>
+    /// The lowercase names still bind: property names match JSON case-insensitively. Absent lists
+    /// stay null.
+    /// </summary>
+    public class AlterarSenhaResponseDTO
+    {
+        public int codigo { get; set; }
+        public string mensagem { get; set; }
+
+        public ICollection<object> warnings { get; set; }
+        public ICollection<ErrorDTO> errors { get; set; }
+        public ICollection<object> infos { get; set; }
+        public ICollection<ErrorMessageDTO> _messages { get; set; }
+        public bool _success { get; set; }
+        public bool _error { get; set; }
+        public bool _warning { get; set; }
+        public bool _info { get; set; }
+    }
+}

@@ -1,0 +1,24 @@
+using Melnoza.BrinoTra.Infra.Business.Entities;
+using System.Collections.Generic;
+
+namespace Melnoza.BrinoTra.Data.Web.DataTransportEntities
+{
+    /// <summary>
+    /// Every list stays null when the reply has none, so check before enumerating.
+    /// </summary>
+    public class AtualizarUsuarioResponseDTO
+    {
+        public int codigo { get; set; }
+        public string mensagem { get; set; }
+
+        public ICollection<object> infos { get; set; }
+        public ICollection<object> warnings { get; set; }
+        public ICollection<ErrorDTO> errors { get; set; }
+        public ICollection<ErrorMessageDTO> _messages { get; set; }
+
+        public bool _success { get; set; }
+        public bool _error { get; set; }
+        public bool _warning { get; set; }
+        public bool _info { get; set; }
+    }
+}

@@ -1,0 +1,51 @@
+using Melnoza.BrinoTra.Infra.Business.Entities;
+using Newtonsoft.Json;
+using System.Collections.Generic;
+
+namespace Melnoza.BrinoTra.Data.Web.DataTransportEntities
+{
+    public partial class ExcluirUsuarioResponseDTO
+    {
+        /// <summary>
+        /// Because codigo is an int, it is always serialized; a null or missing one reads 0.
+        /// </summary>
+        [JsonProperty(PropertyName = "codigo", NullValueHandling = NullValueHandling.Ignore)]
+        public int codigo { get; set; }
+        [JsonProperty(PropertyName = "mensagem", NullValueHandling = NullValueHandling.Ignore)]
+        public string mensagem { get; set; }
+        /// <summary>
+        /// The lists have no null handling, so they stay null when absent and are serialized as
+        /// explicit nulls.
+        /// </summary>
+        [JsonProperty(PropertyName = "infos")]
+        public ICollection<object> infos { get; set; }
+        [JsonProperty(PropertyName = "warnings")]
+        public ICollection<object> warnings { get; set; }
+        [JsonProperty(PropertyName = "errors")]
+        public ICollection<ErrorDTO> errors { get; set; }
+        [JsonProperty(PropertyName = "messages")]
+        public ICollection<ErrorMessageDTO> _messages { get; set; }
+        /// <summary>
+        /// Null flags are skipped rather than failing the conversion, so they read false.
+        /// </summary>
+        [JsonProperty(PropertyName = "success", NullValueHandling = NullValueHandling.Ignore)]
+        public bool _success { get; set; }
+        [JsonProperty(PropertyName = "error", NullValueHandling = NullValueHandling.Ignore)]
+        public bool _error { get; set; }
+        [JsonProperty(PropertyName = "warning", NullValueHandling = NullValueHandling.Ignore)]
+        public bool _warning { get; set; }
+        [JsonProperty(PropertyName = "info", NullValueHandling = NullValueHandling.Ignore)]
+        public bool _info { get; set; }
+        /// <summary>
+        /// Each paging count reads 0 when omitted or null.
+        /// </summary>
+        [JsonProperty(PropertyName = "totalResults", NullValueHandling = NullValueHandling.Ignore)]
+        public int _totalResults { get; set; }
+        [JsonProperty(PropertyName = "pageSize", NullValueHandling = NullValueHandling.Ignore)]
+        public int _pageSize { get; set; }
+        [JsonProperty(PropertyName = "pageIndex", NullValueHandling = NullValueHandling.Ignore)]
+        public int _pageIndex { get; set; }
+        [JsonProperty(PropertyName = "totalPages", NullValueHandling = NullValueHandling.Ignore)]
+        public int _totalPages { get; set; }
+    }
+}
