@@ -5,7 +5,7 @@ using Melnoza.BrinoTra.Infra.Library.GarbageCollector;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using static Melnoza.BrinoTra.Infra.Business.Entities.Enums;
+using Melnoza.BrinoTra.Infra.Business.Entities.Enums;
 
 namespace Melnoza.BrinoTra.Domain.Services
 {

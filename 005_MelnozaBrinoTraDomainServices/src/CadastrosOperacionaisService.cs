@@ -1,12 +1,11 @@
 using Melnoza.BrinoTra.Infra.Business.Entities;
-using Melnoza.BrinoTra.Infra.Business.Entities.Util;
 using Melnoza.BrinoTra.Infra.Business.Interfaces.Data.Web.Rest;
 using Melnoza.BrinoTra.Infra.Business.Interfaces.Domain;
 using Melnoza.BrinoTra.Infra.Library.GarbageCollector;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using static Melnoza.BrinoTra.Infra.Business.Entities.Enums;
+using Melnoza.BrinoTra.Infra.Business.Entities.Enums;
 
 namespace Melnoza.BrinoTra.Domain.Services
 {

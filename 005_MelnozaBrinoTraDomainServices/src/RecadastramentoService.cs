@@ -4,7 +4,6 @@ using System.Linq;
 using Melnoza.BrinoTra.Infra.Business.Entities;
 using Melnoza.BrinoTra.Infra.Business.Interfaces.Data.Web.Rest;
 using Melnoza.BrinoTra.Infra.Business.Interfaces.Domain;
-using Melnoza.BrinoTra.Infra.Data.Settings;
 using System.Threading.Tasks;
 using Melnoza.BrinoTra.Infra.Library.GarbageCollector;
 
@@ -246,7 +245,7 @@ namespace Melnoza.BrinoTra.Domain.Services
         {
             try
             {
-                return await _recadastramentoRestService.ConsultarOrganizacao(casUsername, casPassword, casUrl, casDatabase, baseServiceUrl, idOrganizacao);
+                return await _recadastramentoRestService.obterOrganizacaoPorId(casUsername, casPassword, casUrl, casDatabase, baseServiceUrl, idOrganizacao);
             }
             catch (Exception erro)
             {

@@ -88,7 +88,7 @@ namespace SQLite.Net.Async
         {
         }
 
-        public new Task CreateTableAsync<T>() where T : class
+        public Task CreateTableAsync<T>() where T : class
         {
             return CreateTableAsync(typeof(T));
         }

@@ -108,7 +108,7 @@ namespace Melnoza.BrinoTra.Data.LocalStorage.Repository
 			}
 		}
 
-		public async Task DeleteAllAsync()
+		public override async Task DeleteAllAsync()
 		{
 			try
 			{

@@ -1,3 +1,5 @@
+using Melnoza.BrinoTra.Infra.Business.Entities;
+
 namespace Melnoza.BrinoTra.Data.Web.DataTransportEntities
 {
     /// <summary>

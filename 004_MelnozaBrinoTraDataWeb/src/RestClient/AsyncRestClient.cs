@@ -159,6 +159,26 @@ namespace Melnoza.BrinoTra.Data.Web.RestClient
             return await SendAsync(httpMethod, uri, null, requestHeaders, false);
         }
         /// <summary>
+        /// asList sends the body as a one-item JSON array, sendObjectAsJson as a JSON string holding
+        /// the serialized object, isJsonBase64 as the Base64 of that JSON; by default it is plain JSON.
+        /// </summary>
+        public async Task<TEntity> SendAsync(HttpMethod httpMethod,
+                                                string uri,
+                                                object body = null,
+                                                IDictionary<string, string> headers = null,
+                                                bool asList = false,
+                                                bool sendObjectAsJson = false,
+                                                bool isJsonBase64 = false)
+        {
+            if (body != null && asList)
+                body = new[] { body };
+            if (body != null && (sendObjectAsJson || isJsonBase64))
+                body = JsonConvert.SerializeObject(body);
+            if (body != null && isJsonBase64)
+                body = Convert.ToBase64String(((string)body).ToByteArray());
+            return await SendAsync(httpMethod, uri, body, headers, false);
+        }
+        /// <summary>
         /// Connectivity is checked before the request is built, so an offline device never reaches
         /// the server.
         /// </summary>

@@ -7,9 +7,9 @@ using Melnoza.BrinoTra.Infra.Business.Interfaces.Data.Web.Rest;
 using System.Threading.Tasks;
 using Melnoza.BrinoTra.Data.Web.RestClient;
 using System;
-using Melnoza.BrinoTra.Utilities;
 using System.Net.Http;
 using Melnoza.BrinoTra.Data.Web.DataTransportEntities;
+using Newtonsoft.Json;
 
 namespace Melnoza.BrinoTra.Data.Web.RestServices
 {
@@ -457,6 +457,43 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
             catch (Exception ex)
             {
                 throw ex;
+            }
+        }
+
+        #endregion
+
+        #region Consultas pela praça
+
+        public async Task<ICollection<RecadastramentoCartaoDTO>> ListarCartaoesUsuario(string urlBase, PracaSegurancaDTO pracaSeguranca, string idUsuario)
+        {
+            return await ConsultarPelaPraca<List<RecadastramentoCartaoDTO>>(urlBase + $"/recadastramento/cartoes/{idUsuario}", pracaSeguranca);
+        }
+
+        public async Task<EnderecoCepDTO> ConsultarEnderecoPorCEP(string urlBase, PracaSegurancaDTO pracaSeguranca, string cep)
+        {
+            return await ConsultarPelaPraca<EnderecoCepDTO>(urlBase + $"/recadastramento/ceps/{cep}", pracaSeguranca);
+        }
+
+        public async Task<ConsultarDistanciaDTO> ConsultarDistanciaEntreEnderecos(string urlBase, PracaSegurancaDTO pracaSeguranca, string postalCodeOrigem, string postalCodeDestino)
+        {
+            var response = await ConsultarPelaPraca<ConsultarDistanciaResponseDTO>(urlBase + $"/recadastramento/distancia?origem={postalCodeOrigem}&destino={postalCodeDestino}", pracaSeguranca);
+            if (!response._success)
+                throw new RestException(GenericErrorMessage);
+            // The distance comes as the JSON text of the reply's "resposta".
+            return JsonConvert.DeserializeObject<ConsultarDistanciaDTO>(response.resposta);
+        }
+
+        private async Task<T> ConsultarPelaPraca<T>(string url, PracaSegurancaDTO pracaSeguranca) where T : class
+        {
+            using (var _client = new AsyncRestClient<T>())
+            {
+                _client.InitializeHttpClientwithToken(pracaSeguranca.AuthToken);
+                var _result = await _client.SendAsync(HttpMethod.Get, url, Headers);
+                if (_result == null)
+                {
+                    throw new RestException(GenericErrorMessage);
+                }
+                return _result;
             }
         }
 

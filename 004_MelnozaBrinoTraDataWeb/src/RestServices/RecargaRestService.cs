@@ -8,10 +8,8 @@ using Melnoza.BrinoTra.Infra.Business.Entities;
 using Melnoza.BrinoTra.Infra.Business.Entities.Enums;
 using Melnoza.BrinoTra.Infra.Business.Interfaces.Data.Web.Rest;
 using Melnoza.BrinoTra.Infra.Library.ExtendedException;
-using Melnoza.BrinoTra.Infra.Library.LogApplication;
 using System.Linq;
 using System.Threading.Tasks;
-using Melnoza.BrinoTra.Infra.Business.Entities.Common;
 using Newtonsoft.Json;
 using System.Text;
 

@@ -9,7 +9,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
-using Melnoza.BrinoTra.Infra.Library.Extended.Enums;
 using Melnoza.BrinoTra.Infra.Business.Interfaces.Data.Web.Rest;
 
 namespace Melnoza.BrinoTra.Data.Web.RestServices

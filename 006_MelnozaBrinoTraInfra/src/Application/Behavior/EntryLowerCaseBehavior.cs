@@ -1,0 +1,10 @@
+namespace Melnoza.BrinoTra.Infra.Application.Behavior
+{
+    public class EntryLowerCaseBehavior : EntryTextBehavior
+    {
+        protected override string Format(string text)
+        {
+            return text.ToLowerInvariant();
+        }
+    }
+}

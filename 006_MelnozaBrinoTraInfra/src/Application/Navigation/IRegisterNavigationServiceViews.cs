@@ -1,0 +1,7 @@
+namespace Melnoza.BrinoTra.Infra.Application.Navigation
+{
+    public interface IRegisterNavigationServiceViews
+    {
+        void RegisterViews(INavigationService navigationService);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Melnoza.BrinoTra.Infra.Business.Entities
+{
+    public class AlterarStatusDTO
+    {
+        public string message { get; set; }
+    }
+}

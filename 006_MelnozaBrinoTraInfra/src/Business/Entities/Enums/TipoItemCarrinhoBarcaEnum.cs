@@ -1,0 +1,11 @@
+namespace Melnoza.BrinoTra.Infra.Business.Entities.Enums
+{
+    public enum TipoItemCarrinhoBarcaEnum
+    {
+        Veiculo,
+        VeiculoFilaVirtual,
+        Motorista,
+        Condutor,
+        Passageiro
+    }
+}

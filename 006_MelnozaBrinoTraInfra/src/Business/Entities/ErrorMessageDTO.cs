@@ -1,0 +1,7 @@
+namespace Melnoza.BrinoTra.Infra.Business.Entities
+{
+    public class ErrorMessageDTO
+    {
+        public string description { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Melnoza.BrinoTra.Infra.Business.Entities
+{
+    public class ItemPedidoPassageiroDTO
+    {
+        public double Valor { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+namespace Melnoza.BrinoTra.Infra.Business.Entities
+{
+    public class MarcaVeiculoDTO
+    {
+        public int id { get; set; }
+        public string descricao { get; set; }
+
+        // Pickers without ItemDisplayBinding show ToString().
+        public override string ToString()
+        {
+            return descricao ?? string.Empty;
+        }
+    }
+}

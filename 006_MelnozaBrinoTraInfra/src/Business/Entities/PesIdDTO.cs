@@ -1,0 +1,7 @@
+namespace Melnoza.BrinoTra.Infra.Business.Entities
+{
+    public class PesIdDTO
+    {
+        public int id { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace Melnoza.BrinoTra.Infra.Business.Entities
+{
+    public class ReemitirTicketDTO
+    {
+        public string id { get; set; }
+        public string message { get; set; }
+        public int statusCode { get; set; }
+        public string frame { get; set; }
+        public DateTime issueDate { get; set; }
+        public DateTime expirationDate { get; set; }
+        public string imageBase64 { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+
+namespace Melnoza.BrinoTra.Infra.Business.Entities
+{
+    public class SalvarCadastramentoDTO
+    {
+        public int idUsuario { get; set; }
+        public long itemPedido { get; set; }
+        public int idPeriodo { get; set; }
+        public int idOrganizacao { get; set; }
+        public int idAgendamentoRecadastramento { get; set; }
+        public string imagemSelf { get; set; }
+        public List<DocumentosCadastramentoDTO> documentosRecadastramento { get; set; }
+    }
+}

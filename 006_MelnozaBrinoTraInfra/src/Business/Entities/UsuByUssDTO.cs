@@ -1,0 +1,8 @@
+namespace Melnoza.BrinoTra.Infra.Business.Entities
+{
+    public class UsuByUssDTO
+    {
+        public int usuId { get; set; }
+        public int orgId { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Melnoza.BrinoTra.Infra.Business.Interfaces.Data.DB
+{
+    public interface IDBContext : IDisposable
+    {
+        void DiscardChanges();
+
+        void SaveChanges();
+    }
+}

@@ -1,0 +1,6 @@
+namespace Melnoza.BrinoTra.Infra.Business.Interfaces.Data.Web.Rest
+{
+    public interface IParametrosRestService
+    {
+    }
+}

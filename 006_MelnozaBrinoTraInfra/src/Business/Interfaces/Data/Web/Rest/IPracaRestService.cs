@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Melnoza.BrinoTra.Infra.Business.Entities;
+
+namespace Melnoza.BrinoTra.Infra.Business.Interfaces.Data.Web.Rest
+{
+    public interface IPracaRestService
+    {
+        Task<IEnumerable<PracaDTO>> ListarPracas(string urlBase, string pin, string deviceId);
+
+        Task<PracaDTO> BuscarPraca(string urlBase, string pin, string deviceId, int pracaId);
+    }
+}

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Melnoza.BrinoTra.Infra.Business.Entities;
+
+namespace Melnoza.BrinoTra.Infra.Business.Interfaces.Domain
+{
+    public interface IEnderecoServices
+    {
+        Task<ICollection<EstadoDTO>> ConsultarEstados(string urlBase, PracaSegurancaDTO pracaSeguranca);
+
+        Task<ICollection<CidadeDTO>> ConsultarCidades(string urlBase, PracaSegurancaDTO pracaSeguranca, int estadoId);
+
+        Task<ICollection<CidadeDTO>> ConsultarCidades(string urlBase, PracaSegurancaDTO pracaSeguranca, int estadoId, string cidadeId);
+    }
+}

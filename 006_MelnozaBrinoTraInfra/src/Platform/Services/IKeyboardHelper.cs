@@ -1,0 +1,7 @@
+namespace Melnoza.BrinoTra.Infra.Platform.Services
+{
+    public interface IKeyboardHelper
+    {
+        void HideKeyboard();
+    }
+}
