@@ -1,7 +1,6 @@
 using Melnoza.BrinoTra.Application.Resources;
 using Melnoza.BrinoTra.Infra.Business.Entities;
 using Melnoza.BrinoTra.Infra.Business.Entities.Enums;
-using Melnoza.BrinoTra.Infra.Business.Proxies;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

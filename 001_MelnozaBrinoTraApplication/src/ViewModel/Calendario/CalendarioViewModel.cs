@@ -1,10 +1,8 @@
 using Melnoza.BrinoTra.Application.IoC;
 using Melnoza.BrinoTra.Application.ViewModel.Endereco;
-using Melnoza.BrinoTra.Application.Views.Pedidos;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Melnoza.BrinoTra.Infra.Business.Entities;
 using Melnoza.BrinoTra.Infra.Library.ExtendedException;
-using Melnoza.BrinoTra.Infra.Library.ExtendedException.Executor;
 using Melnoza.BrinoTra.Infra.Library.Extensions;
 using Melnoza.BrinoTra.Infra.Navigation.ViewModel;
 using Rg.Plugins.Popup.Services;

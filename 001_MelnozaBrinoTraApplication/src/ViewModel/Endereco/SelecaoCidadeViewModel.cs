@@ -3,7 +3,6 @@ using Melnoza.BrinoTra.Application.Resources;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Melnoza.BrinoTra.Infra.Business.Entities;
 using Melnoza.BrinoTra.Infra.Business.Interfaces.Domain;
-using Melnoza.BrinoTra.Infra.Library.DataAccess.CommunicationData;
 using Melnoza.BrinoTra.Infra.Library.ExtendedException;
 using Melnoza.BrinoTra.Infra.Navigation.ViewModel;
 using Melnoza.BrinoTra.Infra.Platform.Services;

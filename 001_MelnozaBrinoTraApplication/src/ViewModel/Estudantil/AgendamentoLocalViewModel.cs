@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Collections.ObjectModel;
-using Melnoza.BrinoTra.Infra.ApplicationLayer.ViewModel;
 using Melnoza.BrinoTra.Infra.Library.ExtendedException;
 using System.Windows.Input;
 using Xamarin.Forms;

@@ -2,7 +2,6 @@ using Autofac;
 using Melnoza.BrinoTra.Application.ViewModel.Calendario;
 using Melnoza.BrinoTra.Application.ViewModel.Endereco;
 using Melnoza.BrinoTra.Infra.Business.Interfaces.Domain;
-using Melnoza.BrinoTra.Infra.Business.Managers;
 using Melnoza.BrinoTra.Infra.Library.Extensions;
 using Melnoza.BrinoTra.Infra.Business.Entities;
 using Melnoza.BrinoTra.Infra.Navigation.ViewModel;

@@ -2,7 +2,6 @@ using Autofac;
 using Autofac.Core;
 using Melnoza.BrinoTra.Application.IoC;
 using Melnoza.BrinoTra.Application.ViewModel.Inicio;
-using Melnoza.BrinoTra.Application.Services.Domain;
 using Melnoza.BrinoTra.Application.Resources;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Melnoza.BrinoTra.Infra.Business.Entities;

@@ -1,11 +1,6 @@
 using Autofac;
-using Melnoza.BrinoTra.Application.Components;
 using Melnoza.BrinoTra.Application.IoC;
 using Melnoza.BrinoTra.Application.Resources;
-using Melnoza.BrinoTra.Application.View.Carteirinha;
-using Melnoza.BrinoTra.Application.View.Carteirinha.Digital;
-using Melnoza.BrinoTra.Application.View.Estudantil;
-using Melnoza.BrinoTra.Application.View.Recadastramento;
 using Melnoza.BrinoTra.Application.ViewModel.Inicio;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Melnoza.BrinoTra.Infra.Business.Entities;

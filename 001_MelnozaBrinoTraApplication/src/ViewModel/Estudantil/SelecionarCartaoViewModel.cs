@@ -1,11 +1,7 @@
-using Melnoza.BrinoTra.Application.CustomRenderer.Objects;
-using Melnoza.BrinoTra.Application.Properties;
 using Melnoza.BrinoTra.Infra.Business.Entities;
 using Melnoza.BrinoTra.Infra.Business.Interfaces.Domain;
-using Melnoza.BrinoTra.Infra.Navigation.View_Model;
 using Melnoza.BrinoTra.Infra.Navigation.ViewModel;
 using Melnoza.BrinoTra.Infra.Platform.Services;
-using Melnoza.BrinoTra.Infra.Text;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Collections.Generic;

@@ -1,13 +1,6 @@
 using Autofac;
-using Common.Api;
 using Melnoza.BrinoTra.Application.IoC;
 using Melnoza.BrinoTra.Application.Resources;
-using Melnoza.BrinoTra.Application.View.Checkout;
-using Melnoza.BrinoTra.Application.View.Configuracoes;
-using Melnoza.BrinoTra.Application.View.Inicio;
-using Melnoza.BrinoTra.Application.View.Localidade;
-using Melnoza.BrinoTra.Application.View.Recarga;
-using Melnoza.BrinoTra.Application.View.Ticket;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Melnoza.BrinoTra.Infra.Library.ExtendedException;
 using Melnoza.BrinoTra.Infra.Navigation.ViewModel;

@@ -1,5 +1,4 @@
 using Autofac;
-using Common.Api;
 using Melnoza.BrinoTra.Application.IoC;
 using Melnoza.BrinoTra.Application.Resources;
 using Melnoza.BrinoTra.Application.ViewModel;

@@ -7,7 +7,6 @@ using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Melnoza.BrinoTra.Infra.Business.Entities;
 using Melnoza.BrinoTra.Infra.Business.Entities.Enums;
 using Melnoza.BrinoTra.Infra.Business.Interfaces.Domain;
-using Melnoza.BrinoTra.Infra.Extensions;
 using Melnoza.BrinoTra.Infra.Library.ExtendedException;
 using Melnoza.BrinoTra.Infra.Navigation.ViewModel;
 using Melnoza.BrinoTra.Infra.Platform.Services;

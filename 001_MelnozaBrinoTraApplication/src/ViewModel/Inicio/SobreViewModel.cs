@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Text;
 using System.Threading.Tasks;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
-using Melnoza.BrinoTra.Infra.ApplicationLayer.ViewModel;
 using Melnoza.BrinoTra.Infra.Navigation.ViewModel;
 using Melnoza.BrinoTra.Application.IoC;
 using Autofac;

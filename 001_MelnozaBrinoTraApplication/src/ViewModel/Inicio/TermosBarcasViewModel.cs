@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Melnoza.BrinoTra.Application.Resources;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
-using Melnoza.BrinoTra.Infra.ApplicationLayer.ViewModel;
 using Melnoza.BrinoTra.Infra.Library.ExtendedException;
 using Melnoza.BrinoTra.Infra.Navigation.ViewModel;
 using Melnoza.BrinoTra.Application.IoC;

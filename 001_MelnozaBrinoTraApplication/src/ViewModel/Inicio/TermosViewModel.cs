@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using Melnoza.BrinoTra.Application.Resources;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
-using Melnoza.BrinoTra.Infra.ApplicationLayer.ViewModel;
 using Melnoza.BrinoTra.Infra.Library.ExtendedException;
 using Melnoza.BrinoTra.Infra.Navigation.ViewModel;
 using Melnoza.BrinoTra.Infra.Platform.Services;

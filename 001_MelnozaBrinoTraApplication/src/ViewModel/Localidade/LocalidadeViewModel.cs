@@ -2,7 +2,6 @@ using Autofac;
 using Melnoza.BrinoTra.Application.IoC;
 using Melnoza.BrinoTra.Application.Resources;
 using Melnoza.BrinoTra.Application.Services;
-using Melnoza.BrinoTra.Application.View.Localidade;
 using Melnoza.BrinoTra.Infra;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Melnoza.BrinoTra.Infra.Business.Entities;

@@ -4,7 +4,6 @@ using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Melnoza.BrinoTra.Infra.Business.Entities;
 using Melnoza.BrinoTra.Infra.Business.Interfaces.Domain;
 using Melnoza.BrinoTra.Infra.Library.ExtendedException;
-using Melnoza.BrinoTra.Infra.Library.ExtendedException.Executor;
 using Melnoza.BrinoTra.Infra.Navigation.ViewModel;
 using System;
 using System.Threading.Tasks;

@@ -1,10 +1,6 @@
 using Melnoza.BrinoTra.Data.Web.DataTransportEntities;
 using Autofac;
 using Melnoza.BrinoTra.Application.IoC;
-using Melnoza.BrinoTra.Application.View.CaravanaCompras;
-using Melnoza.BrinoTra.Application.View.Check;
-using Melnoza.BrinoTra.Application.View.Service;
-using Melnoza.BrinoTra.Application.ViewModel.ListRecharge;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Melnoza.BrinoTra.Infra.Business.Entities;
 using Melnoza.BrinoTra.Infra.Business.Entities.Enums;

@@ -5,29 +5,18 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Autofac;
 using Melnoza.BrinoTra.Application.IoC;
-using Melnoza.BrinoTra.Application.View.Generic;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
-using Melnoza.BrinoTra.Infra.Application.ViewModels;
 using Melnoza.BrinoTra.Infra.Business.Entities;
 using Melnoza.BrinoTra.Infra.Business.Entities.Enums;
 using Melnoza.BrinoTra.Infra.Business.Interfaces.Domain;
-using Melnoza.BrinoTra.Infra.Library.Endpoint.Helpers;
 using Melnoza.BrinoTra.Infra.Navigation.ViewModel;
-using Melnoza.BrinoTra.Infra.Navigation.ViewsModel;
 using Melnoza.BrinoTra.Infra.Platform.Services;
 using Xamarin.Forms;
 using System.Collections.ObjectModel;
 using Melnoza.BrinoTra.Infra.Library.ExtendedException;
-using Melnoza.BrinoTra.Infra.Library.Interfaces.Loading;
-using Melnoza.BrinoTra.Application.View.Shared.Loading;
-using Melnoza.BrinoTra.Infra.Business.Entities.CartaoCredito;
-using Melnoza.BrinoTra.Application.View.Pagamento;
 using Melnoza.BrinoTra.Application.Resources;
 using Melnoza.BrinoTra.Application.ViewModel.Recarga;
 using Melnoza.BrinoTra.Data.Web.DataTransportEntities;
-using Melnoza.BrinoTra.Application.View.Profile.Cartoes;
-using Melnoza.BrinoTra.Application.Cache;
-using Melnoza.BrinoTra.Infra.Business.Entities.Cache;
 
 namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
 {

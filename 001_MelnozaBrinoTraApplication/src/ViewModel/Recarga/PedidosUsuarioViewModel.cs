@@ -10,8 +10,6 @@ using Autofac;
 using Melnoza.BrinoTra.Application.Converter;
 using Melnoza.BrinoTra.Application.IoC;
 using Melnoza.BrinoTra.Application.Resources;
-using Melnoza.BrinoTra.Application.View;
-using Melnoza.BrinoTra.Application.View.Pagamento;
 using Melnoza.BrinoTra.Application.ViewModel.Pagamento;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Melnoza.BrinoTra.Infra.Business.Entities;
@@ -21,8 +19,6 @@ using Melnoza.BrinoTra.Infra.Library.ExtendedException;
 using Melnoza.BrinoTra.Infra.Navigation.ViewModel;
 using Melnoza.BrinoTra.Infra.Platform.Services;
 using Melnoza.BrinoTra.Infra.Platform.Tools;
-using FFImageLoading.Forms.Ext;
-using Telerik.XamarinForms.Input.AutoCompleteView;
 using Xamarin.Forms;
 
 namespace Melnoza.BrinoTra.Application.ViewModel.Recarga

@@ -15,11 +15,9 @@ using Melnoza.BrinoTra.Application.Resources;
 using Melnoza.BrinoTra.Application.ViewModel.Pagamento;
 using Melnoza.BrinoTra.Application.ViewModel.Estudantil;
 using Melnoza.BrinoTra.Infra.Navigation.ViewModel;
-using Melnoza.BrinoTra.Infra.Library.Enums;
 using Melnoza.BrinoTra.Infra.Business.Entities;
 using Melnoza.BrinoTra.Infra.Business.Entities.Enums;
 using Melnoza.BrinoTra.Infra.Library.ExtendedException;
-using Melnoza.BrinoTra.Infra.Library.Helpers;
 
 namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
 {

@@ -1,7 +1,6 @@
 using Melnoza.BrinoTra.Application.IoC;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Melnoza.BrinoTra.Infra.Library.ExtendedException;
-using Melnoza.BrinoTra.Infra.Navigation.ViewLocator;
 using Melnoza.BrinoTra.Infra.Navigation.ViewModel;
 using Melnoza.BrinoTra.Infra.Platform.Services;
 using Autofac;

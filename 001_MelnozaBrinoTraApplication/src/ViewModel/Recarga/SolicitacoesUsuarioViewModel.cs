@@ -8,7 +8,6 @@ using Melnoza.BrinoTra.Infra.Library.ExtendedException;
 using Melnoza.BrinoTra.Infra.Navigation.ViewModel;
 using Melnoza.BrinoTra.Infra.Platform.Services;
 using Melnoza.BrinoTra.Infra.Platform.Tools;
-using General;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -20,7 +19,6 @@ using Xamarin.Forms;
 using Autofac;
 using Melnoza.BrinoTra.Application.IoC;
 using Melnoza.BrinoTra.Application.ViewModel.Estudantil;
-using Melnoza.BrinoTra.Application.View.Pagamento;
 using Melnoza.BrinoTra.Application.ViewModel.Pagamento;
 
 namespace Melnoza.BrinoTra.Application.ViewModel.Recarga

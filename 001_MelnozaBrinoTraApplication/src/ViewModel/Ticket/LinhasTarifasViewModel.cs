@@ -1,7 +1,6 @@
 using IoC = Melnoza.BrinoTra.Application.IoC.IoCContainer;
 using Autofac;
 using Melnoza.BrinoTra.Application.Resources;
-using Melnoza.BrinoTra.Application.View;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Melnoza.BrinoTra.Infra.Business.Entities;
 using Melnoza.BrinoTra.Infra.Business.Interfaces.Domain;

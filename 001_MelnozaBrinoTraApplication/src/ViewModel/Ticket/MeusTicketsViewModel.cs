@@ -17,7 +17,6 @@ using Melnoza.BrinoTra.Infra.Platform.Tools;
 using System.Linq;
 using System.Collections.ObjectModel;
 using Convert = System.Convert;
-using Melnoza.BrinoTra.Application.Providers;
 using Melnoza.BrinoTra.Infra.Library.ExtendedException;
 using ZKWeb.System.Drawing;
 using System.Globalization;

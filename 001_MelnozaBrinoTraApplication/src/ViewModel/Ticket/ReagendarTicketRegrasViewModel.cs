@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using Autofac;
 using Melnoza.BrinoTra.Application.IoC;
-using Melnoza.BrinoTra.Application.View.Ticket;
 using Melnoza.BrinoTra.Application.ViewModel.Login;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Melnoza.BrinoTra.Infra.Business.Entities;

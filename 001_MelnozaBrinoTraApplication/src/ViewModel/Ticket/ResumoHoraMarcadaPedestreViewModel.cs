@@ -9,8 +9,6 @@ using Melnoza.BrinoTra.Infra.Business.Entities;
 using Melnoza.BrinoTra.Infra.Business.Interfaces.Domain;
 using Melnoza.BrinoTra.Infra.Library.ExtendedException;
 using Melnoza.BrinoTra.Infra.Navigation.ViewModel;
-using Xamarin.FFImageLoading;
-using Xamarin.FFImageLoading.Transformations;
 using Xamarin.Forms;
 
 namespace Melnoza.BrinoTra.Application.ViewModel.Ticket

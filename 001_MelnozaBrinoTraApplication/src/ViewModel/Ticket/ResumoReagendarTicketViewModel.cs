@@ -4,11 +4,9 @@ using System.ComponentModel;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Melnoza.BrinoTra.Application.IoC;
-using Melnoza.BrinoTra.Application.UI;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Melnoza.BrinoTra.Infra.Business.Entities;
 using Melnoza.BrinoTra.Infra.Navigation.ViewModel;
-using Melnoza.BrinoTra.Infra.UI;
 using Melnoza.BrinoTra.Infra.Library.ExtendedException;
 using Xamarin.Forms;
 

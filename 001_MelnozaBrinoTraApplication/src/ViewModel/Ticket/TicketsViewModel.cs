@@ -1,30 +1,18 @@
 using Melnoza.BrinoTra.Application.IoC;
 using Melnoza.BrinoTra.Application.Resources;
-using Melnoza.BrinoTra.Application.NotificarServices;
 using Melnoza.BrinoTra.Application.Services;
-using Melnoza.BrinoTra.Application.UI;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Melnoza.BrinoTra.Infra.Business.Entities;
-using Melnoza.BrinoTra.Infra.Business.Enums;
-using Melnoza.BrinoTra.Infra.Business.Interfaces.Services.Web;
 using Melnoza.BrinoTra.Infra.Library;
 using Melnoza.BrinoTra.Infra.Library.ExtendedException;
 using Melnoza.BrinoTra.Infra.Platform.Services;
-using Melnoza.BrinoTra.Infra.UI;
 using System;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Melnoza.BrinoTra.Infra.Business.Entities.GovBR;
 using Melnoza.BrinoTra.Infra.Navigation.ViewModel;
-using Melnoza.BrinoTra.Infra.Library.Exceptions;
-using Melnoza.BrinoTra.Infra.Business.Entities.PesquisaSatisfacao;
 using Xamarin.Forms;
 using Plugin.Clipboard;
-using Melnoza.BrinoTra.Infra.Business.Entities.Cobranca;
-using Melnoza.BrinoTra.Data.Web.Entities;
-using Melnoza.BrinoTra.Infra.UI.ViewsModel.Comum;
-using Melnoza.BrinoTra.Infra.UI.ViewsModel.Cobranca;
 
 namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
 {

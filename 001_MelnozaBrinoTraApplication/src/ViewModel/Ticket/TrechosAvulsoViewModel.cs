@@ -1,12 +1,10 @@
 using Melnoza.BrinoTra.Application.IoC;
 using Melnoza.BrinoTra.Application.Resources;
-using Melnoza.BrinoTra.Application.UI;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Melnoza.BrinoTra.Infra.Business.Entities;
 using Melnoza.BrinoTra.Infra.Business.Interfaces.Domain;
 using Melnoza.BrinoTra.Infra.Library.ExtendedException;
 using Melnoza.BrinoTra.Infra.Navigation.ViewModel;
-using Melnoza.BrinoTra.Infra.UI;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;

@@ -1,9 +1,7 @@
 using Melnoza.BrinoTra.Application.IoC;
-using Melnoza.BrinoTra.Application.UI;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Melnoza.BrinoTra.Infra.Library.ExtendedException;
 using Melnoza.BrinoTra.Infra.Navigation.ViewModel;
-using Melnoza.BrinoTra.Infra.UI;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -13,7 +11,6 @@ using System.Linq;
 using Xamarin.Forms;
 using System.Windows.Input;
 using Melnoza.BrinoTra.Application.Services;
-using Melnoza.BrinoTra.Application.NotificarServices;
 using Melnoza.BrinoTra.Application.Resources;
 
 namespace Melnoza.BrinoTra.Application.ViewModel.Ticket

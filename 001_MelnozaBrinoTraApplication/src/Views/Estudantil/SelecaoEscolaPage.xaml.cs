@@ -3,12 +3,9 @@ using Melnoza.BrinoTra.Application.IoC;
 using Melnoza.BrinoTra.Infra.Platform.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Melnoza.BrinoTra.Infra.Application.ViewModel;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
 using System.Threading.Tasks;
-using Melnoza.BrinoTra.Domain.Estudante;
-using Melnoza.BrinoTra.Domain.Common;
 using Autofac;
 
 namespace Melnoza.BrinoTra.Application.Views.Estudantil

@@ -9,9 +9,6 @@ using Melnoza.BrinoTra.Infra.Application;
 using Melnoza.BrinoTra.Infra.Application.Behavior;
 using Melnoza.BrinoTra.Infra.Application.Controls;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
-using Melnoza.BrinoTra.Infra.Application.Resources;
-using Melnoza.BrinoTra.Infra.Application.Views;
-using Melnoza.BrinoTra.Infra.Application.Views.Pre_Paid;
 using FFImageLoading.Forms;
 using Xfx;
 

@@ -1,11 +1,6 @@
 using Melnoza.BrinoTra.Application.IoC;
-using Melnoza.BrinoTra.Application.Messages;
 using Melnoza.BrinoTra.Application.ViewModel.Login;
-using Melnoza.BrinoTra.Domain.Model;
-using Melnoza.BrinoTra.Infra.Application.Base;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
-using Melnoza.BrinoTra.Infra.Platform.Data.Entity;
-using Melnoza.BrinoTra.Infra.Platform.Messages;
 using Melnoza.BrinoTra.Infra.Platform.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;

@@ -1,8 +1,6 @@
 using System;
 using Melnoza.BrinoTra.Application.ViewModel.Recarga;
-using Melnoza.BrinoTra.Data.Web.API.Recarga.ObterCartoes;
 using Melnoza.BrinoTra.Infra.Application.Controls;
-using Melnoza.BrinoTra.Infra.Application.Model;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Xamarin.Forms;
 

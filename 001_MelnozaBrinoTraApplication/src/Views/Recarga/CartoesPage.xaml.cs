@@ -4,7 +4,6 @@ using Melnoza.BrinoTra.Application.IoC;
 using Melnoza.BrinoTra.Application.Resources;
 using Melnoza.BrinoTra.Application.ViewModel.Recarga;
 using Melnoza.BrinoTra.Infra.Application.Controls;
-using Melnoza.BrinoTra.Infra.Application.Extensions;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Melnoza.BrinoTra.Infra.Platform.Services;
 using Xamarin.Forms;

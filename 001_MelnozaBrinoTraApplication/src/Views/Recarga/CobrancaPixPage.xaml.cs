@@ -1,6 +1,5 @@
 using Autofac;
 using Melnoza.BrinoTra.Application.IoC;
-using Melnoza.BrinoTra.Application.Views.Base;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Melnoza.BrinoTra.Application.ViewModel.Pagamento;
 using Melnoza.BrinoTra.Infra.Platform.Services;

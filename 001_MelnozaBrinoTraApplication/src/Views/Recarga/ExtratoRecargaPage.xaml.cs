@@ -14,7 +14,6 @@ namespace Melnoza.BrinoTra.Application.Views.Recarga
 
     using System.Threading.Tasks;
 
-    using Infra.Application.Helpers;
 
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ExtratoRecargaPage : SearchPage, IViewFor<ExtratoRecargaViewModel>

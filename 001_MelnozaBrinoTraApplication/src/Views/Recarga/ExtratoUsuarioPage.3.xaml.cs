@@ -1,5 +1,4 @@
 using Melnoza.BrinoTra.Infra.Application.Controls;
-using Melnoza.BrinoTra.Infra.Application.Controls.PopUp;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Melnoza.BrinoTra.Application.ViewModel.Recarga;
 using Xamarin.Forms;

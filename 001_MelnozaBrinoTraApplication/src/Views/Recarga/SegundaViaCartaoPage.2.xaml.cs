@@ -1,7 +1,5 @@
 using Melnoza.BrinoTra.Application.ViewModel.Recarga;
-using Melnoza.BrinoTra.Domain.Model.Base;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
-using Melnoza.BrinoTra.Infra.Application.Types;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Melnoza.BrinoTra.Infra.Application.Controls;
@@ -11,7 +9,6 @@ using Melnoza.BrinoTra.Application.Views.Login;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Telerik.XamarinForms.Input;
-using Melnoza.BrinoTra.Application.Types;
 
 namespace Melnoza.BrinoTra.Application.Views.Recarga
 {

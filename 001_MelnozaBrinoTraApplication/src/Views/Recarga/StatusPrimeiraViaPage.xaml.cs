@@ -9,12 +9,8 @@ using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 using Xfx;
-using Melnoza.BrinoTra.Infra.Application.Helpers;
 using Melnoza.BrinoTra.Application.ViewModel.Recarga;
 using System.Threading.Tasks;
-using Melnoza.BrinoTra.Domain.Entities.Recarga;
-using Melnoza.BrinoTra.Data.ServiceAgent.ServiceMobile.DTO.Recarga.Sincronizacao;
-using Melnoza.BrinoTra.Domain.Entities.Estudantil;
 using Melnoza.BrinoTra.Application.ViewModel.Estudantil;
 using Melnoza.BrinoTra.Application.IoC;
 

@@ -1,13 +1,8 @@
 using System;
 using System.Threading.Tasks;
 using static System.Environment;
-using Melnoza.BrinoTra.Infra.Application.Helper;
 using Melnoza.BrinoTra.Application.ViewModel.Base;
 using Melnoza.BrinoTra.Application.Helpers;
-using Melnoza.BrinoTra.Application.Session;
-using Melnoza.BrinoTra.Application.Localization;
-using Melnoza.BrinoTra.Application.ViewModel.ZonaSelecionada;
-using Melnoza.BrinoTra.Application.ViewModel.Alerta;
 
 using XF = Xamarin.Forms;
 using Xamarin.Forms;
@@ -18,18 +13,9 @@ using Newtonsoft.Json;
 
 using System.Security.Cryptography;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
-using Melnoza.BrinoTra.Infra.Application.Plugins.DeviceInfo;
-using Melnoza.BrinoTra.Infra.Application.Plugins.DeviceGeolocator;
-using Melnoza.BrinoTra.Infra.Application.Plugins.Toast;
 
-using Melnoza.BrinoTra.Infra.Data;
-using Melnoza.BrinoTra.Infra.Exceptions;
-using Melnoza.BrinoTra.Infra.Exceptions.Handler;
-using Melnoza.BrinoTra.Infra.Application.Plugins.KeyBoard;
-using Melnoza.BrinoTra.Infra.Util;
 using Melnoza.BrinoTra.Application.Views.Ticket;
 using Melnoza.BrinoTra.Application.ViewModel.Ticket;
-using Melnoza.BrinoTra.Infra.Application.Control.Behaviors;
 
 namespace Melnoza.BrinoTra.Application.Views.Ticket
 {

@@ -1,5 +1,4 @@
 using Autofac;
-using Melnoza.BrinoTra.Application.Constants.Styles;
 using Melnoza.BrinoTra.Application.IoC;
 using Melnoza.BrinoTra.Application.ViewModel.Ticket;
 using Melnoza.BrinoTra.Infra.Application.Navigation;

@@ -1,6 +1,5 @@
 using System;
 using Melnoza.BrinoTra.Application.ViewModel.Ticket;
-using Melnoza.BrinoTra.Domain.Model;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -7,16 +7,9 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Autofac;
 using System.Runtime.CompilerServices;
-using Telerik.XamarinForms.InputRuntime;
-using Melnoza.BrinoTra.Application.Views.Checkin.OrderConfirmation;
-using Melnoza.BrinoTra.Application.ViewModel.MeusBilhetes;
-using Melnoza.BrinoTra.Domain.Entity.Services.v1.AnonymousData.Output;
 using Melnoza.BrinoTra.Infra.Application.Converter;
 using Xamarin.Forms.Internals;
-using Melnoza.BrinoTra.Domain.Entity.Services.v1.CheckinData.Output;
 using Melnoza.BrinoTra.Infra.Application.Controls;
-using Melnoza.BrinoTra.Infra.Domain.Entity.Sm.Services.Arguments;
-using Melnoza.BrinoTra.Infra.Util.Extensions;
 using Humanizer;
 
 namespace Melnoza.BrinoTra.Application.Views.Ticket

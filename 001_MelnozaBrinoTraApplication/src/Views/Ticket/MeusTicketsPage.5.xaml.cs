@@ -1,10 +1,8 @@
 using Melnoza.BrinoTra.Application.Services;
-using Melnoza.BrinoTra.Application.Services.Helpers;
 using Melnoza.BrinoTra.Application.ViewModel;
 using Melnoza.BrinoTra.Application.ViewModel.Ticket;
 using Melnoza.BrinoTra.Infra.Application.Controls;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
-using Melnoza.BrinoTra.Infra.Application.Services.Helpers;
 using Rg.Plugins.Popup.Services;
 using Telerik.XamarinForms.DataControls;
 using Xamarin.Forms;

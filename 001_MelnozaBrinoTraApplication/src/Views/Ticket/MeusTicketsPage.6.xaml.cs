@@ -2,24 +2,16 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Melnoza.BrinoTra.Infra.Application.Controls;
-using Melnoza.BrinoTra.Infra.Data.Exceptions;
 using Melnoza.BrinoTra.Infra.Application;
-using Melnoza.BrinoTra.Infra.Application.Helper;
 using FFImageLoading.Forms;
 using Melnoza.BrinoTra.Application.ViewModel.Ticket;
 using Melnoza.BrinoTra.Infra.Application.Behavior;
-using Melnoza.BrinoTra.Infra.Data.ExternalManager;
 using Newtonsoft.Json;
 using System.Net.Http;
 using Humanizer;
-using Melnoza.BrinoTra.Infra.Data.PR;
 using Melnoza.BrinoTra.Application.Views.Login;
-using Melnoza.BrinoTra.Domain.Model.Login;
-using Melnoza.BrinoTra.Domain.Model.Common;
-using Melnoza.BrinoTra.Domain.ANT;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Melnoza.BrinoTra.Application.ViewModel;
-using Melnoza.BrinoTra.Domain.Model.Ticket;
 
 namespace Melnoza.BrinoTra.Application.Views.Ticket
 {

@@ -1,9 +1,6 @@
 using System;
-using Melnoza.BrinoTra.Application.Protos.Login;
-using Melnoza.BrinoTra.Application.Util;
 using Melnoza.BrinoTra.Application.ViewModel;
 using Melnoza.BrinoTra.Application.ViewModel.Ticket;
-using Melnoza.BrinoTra.Domain.Target.Wrapper;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;

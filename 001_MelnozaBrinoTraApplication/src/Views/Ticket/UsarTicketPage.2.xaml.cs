@@ -1,8 +1,5 @@
 using Melnoza.BrinoTra.Application.ViewModel.Ticket;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
-using Melnoza.BrinoTra.Infra.Application.Services;
-using Melnoza.BrinoTra.Infra.Authentication;
-using Melnoza.BrinoTra.Infra.Preferences;
 using Rg.Plugins.Popup.Contracts;
 using System;
 using System.Threading;
