@@ -272,7 +272,7 @@ namespace Melnoza.BrinoTra.Backend
             {
                 ["NumeroSerieCartao"] = c.NumeroSerieCartao, ["UsuarioId"] = c.usuId.ToString(), ["CartaoId"] = c.CartaoId, ["CalId"] = c.CalId,
                 ["Status"] = c.Status, ["verificarRecadastramento"] = s.Seed.periodos.Any(p => p.pracaId == c.pracaId && c.Areas.Any(a => p.tiposCartao.Contains(a.TipoCartaoId))),
-                ["Areas"] = c.Areas.Select(a => new { a.TipoCartaoId, a.TipoCartaoDesc, a.PermiteRecarga, a.TipoPrioritario, a.TipoArea, a.EntidadeId, Saldo = Math.Round(a.Saldo, 2), a.Status, a.dataAtualizacaoSaldo }).ToList(),
+                ["Areas"] = c.Areas.Select(a => new { a.TipoCartaoId, a.TipoCartaoDesc, a.PermiteRecarga, a.TipoPrioritario, a.TipoArea, a.EntidadeId, Saldo = Math.Round(a.Saldo, 2), a.Status, dataAtualizacaoSaldo = a.dataAtualizacaoSaldo.ToString("yyyy-MM-dd HH:mm:ss.f", System.Globalization.CultureInfo.InvariantCulture) }).ToList(),
             };
         }
 

@@ -1,6 +1,5 @@
 namespace Melnoza.BrinoTra.Application.Converter
 {
-    using Melnoza.BrinoTra.Domain.Entity.Sm.Services.Entity.Common;
     using System;
     using System.Globalization;
     using Xamarin.Forms;
@@ -15,15 +14,7 @@ namespace Melnoza.BrinoTra.Application.Converter
         {
             if (value is DateTime || value is DateTime?)
             {
-                return ((DateTime)value).ParseData();
-            }
-            if (value is DataHoraLocal || value is DataHoraLocal?)
-            {
-                return ((DataHoraLocal)value).DateTime.ParseData();
-            }
-            if (value is DataHora || value is DataHora?)
-            {
-                return (TimeZoneInfo.ConvertTimeBySystemTimeZoneId(((DataHora)value).DateTime, ((DataHora)value).TimezoneId, ((DataHora)value).TargetTimezoneId)).ParseData();
+                return ((DateTime)value).ToString("dd/MM/yyyy HH:mm", CultureInfo.CurrentCulture);
             }
             return null;
         }

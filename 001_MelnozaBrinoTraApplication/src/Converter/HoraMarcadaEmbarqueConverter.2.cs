@@ -7,7 +7,7 @@ using Melnoza.BrinoTra.Infra.Business.Entities;
 
 namespace Melnoza.BrinoTra.Application.Converter
 {
-    public class HoraMarcadaEmbarqueConverter : IValueConverter
+    public partial class HoraMarcadaEmbarqueConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
@@ -35,11 +35,6 @@ namespace Melnoza.BrinoTra.Application.Converter
             }
 
             return txtInformacao;
-        }
-
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            throw new NotImplementedException();
         }
     }
 }

@@ -1,6 +1,6 @@
 namespace Melnoza.BrinoTra.Application.Converter
 {
-    using Melnoza.BrinoTra.Domain.Entity.Services.v1.TicketData;
+    using Melnoza.BrinoTra.Infra.Business.Entities;
     using System;
     using System.Globalization;
     using Xamarin.Forms;
@@ -12,15 +12,7 @@ namespace Melnoza.BrinoTra.Application.Converter
         /// </returns>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            switch (value as StatusItemPedidoTicket? ?? default)
-            {
-                case StatusItemPedidoTicket.Confirmado:
-                    return "ETicketConfirmado.png";
-                case StatusItemPedidoTicket.Pendente:
-                    return "ETicketPendente.png";
-                default:
-                    return "ETicketConfirmado.png";
-            }
+            return (value as PedidoTicketBarcasDTO)?.ItemPedidoTicket?.line?.code ?? string.Empty;
         }
 
         /// <summary>Method to convert back to source value type</summary>

@@ -1,6 +1,6 @@
 namespace Melnoza.BrinoTra.Application.Converter
 {
-    using Melnoza.BrinoTra.Domain.Entity.Services.v1.TicketData;
+    using Melnoza.BrinoTra.Infra.Business.Entities;
     using System;
     using System.Globalization;
     using Xamarin.Forms;
@@ -13,15 +13,7 @@ namespace Melnoza.BrinoTra.Application.Converter
         /// </returns>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            switch (value as StatusItemPedidoTicket? ?? default)
-            {
-                case StatusItemPedidoTicket.Confirmado:
-                    return "Confirmado";
-                case StatusItemPedidoTicket.Pendente:
-                    return "Pendente";
-                default:
-                    return "Indefinido";
-            }
+            return (value as PedidoTicketBarcasDTO)?.ItemPedidoTicket?.line?.description ?? string.Empty;
         }
 
         /// <summary>Method to convert back to source value type</summary>

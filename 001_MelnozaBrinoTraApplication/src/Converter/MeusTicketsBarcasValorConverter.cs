@@ -1,8 +1,7 @@
 namespace Melnoza.BrinoTra.Application.Converter
 {
-    using Melnoza.BrinoTra.Domain.Entity.Services.v1.TicketData;
+    using Melnoza.BrinoTra.Infra.Business.Entities;
     using System;
-    using System.Collections.ObjectModel;
     using System.Globalization;
     using Xamarin.Forms;
 
@@ -10,14 +9,14 @@ namespace Melnoza.BrinoTra.Application.Converter
     {
         /// <summary>Method to convert value</summary>
         /// <returns>
-        /// Returns the fare of the first ticket in the list
-        /// if not a list, returns same value
+        /// Returns the value of the ticket order (the total for hora marcada)
+        /// if not a ticket order, returns same value
         /// </returns>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            if (value is ObservableCollection<TicketBarcasMeusTicketsOutputArgs> )
+            if (value is PedidoTicketBarcasDTO pedido)
             {
-                return (value as ObservableCollection<TicketBarcasMeusTicketsOutputArgs> ?? default)[0].TarifaTransporte;
+                return pedido.isHoraMarcada ? pedido.ValorTotalHoraMarcada : pedido.ItemPedidoTicket?.value ?? 0d;
             }
             return value;
         }

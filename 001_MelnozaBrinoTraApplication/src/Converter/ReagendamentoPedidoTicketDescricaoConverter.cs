@@ -1,6 +1,7 @@
 namespace Melnoza.BrinoTra.Application.Converter
 {
-    using Melnoza.BrinoTra.Domain.Entity.Services.v1.TicketData;
+    using Melnoza.BrinoTra.Infra.Business.Entities;
+    using Melnoza.BrinoTra.Infra.Business.Entities.Enums;
     using System;
     using System.Globalization;
     using Xamarin.Forms;
@@ -13,15 +14,15 @@ namespace Melnoza.BrinoTra.Application.Converter
         /// </returns>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            switch (value as StatusItemPedidoTicket? ?? default)
-            {
-                case StatusItemPedidoTicket.Confirmado:
-                    return "Válido";
-                case StatusItemPedidoTicket.Pendente:
-                    return "Pendente";
-                default:
-                    return "Indefinido";
-            }
+            var status = (value as PedidoTicketBarcasDTO)?.ItemPedidoTicket?.status;
+
+            if (status == StatusPedidoTicketEnum.Atendido.CodigoIngles
+                || status == StatusPedidoTicketEnum.Reagendado.CodigoIngles
+                || status == StatusPedidoTicketEnum.ReagendadoNovamente.CodigoIngles)
+                return "Válido";
+            if (status == StatusPedidoTicketEnum.AguardandoPagamento.CodigoIngles)
+                return "Pendente";
+            return "Indefinido";
         }
 
         /// <summary>Method to convert back to source value type</summary>

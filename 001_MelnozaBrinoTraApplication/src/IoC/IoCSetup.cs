@@ -24,6 +24,7 @@ namespace Melnoza.BrinoTra.Application.IoC
         {
 
             cb.RegisterType<NavigationService>().As<INavigationService>().SingleInstance();
+            cb.RegisterType<RegisterNavigationServiceViews>().As<IRegisterNavigationServiceViews>().SingleInstance();
 
             #region LocalStorage
 

@@ -53,6 +53,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel
                 NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                 _facebookService = IoCContainer.Container.Resolve<IFacebookService>();
                 _googleService = IoCContainer.Container.Resolve<IGoogleService>();
+                _recadastramentoService = IoCContainer.Container.Resolve<IRecadastramentoService>();
+                _cartaoServices = IoCContainer.Container.Resolve<ICartaoServices>();
             });
 
             Icon = "ic_menu.png";
@@ -365,7 +367,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel
                     
 
                     var periodos = await CarregarPeriodosRecadastramento();
-                    _recadastramentoService.ObterPeriodoRecadastramentoEstudantilNaDataAtual(periodos);
+                    PeriodoRec = _recadastramentoService.ObterPeriodoRecadastramentoEstudantilNaDataAtual(periodos)?.FirstOrDefault();
 
                     if(PeriodoRec == null)
                     {

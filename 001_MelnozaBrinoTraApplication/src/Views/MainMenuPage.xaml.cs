@@ -9,6 +9,7 @@ using Xamarin.Forms.Xaml;
 
 namespace Melnoza.BrinoTra.Application.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MainMenuPage : ContentPage, IViewFor<MainMenuViewModel>
     {
         public MainMenuPage()

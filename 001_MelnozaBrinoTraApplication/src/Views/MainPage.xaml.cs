@@ -10,6 +10,7 @@ using Xamarin.Forms.Xaml;
 
 namespace Melnoza.BrinoTra.Application.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MainPage : MasterDetailPage, IViewFor<MainViewModel>
     {
         private INavigationService bal;

@@ -17,8 +17,6 @@ using Xamarin.Forms;
 
 namespace Melnoza.BrinoTra.Application.ViewModel.Endereco
 {
-    public delegate void OnSelectedEventArgs(object sender, object e);
-
     public class SelecaoCidadeViewModel : NavigationViewModel
     {
 

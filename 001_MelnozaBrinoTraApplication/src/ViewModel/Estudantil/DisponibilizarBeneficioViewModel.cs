@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Rg.Plugins.Popup.Extensions;
 using System.ComponentModel;
 using Xamarin.Forms;
 using Autofac;
@@ -19,7 +18,6 @@ using System.Net;
 using Plugin.FilePicker;
 using Plugin.Media.Abstractions;
 using Plugin.FilePicker.Abstractions;
-using static MvvmHelpers.Commands.AsyncCommand;
 using static System.Net.WebRequestMethods;
 using Melnoza.BrinoTra.Application.ViewModel.Inicio;
 

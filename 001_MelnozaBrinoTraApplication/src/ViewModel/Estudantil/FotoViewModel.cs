@@ -21,7 +21,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
 using Android.Media;
-using Android.Content;
 
 namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
 {

@@ -102,6 +102,18 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
         IEnumerable<CartaoDTO> _cartoesBruto;
         #endregion
 
+        #region Construtor
+        public SelecionarCartaoViewModel(List<CartaoDTO> cartoes)
+        {
+            Title = "Selecionar Cartão";
+
+            CartoesBruto = cartoes;
+            ListaCartoes = new ObservableCollection<CartaoDTO>(cartoes);
+
+            InitializeIoC();
+        }
+        #endregion
+
         #region Commands
         #region SelectCardCommand
         ICommand _selectCardCommand;

@@ -1163,7 +1163,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Inicio
                 else
                 {
                     Device.BeginInvokeOnMainThread(async () =>
-                        await NavigationService.PushAsync(new DadosCadastraisViewModel(periodo:periodo,FlagOrganizacaoCadastramento:flagOrganizacaoCadastramento, idCartao:id,StatusAguardarAprovacao:StatusAguardarAprovacao)));
+                        await NavigationService.PushAsync(new DadosCadastraisViewModel(cartao: null, periodoRec: periodo, flagOrganizacao: flagOrganizacaoCadastramento, tipoCartao: id, statusAguardarAprovacao: StatusAguardarAprovacao)));
                 }
             }
             else
@@ -1243,7 +1243,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Inicio
                         {                            
                             Device.BeginInvokeOnMainThread(async () =>
                                 await NavigationService.PushAsync(new PrimeiraViaCartaoViewModel(valorServico.valor, Taxas, taxaServico.valorTaxa,
-                                                                                                HaTaxas, ControleVisual, operacaoTaxa, usuarioTrans: usuId.usuId, TipoPedido: tipoPedido, idCartao: id, nomeCartao: nome)));
+                                                                                                HaTaxas, ControleVisual, operacaoTaxa, usuId: usuId.usuId, orgId: GlobalResources.Current.organizacaoId, tipocartao: id, nome: nome, tipo: tipoPedido)));
                         }
                         
                     }
@@ -1315,7 +1315,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Inicio
                                     if (PeriodoRec != null)
                                     {
                                         Device.BeginInvokeOnMainThread(async () =>
-                                            await NavigationService.PushAsync(new DadosCadastraisViewModel(periodo: periodo)));
+                                            await NavigationService.PushAsync(new DadosCadastraisViewModel(cartao: null, periodoRec: periodo)));
                                     }
                                     else if(status.Equals("Aguardando Aprovacao"))
                                     {
@@ -1325,8 +1325,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Inicio
                                     {
                                         Device.BeginInvokeOnMainThread(async () =>
                                             await NavigationService.PushAsync(new PrimeiraViaCartaoViewModel(valorServico.valor, Taxas, taxaServico.valorTaxa,
-                                                                                                            HaTaxas, ControleVisual, operacaoTaxa, usuarioTrans: usuId.usuId,
-                                                                                                            TipoPedido: tipoPedido, enderecoRetirada: enderecoRetirada, pedidoId: pedId)));
+                                                                                                            HaTaxas, ControleVisual, operacaoTaxa, usuId: usuId.usuId,
+                                                                                                            tipoPedido: tipoPedido, enderecoRetirada: enderecoRetirada, pedId: pedId)));
                                     }
                                     else//Aguardando Atendimento
                                     {
@@ -1376,7 +1376,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Inicio
 
                                     Device.BeginInvokeOnMainThread(async () =>
                                     {
-                                        await NavigationService.PushAsync(new FotoViewModel(usuId.usuId, enderecoRetirada: end));
+                                        await NavigationService.PushAsync(new FotoViewModel(usuId.usuId, end: end));
                                         NotBusy();
                                         HideLoading();
                                     });

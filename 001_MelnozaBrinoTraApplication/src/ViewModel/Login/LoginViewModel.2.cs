@@ -143,6 +143,12 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
             }
         }
 
+        public async Task Inicializar()
+        {
+            NomePraca = GlobalResources.Current.Praca.descricao;
+            await CarregarAppCache();
+        }
+
         private async Task CarregarAppCache()
         {
             try

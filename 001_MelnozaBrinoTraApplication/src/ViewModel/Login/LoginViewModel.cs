@@ -141,6 +141,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
                 _device = IoCContainer.Container.Resolve<IDevice>();
                 _recadastramentoService = IoCContainer.Container.Resolve<IRecadastramentoService>();
                 _cadastrosOperacionaisService = IoCContainer.Container.Resolve<ICadastrosOperacionaisService>();
+                _pracaServices = IoCContainer.Container.Resolve<IPracaServices>();
             });
         }
 

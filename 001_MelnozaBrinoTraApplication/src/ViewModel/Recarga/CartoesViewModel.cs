@@ -15,7 +15,6 @@ using Melnoza.BrinoTra.Infra.Navigation.ViewModel;
 using Melnoza.BrinoTra.Infra.Platform.Services;
 using Melnoza.BrinoTra.Infra.Platform.Tools;
 using Melnoza.BrinoTra.Infra.Library.ExtendedException;
-using MvvmHelpers;
 using Newtonsoft.Json;
 using Xamarin.Forms;
 
@@ -490,7 +489,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
 
                             if (periodoRec != null && periodoRec.ToList().Count > 0)
                             {
-                                PeriodoRec = _recadastramentoService.ObterPeriodoRecadastramentoEstudantilNaDataAtual(periodoRec);
+                                PeriodoRec = _recadastramentoService.ObterPeriodoRecadastramentoEstudantilNaDataAtual(periodoRec).FirstOrDefault();
 
                                 GetRecadastramentoDTO getRecadastramentoInfo = (await getRecadastramentos(Cartao.CartaoId)).FirstOrDefault(r => r.periodoRecadastramento.name == PeriodoRec.name && r.periodoRecadastramento.dataInicial == PeriodoRec.dataInicial && r.periodoRecadastramento.dataFinal == PeriodoRec.dataFinal);
                                 if (getRecadastramentoInfo == null)

@@ -380,6 +380,18 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
 
         public PrimeiraViaCartaoViewModel(double valor, ObservableCollection<DetalheTaxaDTO> taxas, double valorTaxa, bool haTaxas, int controleVisual, int operacaoTaxa, int usuId, TipoPedidoEnum tipoPedido, string enderecoRetirada, string pedId)
         {
+            Title = "1° Via de Cartão";
+
+            Task.Run(() =>
+            {
+                NavigationService = IoCContainer.Container.Resolve<INavigationService>();
+
+                _recargaServices = IoCContainer.Container.Resolve<IRecargaServices>();
+
+                _pagamentoServices = IoCContainer.Container.Resolve<IPagamentoServices>();
+            });
+            UsuarioId = usuId;
+            TipoPedido = tipoPedido;
             Valor = valor;
             Taxas = taxas;
             ValorTaxa = valorTaxa;

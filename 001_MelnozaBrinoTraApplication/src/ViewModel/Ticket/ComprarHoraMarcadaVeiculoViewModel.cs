@@ -8,7 +8,6 @@ using Melnoza.BrinoTra.Infra.Business.Interfaces.Domain;
 using Melnoza.BrinoTra.Infra.Business.Utils;
 using Melnoza.BrinoTra.Infra.Library.ExtendedException;
 using Melnoza.BrinoTra.Infra.Navigation.ViewModel;
-using MvvmHelpers;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -15,7 +15,6 @@ using Melnoza.BrinoTra.Infra.Business.Interfaces.Domain;
 using Melnoza.BrinoTra.Infra.Library.ExtendedException;
 using Melnoza.BrinoTra.Infra.Navigation.ViewModel;
 using Xamarin.Forms;
-using Message = Melnoza.BrinoTra.Infra.Library.Constants.Constantes.Message;
 
 namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
 {

@@ -1,4 +1,3 @@
-using IoC = Melnoza.BrinoTra.Application.IoC.IoCContainer;
 using Autofac;
 using Melnoza.BrinoTra.Application.Resources;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
@@ -14,6 +13,8 @@ using Xamarin.Forms;
 
 namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
 {
+    using IoC = Melnoza.BrinoTra.Application.IoC.IoCContainer;
+
     public class LinhasTarifasViewModel : NavigationViewModel
     {        
         protected ITicketServices _ticketServices;

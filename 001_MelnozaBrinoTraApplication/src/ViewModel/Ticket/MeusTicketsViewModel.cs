@@ -18,7 +18,6 @@ using System.Linq;
 using System.Collections.ObjectModel;
 using Convert = System.Convert;
 using Melnoza.BrinoTra.Infra.Library.ExtendedException;
-using ZKWeb.System.Drawing;
 using System.Globalization;
 
 namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
@@ -680,7 +679,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                         {
 
                             DisplayWarningAlert("Atenção", "Este Ticket foi expirado");
-                            HideProgress();
+                            HideLoading();
                             await ExecuteRefreshCommand();
                             return;
                         }

@@ -1,4 +1,3 @@
-using MvvmHelpers;
 using Autofac;
 using System;
 using System.Collections.ObjectModel;

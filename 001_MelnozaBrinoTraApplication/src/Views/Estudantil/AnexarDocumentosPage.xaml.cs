@@ -46,7 +46,7 @@ namespace Melnoza.BrinoTra.Application.Views.Estudantil
             InitializeComponent();
             IoCContainer.Container.Resolve<IDevice>().SetStatusBarColor((Color)Xamarin.Forms.Application.Current.Resources["Primary"]);
             On<iOS>().SetLargeTitleDisplay(LargeTitleDisplayMode.Always);
-            NavigationPage.SetBackButtonTitle(this, Xamarin.Forms.Application.Current.Resources["BackButtonTitle"].ToString());
+            Xamarin.Forms.NavigationPage.SetBackButtonTitle(this, Xamarin.Forms.Application.Current.Resources["BackButtonTitle"].ToString());
 
         }
 

@@ -60,7 +60,7 @@ namespace Melnoza.BrinoTra.Application.Views.Estudantil
             device.SetStatusBarColor((Color)Xamarin.Forms.Application.Current.Resources["Primary"]);
 
             this.On<iOS>().SetLargeTitleDisplay(LargeTitleDisplayMode.Always);
-            NavigationPage.SetBackButtonTitle(this, Xamarin.Forms.Application.Current.Resources["BackButtonTitle"].ToString());
+            Xamarin.Forms.NavigationPage.SetBackButtonTitle(this, Xamarin.Forms.Application.Current.Resources["BackButtonTitle"].ToString());
         }
 
         protected override void OnAppearing()

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Melnoza.BrinoTra.Application.Views.Estudantil
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ResumoPage : ContentPage, IViewFor<ResumoViewModel>
     {
         private object FindResource(string key)

@@ -50,6 +50,7 @@ namespace Melnoza.BrinoTra.Application.Views.Estudantil
         public ResumoPage()
         {
             InitializeComponent();
+            listaDocumentos.ItemTemplate = CreateDocumentTemplate();
             IoCContainer.Container.Resolve<IDevice>().SetStatusBarColor((Color)Xamarin.Forms.Application.Current.Resources["Primary"]);
             On<Xamarin.Forms.PlatformConfiguration.iOS>().SetLargeTitleDisplay(LargeTitleDisplayMode.Always);
             Xamarin.Forms.NavigationPage.SetBackButtonTitle(this, Xamarin.Forms.Application.Current.Resources["BackButtonTitle"].ToString());

@@ -52,9 +52,9 @@ namespace Melnoza.BrinoTra.Application.Views.Estudantil
             InitializeComponent();
 
             IoCContainer.Container.Resolve<IDevice>().SetStatusBarColor((Color)Xamarin.Forms.Application.Current.Resources["Primary"]);
-            On<iOS>().SetLargeTitleDisplay(LargeTitleDisplayMode.Always);
+            On<Xamarin.Forms.PlatformConfiguration.iOS>().SetLargeTitleDisplay(LargeTitleDisplayMode.Always);
 
-            NavigationPage.SetBackButtonTitle(this, Xamarin.Forms.Application.Current.Resources["BackButtonTitle"].ToString());
+            Xamarin.Forms.NavigationPage.SetBackButtonTitle(this, Xamarin.Forms.Application.Current.Resources["BackButtonTitle"].ToString());
         }
 
         protected override void OnAppearing()

@@ -55,8 +55,8 @@ namespace Melnoza.BrinoTra.Application.Views.Estudantil
             IDevice _device = IoCContainer.Container.Resolve<IDevice>();
             _device.SetStatusBarColor((Color)Xamarin.Forms.Application.Current.Resources["Primary"]);
 
-            On<iOS>().SetLargeTitleDisplay(LargeTitleDisplayMode.Always);
-            NavigationPage.SetBackButtonTitle(this, Xamarin.Forms.Application.Current.Resources["BackButtonTitle"].ToString());
+            On<Xamarin.Forms.PlatformConfiguration.iOS>().SetLargeTitleDisplay(LargeTitleDisplayMode.Always);
+            Xamarin.Forms.NavigationPage.SetBackButtonTitle(this, Xamarin.Forms.Application.Current.Resources["BackButtonTitle"].ToString());
         }
 
         protected override void OnAppearing()

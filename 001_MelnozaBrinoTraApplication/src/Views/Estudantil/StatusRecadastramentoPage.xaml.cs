@@ -54,7 +54,7 @@ namespace Melnoza.BrinoTra.Application.Views.Estudantil
 
             On<iOS>().SetLargeTitleDisplay(LargeTitleDisplayMode.Always);
 
-            NavigationPage.SetBackButtonTitle(this, Xamarin.Forms.Application.Current.Resources["BackButtonTitle"].ToString());
+            Xamarin.Forms.NavigationPage.SetBackButtonTitle(this, Xamarin.Forms.Application.Current.Resources["BackButtonTitle"].ToString());
         }
 		#endregion
 

@@ -8,9 +8,13 @@ using Xamarin.Forms.Xaml;
 
 namespace Melnoza.BrinoTra.Application.Views.Inicio
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MenuCartaoPage : ContentPage, IViewFor<MenuCartaoViewModel>, IViewFor
     {
+        private Picker cartao_picker;
+        private Picker cartao_picker_novamente;
+        private Picker cartao2Via_picker;
+        private Picker restricao_picker;
+
         private void InitializeComponent()
         {
             Resources = new ResourceDictionary

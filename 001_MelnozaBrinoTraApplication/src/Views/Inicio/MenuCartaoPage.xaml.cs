@@ -13,7 +13,6 @@ using Melnoza.BrinoTra.Application.ViewModel;
 using Melnoza.BrinoTra.Application.ViewModel.Inicio;
 using System.ComponentModel;
 using System.CodeDom.Compiler;
-using Humanizer;
 
 namespace Melnoza.BrinoTra.Application.Views.Inicio
 {
@@ -97,6 +96,7 @@ namespace Melnoza.BrinoTra.Application.Views.Inicio
 		{
 			Device.BeginInvokeOnMainThread(async () =>
 			{
+				DelayQueryCandidates();
 			});
 		}
 

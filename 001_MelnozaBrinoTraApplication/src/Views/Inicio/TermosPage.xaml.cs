@@ -6,6 +6,8 @@ using Melnoza.BrinoTra.Infra.Platform.Services;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Xamarin.Forms.PlatformConfiguration;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 using Xamarin.Forms.Xaml;
 
 namespace Melnoza.BrinoTra.Application.Views.Inicio

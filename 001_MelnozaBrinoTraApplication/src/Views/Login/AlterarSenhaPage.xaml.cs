@@ -8,6 +8,9 @@ namespace Melnoza.BrinoTra.Application.Views.Login
     using Melnoza.BrinoTra.Infra.Platform.Services;
     using Xamarin.Forms;
     using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+    using Xamarin.Forms.PlatformConfiguration;
+    using Application = Xamarin.Forms.Application;
+    using NavigationPage = Xamarin.Forms.NavigationPage;
     using Xamarin.Forms.Xaml;
 
     [XamlCompilation(XamlCompilationOptions.Compile)]
@@ -51,7 +54,7 @@ namespace Melnoza.BrinoTra.Application.Views.Login
             IoCContainer.Container.Resolve<IDevice>().SetStatusBarColor((Color)Application.Current.Resources["Primary"]);
 
             On<iOS>().SetLargeTitleDisplay(LargeTitleDisplayMode.Always);
-            SetBackButtonTitle(this, Application.Current.Resources["BackButtonTitle"].ToString());
+            NavigationPage.SetBackButtonTitle(this, Application.Current.Resources["BackButtonTitle"].ToString());
         }
 
         protected override void OnAppearing()

@@ -8,6 +8,10 @@ namespace Melnoza.BrinoTra.Application.Views.Recarga
 {
     public partial class CartoesPage : SearchPage, IViewFor<CartoesViewModel>
     {
+        private CartoesPage cartoesPage;
+        private SearchBar txtSearch;
+        private ListView listCartoes;
+
         private void InitializeComponent()
         {
             var appResources = global::Xamarin.Forms.Application.Current.Resources;

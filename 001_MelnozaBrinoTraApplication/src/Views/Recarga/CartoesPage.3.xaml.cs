@@ -8,14 +8,8 @@ using Xamarin.Forms;
 
 namespace Melnoza.BrinoTra.Application.Views.Recarga
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CartoesPage : SearchPage, IViewFor<CartoesViewModel>
     {
-        public CartoesPage()
-        {
-            InitializeComponent();
-        }
-
         private object GetStaticResource(string key)
         {
             object value;

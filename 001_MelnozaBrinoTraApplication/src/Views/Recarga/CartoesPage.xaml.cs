@@ -9,6 +9,7 @@ using Melnoza.BrinoTra.Infra.Platform.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 
 namespace Melnoza.BrinoTra.Application.Views.Recarga
 {

@@ -7,6 +7,7 @@ using System;
 using System.Threading.Tasks;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Plugin.Clipboard;

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Melnoza.BrinoTra.Application.Views.Recarga
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ComprarRecargaCartaoPage : ContentPage, IViewFor<ComprarRecargaCartaoViewModel>, IViewFor
     {
         private DataTemplate CriarTemplateFormaPagamento()

@@ -11,9 +11,11 @@ using Melnoza.BrinoTra.Application.Views.Login;
 
 namespace Melnoza.BrinoTra.Application.Views.Recarga
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ExtratoUsuarioPage : SearchPage, IViewFor<ExtratoUsuarioViewModel>
     {
+        private ExtratoUsuarioPage extratoUsuarioPage;
+        private ListView listCartoes;
+
         private void InitializeComponent()
         {
             extratoUsuarioPage = this;
@@ -29,11 +31,11 @@ namespace Melnoza.BrinoTra.Application.Views.Recarga
 
             SetValue(Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.UseSafeAreaProperty, true);
             SetValue(SearchPage.SearchPlaceHolderProperty, "Filtrar por");
-            SetBinding(SearchPage.SearchCommandProperty, "FiltroCommand");
+            this.SetBinding(SearchPage.SearchCommandProperty, "FiltroCommand");
             SetValue(SearchPage.IOSSearchTextColorProperty, Color.White);
             IOSSearchBackgroundColor = GetResource<Color>("Primary");
-            SetBinding(Page.TitleProperty, "Title");
-            SetBinding(Page.IconProperty, "Icon");
+            this.SetBinding(Page.TitleProperty, "Title");
+            this.SetBinding(Page.IconProperty, "Icon");
 
             var layout = new StackLayout
             {

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Melnoza.BrinoTra.Application.Views.Recarga
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ExtratoUsuarioPage : SearchPage, IViewFor<ExtratoUsuarioViewModel>
     {
     }

@@ -10,15 +10,9 @@ using Melnoza.BrinoTra.Infra.Application.Navigation;
 
 namespace Melnoza.BrinoTra.Application.Views.Recarga
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PagarBloqueioViaCartaoPage : ContentPage, IViewFor<PagarBloqueioCartaoViewModel>, IViewFor
     {
         private ExtPicker pickerFormaPagamento;
-
-        public PagarBloqueioViaCartaoPage()
-        {
-            InitializeComponent();
-        }
 
         private T Recurso<T>(string chave)
         {
@@ -45,8 +39,8 @@ namespace Melnoza.BrinoTra.Application.Views.Recarga
             };
 
             SetValue(Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.UseSafeAreaProperty, true);
-            SetBinding(TitleProperty, "Title");
-            SetBinding(IconProperty, "Icon");
+            this.SetBinding(TitleProperty, "Title");
+            this.SetBinding(IconProperty, "Icon");
 
             var usuarioLogado = new UsuarioLogadoView
             {

@@ -6,15 +6,9 @@ using Xamarin.Forms.Xaml;
 
 namespace Melnoza.BrinoTra.Application.Views.Recarga
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PagarBloqueioViaCartaoPage : ContentPage, IViewFor<PagarBloqueioCartaoViewModel>
     {
         public PagarBloqueioCartaoViewModel _viewModel => (PagarBloqueioCartaoViewModel)(this.BindingContext);
-
-        public PagarBloqueioViaCartaoPage()
-        {
-            InitializeComponent();
-        }
 
         public void Close()
         {

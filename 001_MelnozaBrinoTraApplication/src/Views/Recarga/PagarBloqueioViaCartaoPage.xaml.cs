@@ -8,6 +8,8 @@ using Melnoza.BrinoTra.Infra.Platform.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using NavigationPage = Xamarin.Forms.NavigationPage;
+using Entry = Xamarin.Forms.Entry;
 using Xamarin.Forms.Xaml;
 
 namespace Melnoza.BrinoTra.Application.Views.Recarga

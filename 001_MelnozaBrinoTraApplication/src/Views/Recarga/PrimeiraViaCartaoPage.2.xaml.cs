@@ -10,23 +10,9 @@ using Xamarin.Forms.Xaml;
 
 namespace Melnoza.BrinoTra.Application.Views.Recarga
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PrimeiraViaCartaoPage : ContentPage,IViewFor<PrimeiraViaCartaoViewModel>
     {
         private ExtPicker pickerFormaPagamento;
-
-        public PrimeiraViaCartaoPage()
-        {
-            NavigationPage.SetBackButtonTitle(this, Strings.Back);
-
-            InitializeComponent();
-        }
-
-        protected override bool OnBackButtonPressed()
-        {
-            ViewModel.VoltarCommand.Execute(null);
-            return true;
-        }
 
         private static T GetResource<T>(string key)
         {
@@ -46,8 +32,8 @@ namespace Melnoza.BrinoTra.Application.Views.Recarga
             };
 
             SetValue(Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.UseSafeAreaProperty, true);
-            SetBinding(TitleProperty, "Title");
-            SetBinding(IconProperty, "Icon");
+            this.SetBinding(TitleProperty, "Title");
+            this.SetBinding(IconProperty, "Icon");
 
             var valorConverter = (IValueConverter)Resources["ValorConverter"];
             var boolInverterConverter = (IValueConverter)Resources["BoolInverterConverter"];

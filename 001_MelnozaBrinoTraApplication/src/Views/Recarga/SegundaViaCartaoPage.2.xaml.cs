@@ -12,17 +12,9 @@ using Telerik.XamarinForms.Input;
 
 namespace Melnoza.BrinoTra.Application.Views.Recarga
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SegundaViaCartaoPage : ContentPage, IViewFor<SegundaViaCartaoViewModel>
     {
-        public SegundaViaCartaoPage()
-        {
-            InitializeComponent();
-            On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(true);
-            this.BindingContext = new SegundaViaCartaoViewModel();
-            this.SetBinding(TitleProperty, "Title");
-            this.SetBinding(IconProperty, "Icon");
-        }
+        private ExtPicker pickerFormaPagamento;
 
         private static T AppResource<T>(string key)
         {

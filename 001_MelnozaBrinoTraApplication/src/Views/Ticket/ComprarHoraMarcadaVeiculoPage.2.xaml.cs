@@ -10,12 +10,7 @@ using Xamarin.Forms.Internals;
 
 namespace Melnoza.BrinoTra.Application.Views.Ticket
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ComprarHoraMarcadaVeiculoPage : ContentPage, IViewFor<ComprarHoraMarcadaVeiculoViewModel>
     {
-        public ComprarHoraMarcadaVeiculoPage ()
-		{
-			InitializeComponent();
-		}
     }
 }

@@ -1,21 +1,22 @@
 using Melnoza.BrinoTra.Application.ViewModel.Ticket;
-using Melnoza.BrinoTra.Infra.Application.Dependency;
+using Autofac;
+using Melnoza.BrinoTra.Application.IoC;
+using Melnoza.BrinoTra.Infra.Platform.Services;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Melnoza.BrinoTra.Application.Views.Ticket
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ComprarHoraMarcadaVeiculoPage : ContentPage, IViewFor<ComprarHoraMarcadaVeiculoViewModel>, IViewFor
     {
         public ComprarHoraMarcadaVeiculoPage()
         {
             Padding = new Thickness(
-                Locator.Instance.Resolve<IDevice>().GetHorizontalPadding() / 2,
-                Locator.Instance.Resolve<IDevice>().GetVerticalPadding() / 2,
-                Locator.Instance.Resolve<IDevice>().GetHorizontalPadding() / 2,
-                Locator.Instance.Resolve<IDevice>().GetVerticalPadding() / 2);
+                IoCContainer.Container.Resolve<IDevice>().GetHorizontalPadding() / 2,
+                IoCContainer.Container.Resolve<IDevice>().GetVerticalPadding() / 2,
+                IoCContainer.Container.Resolve<IDevice>().GetHorizontalPadding() / 2,
+                IoCContainer.Container.Resolve<IDevice>().GetVerticalPadding() / 2);
 
             InitializeComponent();
         }

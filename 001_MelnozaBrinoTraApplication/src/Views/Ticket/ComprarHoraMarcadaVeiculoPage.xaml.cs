@@ -7,8 +7,6 @@ using Melnoza.BrinoTra.Application.Helpers;
 using XF = Xamarin.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using MvvmHelpers.Commands;
-using MvvmHelpers;
 using Newtonsoft.Json;
 
 using System.Security.Cryptography;
@@ -58,11 +56,6 @@ namespace Melnoza.BrinoTra.Application.Views.Ticket
                 this.ViewModel = (ComprarHoraMarcadaVeiculoViewModel)value;
                 OnPropertyChanged("Melnoza.BrinoTra.Infra.Application.Navigation.IViewFor.ViewModel");
             }
-        }
-        
-        public ComprarHoraMarcadaVeiculoPage()
-        {
-            InitializeComponent();
         }
 
         protected override void OnAppearing()

@@ -5,6 +5,7 @@ using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Melnoza.BrinoTra.Infra.Platform.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 using System.Threading.Tasks;
@@ -42,11 +43,12 @@ namespace Melnoza.BrinoTra.Application.Views.Ticket
         public ComprarTicketPage()
         {
             InitializeComponent();
+            listaTaxas.ItemTemplate = CriarTemplateDescricao();
 
             IoCContainer.Container.Resolve<IDevice>().SetStatusBarColor((Color)Xamarin.Forms.Application.Current.Resources["Primary"]);
             this.On<iOS>().SetLargeTitleDisplay(LargeTitleDisplayMode.Always);
 
-            NavigationPage.SetBackButtonTitle(this, Xamarin.Forms.Application.Current.Resources["BackButtonTitle"].ToString());
+            Xamarin.Forms.NavigationPage.SetBackButtonTitle(this, Xamarin.Forms.Application.Current.Resources["BackButtonTitle"].ToString());
         }
 
         protected override void OnAppearing()

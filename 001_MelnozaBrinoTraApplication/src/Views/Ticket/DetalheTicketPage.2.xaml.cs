@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Melnoza.BrinoTra.Application.Views.Ticket
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DetalheTicketPage : ContentPage, IViewFor<DetalheTicketViewModel>
     {
     }

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Melnoza.BrinoTra.Application.Views.Ticket
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DetalheTicketPage : ContentPage, IViewFor<DetalheTicketViewModel>
     {
         private DataTemplate CreateItemTemplate()

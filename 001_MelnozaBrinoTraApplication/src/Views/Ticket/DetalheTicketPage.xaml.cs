@@ -42,6 +42,7 @@ namespace Melnoza.BrinoTra.Application.Views.Ticket
         public DetalheTicketPage()
         {
             InitializeComponent();
+            listaItens.ItemTemplate = CreateItemTemplate();
         }
 
         protected override void OnAppearing()

@@ -8,12 +8,7 @@ using Xamarin.Forms.Xaml;
 
 namespace Melnoza.BrinoTra.Application.Views.Ticket
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ExtratoTicketsPage : SearchPage, IViewFor<ExtratoTicketsViewModel>
     {
-        public ExtratoTicketsPage() : base()
-        {
-            InitializeComponent();
-        }
     }
 }

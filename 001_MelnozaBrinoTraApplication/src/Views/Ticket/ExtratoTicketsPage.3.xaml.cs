@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Melnoza.BrinoTra.Application.Views.Ticket
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ExtratoTicketsPage : SearchPage, IViewFor<ExtratoTicketsViewModel>, IViewFor
     {
     }

@@ -6,6 +6,7 @@ using Melnoza.BrinoTra.Infra.Application.Controls;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Melnoza.BrinoTra.Infra.Platform.Services;
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 
@@ -46,7 +47,7 @@ namespace Melnoza.BrinoTra.Application.Views.Ticket
             InitializeComponent();
             IoCContainer.Container.Resolve<IDevice>().SetStatusBarColor((Color)Xamarin.Forms.Application.Current.Resources["Primary"]);
             On<iOS>().SetLargeTitleDisplay(LargeTitleDisplayMode.Always);
-            NavigationPage.SetBackButtonTitle(this, Xamarin.Forms.Application.Current.Resources["BackButtonTitle"].ToString());
+            Xamarin.Forms.NavigationPage.SetBackButtonTitle(this, Xamarin.Forms.Application.Current.Resources["BackButtonTitle"].ToString());
         }
 
         protected override void OnAppearing()

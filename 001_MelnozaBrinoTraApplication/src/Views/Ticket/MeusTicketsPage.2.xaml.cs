@@ -10,7 +10,6 @@ using System.Runtime.CompilerServices;
 using Melnoza.BrinoTra.Infra.Application.Converter;
 using Xamarin.Forms.Internals;
 using Melnoza.BrinoTra.Infra.Application.Controls;
-using Humanizer;
 
 namespace Melnoza.BrinoTra.Application.Views.Ticket
 {

@@ -4,12 +4,10 @@ using Melnoza.BrinoTra.Application.ViewModel.Ticket;
 using Melnoza.BrinoTra.Infra.Application.Controls;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Rg.Plugins.Popup.Services;
-using Telerik.XamarinForms.DataControls;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Melnoza.BrinoTra.Application.Views.Ticket {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MeusTicketsPage : SearchPage, IViewFor<MeusTicketsViewModel> {
 
     }

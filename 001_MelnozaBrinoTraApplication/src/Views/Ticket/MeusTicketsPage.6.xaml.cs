@@ -8,19 +8,18 @@ using Melnoza.BrinoTra.Application.ViewModel.Ticket;
 using Melnoza.BrinoTra.Infra.Application.Behavior;
 using Newtonsoft.Json;
 using System.Net.Http;
-using Humanizer;
 using Melnoza.BrinoTra.Application.Views.Login;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Melnoza.BrinoTra.Application.ViewModel;
 
 namespace Melnoza.BrinoTra.Application.Views.Ticket
 {
-    [XamlFilePath("Views\\Ticket\\MeusTicketsPage.xaml")]
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MeusTicketsPage : SearchPage, IViewFor<MeusTicketsViewModel>
     {
         private sealed partial class ItemTemplateLoader
         {
+            internal object[] parentValues;
+
             internal object LoadDataTemplate()
             {
                 var cell = new ViewCell();

@@ -8,12 +8,7 @@ using Xamarin.Forms.Xaml;
 
 namespace Melnoza.BrinoTra.Application.Views.Ticket
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MeusTicketsPage : SearchPage, IViewFor<MeusTicketsViewModel>, IViewFor
     {
-        public MeusTicketsPage()
-        {
-            this.InitializeComponent();
-        }
     }
 }

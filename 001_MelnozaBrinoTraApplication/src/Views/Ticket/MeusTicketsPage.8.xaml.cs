@@ -10,6 +10,8 @@ namespace Melnoza.BrinoTra.Application.Views.Ticket
 	{
 		private sealed partial class s
 		{
+			internal object[] parentValues;
+
 			internal object LoadDataTemplate()
 			{
 				var frame = new ExtFrame { HorizontalOptions = LayoutOptions.FillAndExpand, Margin = (Thickness)FindResource("SmallMargin"), Padding = new Thickness(0), CornerRadius = 5, BackgroundColor = Color.White, BorderColor = (Color)FindResource("Divider") };

@@ -1,11 +1,13 @@
 using System.Threading.Tasks;
 using Melnoza.BrinoTra.Application.IoC;
+using Melnoza.BrinoTra.Application.TemplateSelector;
 using Melnoza.BrinoTra.Application.ViewModel.Ticket;
 using Melnoza.BrinoTra.Infra.Application.Controls;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Melnoza.BrinoTra.Infra.Platform.Services;
 using Autofac;
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 using Page = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page;
@@ -20,10 +22,14 @@ namespace Melnoza.BrinoTra.Application.Views.Ticket
         public MeusTicketsPage()
         {
             InitializeComponent();
+            var seletor = (MeusTicketsTemplateSelector)Resources["meusTicketsItemTemplate"];
+            seletor.TicketOnibusTemplate = new DataTemplate(new TicketItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
+            seletor.TicketBarcasTemplate = new DataTemplate(new ItemTemplateLoader { parentValues = new object[] { this } }.LoadDataTemplate);
+            seletor.TicketBarcasHoraMarcadaTemplate = new DataTemplate(new s { parentValues = new object[] { this } }.LoadDataTemplate);
             IoCContainer.Container.Resolve<IDevice>().SetStatusBarColor((Color) Xamarin.Forms.Application.Current.Resources["Primary"]);
 
             On<iOS>().SetLargeTitleDisplay(LargeTitleDisplayMode.Always);
-            NavigationPage.SetBackButtonTitle(this, Xamarin.Forms.Application.Current.Resources["BackButtonTitle"].ToString());
+            Xamarin.Forms.NavigationPage.SetBackButtonTitle(this, Xamarin.Forms.Application.Current.Resources["BackButtonTitle"].ToString());
         }
         public MeusTicketsViewModel ViewModel
         {

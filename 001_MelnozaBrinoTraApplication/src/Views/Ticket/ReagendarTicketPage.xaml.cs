@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 namespace Melnoza.BrinoTra.Application.Views.Ticket
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views\\Ticket\\ReagendarTicketPage.xaml")]
     public partial class ReagendarTicketPage : ContentPage, IViewFor<ReagendarTicketViewModel>
     {
         private ReagendarTicketViewModel _vm;

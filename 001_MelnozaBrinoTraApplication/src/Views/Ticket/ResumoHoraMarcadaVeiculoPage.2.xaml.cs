@@ -2,20 +2,13 @@ using System;
 using Melnoza.BrinoTra.Application.ViewModel;
 using Melnoza.BrinoTra.Application.ViewModel.Ticket;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
-using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Melnoza.BrinoTra.Application.Views.Ticket
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ResumoHoraMarcadaVeiculoPage : ContentPage, IViewFor<ResumoHoraMarcadaVeiculoViewModel>
     {
-        public ResumoHoraMarcadaVeiculoPage()
-        {
-            InitializeComponent();
-        }
-
         private DataTemplate CriarTemplateItem()
         {
             return new DataTemplate(() =>

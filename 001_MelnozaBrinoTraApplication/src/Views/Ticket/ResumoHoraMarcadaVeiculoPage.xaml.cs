@@ -45,6 +45,7 @@ namespace Melnoza.BrinoTra.Application.Views.Ticket
         public ResumoHoraMarcadaVeiculoPage()
         {
             InitializeComponent();
+            listaItens.ItemTemplate = CriarTemplateItem();
         }
 
         protected override void OnAppearing()

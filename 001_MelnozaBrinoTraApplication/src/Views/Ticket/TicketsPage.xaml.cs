@@ -9,6 +9,7 @@ using Melnoza.BrinoTra.Application.IoC;
 using Melnoza.BrinoTra.Infra.Platform.Services;
 using Autofac;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Newtonsoft.Json;
 
@@ -48,7 +49,7 @@ namespace Melnoza.BrinoTra.Application.Views.Ticket
             InitializeComponent();
             IoCContainer.Container.Resolve<IDevice>().SetStatusBarColor((Color)Xamarin.Forms.Application.Current.Resources["Primary"]);
             On<iOS>().SetLargeTitleDisplay(LargeTitleDisplayMode.Always);
-            NavigationPage.SetBackButtonTitle(this, Xamarin.Forms.Application.Current.Resources["BackButtonTitle"].ToString());
+            Xamarin.Forms.NavigationPage.SetBackButtonTitle(this, Xamarin.Forms.Application.Current.Resources["BackButtonTitle"].ToString());
         }        
 
         protected override void OnAppearing()

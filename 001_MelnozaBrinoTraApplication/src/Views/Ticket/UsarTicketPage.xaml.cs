@@ -59,7 +59,7 @@ namespace Melnoza.BrinoTra.Application.Views.Ticket
 
             On<iOS>().SetLargeTitleDisplay(LargeTitleDisplayMode.Always);
 
-            NavigationPage.SetBackButtonTitle(this, Xamarin.Forms.Application.Current.Resources["BackButtonTitle"].ToString());
+            Xamarin.Forms.NavigationPage.SetBackButtonTitle(this, Xamarin.Forms.Application.Current.Resources["BackButtonTitle"].ToString());
         }
 
         protected override void OnAppearing()
