@@ -1,6 +1,11 @@
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
+using Xunit;
+
+// One phone runs per process (Xamarin.Forms is process-wide), and the settings stand-in keeps one
+// file: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Melnoza.BrinoTra.Tests
 {
