@@ -203,7 +203,7 @@ namespace Melnoza.BrinoTra.Backend
                     if (p == null) return Api.Reply(Api.Env(false, "Usuário não encontrado."), 404);
                     var e = Api.Env(true);
                     e["id"] = p.usuId; e["nome"] = p.nome; e["bairro"] = p.bairro; e["cep"] = p.cep; e["complemento"] = p.complemento; e["cidade"] = p.cidadeId; e["estado"] = p.estadoId;
-                    e["logradouro"] = p.logradouro; e["numero"] = p.numero; e["telefone"] = p.telefone; e["nomeMae"] = p.nomeMae; e["birthDate"] = p.dtNascimento; e["grau"] = p.grau; e["serie"] = p.serie;
+                    e["logradouro"] = p.logradouro; e["numero"] = p.numero; e["telefone"] = p.telefone; e["nomeMae"] = p.nomeMae; e["birthDate"] = Data(p.dtNascimento)?.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) ?? p.dtNascimento; e["grau"] = p.grau; e["serie"] = p.serie;
                     return Api.Reply(e);
                 }
             });
@@ -217,7 +217,7 @@ namespace Melnoza.BrinoTra.Backend
                     if (string.IsNullOrWhiteSpace(Api.Str(b, "nome"))) return Api.Reply(Api.Env(false, "Informe o nome."), 400);
                     p.nome = Api.Str(b, "nome").Trim(); p.bairro = Api.Str(b, "bairro"); p.cep = Store.Digits(Api.Str(b, "cep")); p.complemento = Api.Str(b, "complemento");
                     p.cidadeId = Api.Int(b, "cidade", p.cidadeId); p.estadoId = Api.Int(b, "estado", p.estadoId); p.logradouro = Api.Str(b, "logradouro");
-                    p.numero = Api.Int(b, "numero", p.numero); p.telefone = Api.Str(b, "telefone"); p.nomeMae = Api.Str(b, "nomeMae"); p.dtNascimento = Api.Str(b, "birthDate") ?? p.dtNascimento;
+                    p.numero = Api.Int(b, "numero", p.numero); p.telefone = Api.Str(b, "telefone"); p.nomeMae = Api.Str(b, "nomeMae"); p.dtNascimento = Data(Api.Str(b, "birthDate"))?.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) ?? p.dtNascimento;
                     p.grau = Api.Str(b, "grau"); p.serie = Api.Str(b, "serie");
                     return Api.Reply(Api.Env(true));
                 }

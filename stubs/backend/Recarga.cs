@@ -103,7 +103,8 @@ namespace Melnoza.BrinoTra.Backend
                     var c = s.Seed.cartoes.FirstOrDefault(x => x.pracaId == praca && x.CartaoId == carId);
                     var area = c?.Areas.FirstOrDefault(a => a.TipoCartaoId == tipId);
                     if (area == null) return Api.Fail400("Cartão ou tipo de cartão não encontrado.");
-                    var e = new Dictionary<string, object>(Api.Cod(200, null)) { ["CmmResult"] = Cmm(s, praca, area) };
+                    // 210: a purchase maximum applies to this card (the app then warns and holds the value to it).
+                    var e = new Dictionary<string, object>(Api.Cod(210, null)) { ["CmmResult"] = Cmm(s, praca, area) };
                     return Api.Reply(e);
                 }
             });
@@ -321,7 +322,9 @@ namespace Melnoza.BrinoTra.Backend
                 var forma = Api.Int(b, "tipoPagamentoId");
                 var formas = (s.Praca(praca).funcionalidade?["recarga"]?["formasPagamento"] as JsonArray)?.Select(x => (int?)x?["id"]?.GetValue<int>()).ToList() ?? new List<int?>();
                 if (!formas.Contains(forma)) return Erro("Forma de pagamento não disponível.");
-                var (taxa, _) = CalcularTaxa(s, s.Praca(praca), "recarga", valor, forma);
+                // The fee the app shows: the payment method's, else (no fee lines for it) the general one.
+                var (taxa, linhas) = CalcularTaxa(s, s.Praca(praca), "recarga", valor, forma);
+                if (linhas.Count == 0) (taxa, _) = CalcularTaxa(s, s.Praca(praca), "recarga", valor, 0);
                 var p = new PedidoRecarga
                 {
                     PedidoId = s.NextId(), pracaId = praca, usuarioSistemaId = u.id, tipoPedido = "recarga", status = "aguardandoPagamento", DataPedido = DateTime.UtcNow,
@@ -408,7 +411,10 @@ namespace Melnoza.BrinoTra.Backend
                 int tipoCartao = carId;
                 if (segunda)
                 {
-                    cartaoAtual = s.Seed.cartoes.FirstOrDefault(c => c.pracaId == praca && c.CartaoId == carId && c.usuId == usuId);
+                    // The app sends the chosen card's first area's TipoArea as carId (SegundaViaCartaoViewModel,
+                    // SelecionarSegundaViaCartaoViewModel): the holder's card with that area, or the card of that id.
+                    cartaoAtual = s.Seed.cartoes.FirstOrDefault(c => c.pracaId == praca && c.usuId == usuId && c.CartaoId == carId)
+                        ?? s.Seed.cartoes.FirstOrDefault(c => c.pracaId == praca && c.usuId == usuId && c.Areas.FirstOrDefault()?.TipoArea == carId);
                     if (cartaoAtual == null) return Api.Reply(new Dictionary<string, object> { ["Codigo"] = 400, ["Mensagem"] = "Cartão não encontrado para este usuário." }, 400);
                     tipoCartao = cartaoAtual.Areas.First().TipoCartaoId;
                 }

@@ -421,7 +421,12 @@ namespace Melnoza.BrinoTra.Backend
                     var pr = PedidosRecarga.FirstOrDefault(p => p.PedidoId == pedidoId);
                     if (pr != null) Recarga.PedidoPago(this, pr);
                     var pt = PedidosTicket.FirstOrDefault(p => p.id == pedidoId);
-                    if (pt != null) pt.pago = true;
+                    if (pt != null)
+                    {
+                        // A confirmed payment moves the order on to be attended: its items wait for their tickets.
+                        pt.pago = true;
+                        if (pt.status == "aguardandoPagamento") { pt.status = "aguardandoAtendimento"; foreach (var i in pt.items) i.status = "PENDING"; }
+                    }
                 }
                 return true;
             }

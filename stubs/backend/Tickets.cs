@@ -40,8 +40,9 @@ namespace Melnoza.BrinoTra.Backend
                     var p = Pedido(s, praca, Api.Str(b, "orderId"));
                     if (p == null) return Api.Reply(Env(false, "Pedido não encontrado.", 2), 404);
                     var valor = Api.Num(b, "value");
-                    if (Math.Abs(valor - Math.Round(p.value + p.tax, 2)) > 0.01)
-                        return Api.Reply(Env(false, $"Valor do pagamento (R$ {valor:0.00}) difere do valor do pedido (R$ {p.value + p.tax:0.00}).", 2), 400);
+                    // The app records the order's value without the fee (the card charge carries the total), or a rescheduling product's value.
+                    if (Math.Abs(valor - p.value) > 0.01 && !p.produtos.Any(x => Math.Abs((double)x["value"]! - valor) <= 0.01))
+                        return Api.Reply(Env(false, $"Valor do pagamento (R$ {valor:0.00}) difere do valor do pedido (R$ {p.value:0.00}).", 2), 400);
                     var pg = new JsonObject { ["id"] = s.NextId(), ["paymentType"] = Api.Int(b, "paymentType"), ["value"] = valor, ["date"] = DateTime.UtcNow };
                     p.pagamentos.Add(pg);
                     p.paymentType = Api.Int(b, "paymentType");
@@ -161,10 +162,12 @@ namespace Melnoza.BrinoTra.Backend
                 var b = Api.Obj(await Api.Body(r));
                 lock (Store.Gate)
                 {
-                    var p = Pedido(s, praca, Api.Str(b, "orderId"));
-                    if (p == null) return Api.Reply(Env(false, "Pedido não encontrado.", 2), 404);
+                    // The app sends the id of the order item whose ticket was reissued; an order id marks all its items.
+                    var item = s.PedidosTicket.Where(x => x.pracaId == praca).SelectMany(x => x.items).FirstOrDefault(i => i.id.ToString() == Api.Str(b, "orderId")?.Trim());
+                    var p = item == null ? Pedido(s, praca, Api.Str(b, "orderId")) : null;
+                    if (item == null && p == null) return Api.Reply(Env(false, "Pedido não encontrado.", 2), 404);
                     var st = Api.Str(b, "status");
-                    foreach (var i in p.items) i.ticketEventStatus = st;
+                    foreach (var i in item != null ? new List<ItemTicket> { item } : p.items) i.ticketEventStatus = st;
                     var e = Env(true, null, 0); e["message"] = "Status dos itens alterado.";
                     return Api.Reply(e);
                 }
@@ -235,8 +238,8 @@ namespace Melnoza.BrinoTra.Backend
                     nova.vagasVeiculo--;
                     p.scheduleIdAnterior = p.scheduleId; p.scheduleId = nova.id; p.reagendamentos++;
                     p.status = p.reagendamentos == 1 ? "reagendado" : "reagendadoNovamente";
-                    foreach (var i in p.items) i.ticketExpirationDate = nova.dataHora.AddHours(2).ToUniversalTime();
-                    foreach (var t in s.Tickets.Where(t => t.orderId == p.id)) t.expirationDate = nova.dataHora.AddHours(2).ToUniversalTime();
+                    foreach (var i in p.items) i.ticketExpirationDate = nova.dataHora.ToUniversalTime();
+                    foreach (var t in s.Tickets.Where(t => t.orderId == p.id)) t.expirationDate = nova.dataHora.ToUniversalTime();
                     var e = Env(true, null, 0); e["message"] = "Pedido reagendado.";
                     return Api.Reply(e);
                 }
@@ -326,9 +329,12 @@ namespace Melnoza.BrinoTra.Backend
                     }
                     refus = Math.Max(refus, (long)Api.Num(it, "orderItenIdRefus"));
                     p.tipoTransporte = linha.tipoTransporte;
-                    var exp = viagem != null ? viagem.dataHora.AddHours(2).ToUniversalTime() : DateTime.UtcNow.AddDays(30);
+                    // A booking's items carry the boarding time: the app opens the use window the fare's anticipation minutes before it.
+                    var exp = viagem != null ? viagem.dataHora.ToUniversalTime() : DateTime.UtcNow.AddDays(30);
                     p.items.Add(new ItemTicket { id = s.NextId(), lineCode = linha.code, lineId = linha.id, lineDescription = linha.description, cardTypeId = ct, value = rate, createDate = p.createDate, ticketExpirationDate = exp, orderItenIdRefus = (long)Api.Num(it, "orderItenIdRefus") });
                 }
+                // A vehicle booking's last passenger item is the driver, who travels free (the app's cart: "Motorista" R$ 0,00).
+                if (p.isVehicle && p.items.Count > 1) p.items[p.items.Count - 1].value = 0;
                 p.value = Math.Round(p.items.Sum(i => i.value), 2);
                 if (Math.Abs(p.value - Math.Round(Api.Num(b, "value"), 2)) > 0.01 && refus == 0)
                 {
@@ -359,7 +365,7 @@ namespace Melnoza.BrinoTra.Backend
             var t = new Ticket
             {
                 id = "TK" + s.NextId(), orderId = p.id, orderItemId = it.id, frame = Store.Token(12).ToUpperInvariant(), issueDate = agora,
-                expirationDate = p.isHoraMarcada ? it.ticketExpirationDate : agora.AddDays(30), status = "SOLD", value = it.value, cardTypeId = it.cardTypeId,
+                expirationDate = p.isHoraMarcada ? it.ticketExpirationDate : p.tipoTransporte == "ONIBUS" ? agora.AddMinutes(s.Seed.linhas.First(l => l.id == it.lineId).ticketExpirationMinutes) : agora.AddDays(30), status = "SOLD", value = it.value, cardTypeId = it.cardTypeId,
                 isVehicle = p.isVehicle, tipoTransporte = p.tipoTransporte, systemUserId = p.systemUserId, atualizacaoStatus = agora,
             };
             s.Tickets.Add(t);

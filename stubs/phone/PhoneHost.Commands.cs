@@ -18,8 +18,8 @@ namespace Melnoza.BrinoTra.Phone
 shows: tap Entrar, type ""E-mail"" ana@exemplo.com.br):
   tap N              tap element N: a button, a list item, a tappable label / frame / image
                      (a label inside a tappable frame or a list item taps that), a link in a
-                     label, a toolbar item, a tab; a picker / date opens its dialog, an entry
-                     takes the focus, a switch / checkbox toggles
+                     label, a toolbar item, a list item's context action, a tab; a picker /
+                     date opens its dialog, an entry takes the focus, a switch / checkbox toggles
   type N TEXT        clear entry N and type TEXT into it, key by key (""type N"" clears it)
   submit N           press the keyboard's Done / Search key on entry or search bar N
   pick N K|TEXT      choose option K (from 1) or the option named TEXT of picker N
@@ -224,7 +224,8 @@ Lines starting with # are comments.
                     ((TabbedPage)target.Owner).CurrentPage = (Page)target.Key;
                     return;
                 case "toolbar":
-                    var toolbarItem = (ToolbarItem)target.Key;
+                case "context action":
+                    var toolbarItem = (MenuItem)target.Key;
                     if (!toolbarItem.IsEnabled)
                     {
                         throw new ShellException($"{target.Number} is disabled");

@@ -459,6 +459,10 @@ namespace Melnoza.BrinoTra.Phone
             bool selected = list.SelectedItem != null && ReferenceEquals(list.SelectedItem, cell.BindingContext);
             Line(depth, new Target { Kind = "item", Key = cell, Owner = list, Group = group, Index = index }, $"item {index + 1}{(selected ? " (selected)" : "")}{(cell.IsEnabled ? "" : " (disabled)")}");
             WriteCell(cell, depth + 1);
+            foreach (MenuItem action in cell.ContextActions)
+            {
+                Line(depth + 1, new Target { Kind = "context action", Key = action }, $"context action \"{action.Text}\"{(action.IsEnabled ? "" : " (disabled)")}");
+            }
         }
 
         private void WriteCell(Cell cell, int depth)

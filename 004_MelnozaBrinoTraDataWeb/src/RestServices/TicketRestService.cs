@@ -44,9 +44,8 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
                 var dateFin = dtFin.ToShortDateString();
                 var dateSplitFin= dateFin.Split('/');
                 // This assumes the current culture prints short dates as day/month/year with '/'
-                // separators. The three pieces are reversed into year, month and day, joined by
-                // spaces.
-                dateFin = dateSplitFin[2] + " " + dateSplitFin[1] + " " + dateSplitFin[0];
+                // separators. The three pieces are reversed into year-month-day, as the start date.
+                dateFin = dateSplitFin[2] + "-" + dateSplitFin[1] + "-" + dateSplitFin[0];
 
                 var dataInicio = DateTime.Now;
                 // The search window runs from 31 days before now. If now is day 40 of a year, the

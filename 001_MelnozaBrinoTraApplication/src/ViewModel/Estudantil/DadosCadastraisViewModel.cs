@@ -772,8 +772,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
                 UsuarioDados.telefone = Regex.Replace(UsuarioDados.telefone, "[^0-9]", "");
                 
 
-                UsuarioDados.grau = this.Grau != null ? this.Grau : null;
-                UsuarioDados.serie = this.Serie != null ? this.Serie : null;
+                UsuarioDados.grau = this.Grau != null ? this.Grau : UsuarioDados.grau;
+                UsuarioDados.serie = this.Serie != null ? this.Serie : UsuarioDados.serie;
 
 
                 return await _recadastramentoService.putDadosCadastrais(

@@ -563,6 +563,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
                     if (Recadastramento.statusRecad == "APROVADO")
                     {
                         exibirEndereco = true;
+                        await CarregarPostosAtendimento();
                         enderecoOrganizacao = "Posto de atendimento: " + ListaPostoAtendimento.FirstOrDefault().EnderecoCompleto;
                     }
 
@@ -610,7 +611,19 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
         #region Commands   
 
         public int SelecionaOrg;
-        public bool exibirEndereco;
+        private bool _exibirEndereco;
+        public bool exibirEndereco
+        {
+            get => _exibirEndereco;
+            set
+            {
+                if (_exibirEndereco == value)
+                    return;
+
+                _exibirEndereco = value;
+                OnPropertyChanged("exibirEndereco");
+            }
+        }
         private bool _exibirOpcaoAlteraCartao;
         public bool alterarCartao = false;
         private ParametrosRecEstudantilDTO PeriodoRec;

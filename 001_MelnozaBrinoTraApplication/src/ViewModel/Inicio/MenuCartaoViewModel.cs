@@ -1592,7 +1592,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Inicio
                         // ExecuteNavigateFowardCommand is not changed here.
                         var PeriodoRec = _recadastramentoService.ObterPeriodoRecadastramentoEstudantilNaDataAtual(periodosEncontrados);
 
-                        if (PeriodoRec != null)
+                        if (PeriodoRec != null && PeriodoRec.Count > 0)
                         {
                             // A card takes the period of each matching area and card type pair in
                             // turn, so the last match wins. Cards with no match keep their
@@ -1623,10 +1623,9 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Inicio
                                 // Set per card because getRecadastramentos reads it.
                                 GlobalResources.Current.UsuarioIdRecadastramento = cartao.UsuarioId;
                                 var recadastros = await getRecadastramentos(carId: cartao.CartaoId);
-                                // Only cards that return more than one record contribute, and only
-                                // their highest-id record. A card with exactly one record adds
-                                // nothing.
-                                if (recadastros != null && recadastros.Count > 1)
+                                // Only cards that return a record contribute, and only their
+                                // highest-id record.
+                                if (recadastros != null && recadastros.Count > 0)
                                 {
                                     recadastramento.Add(recadastros.OrderByDescending(t => t.id).First());
                                 }

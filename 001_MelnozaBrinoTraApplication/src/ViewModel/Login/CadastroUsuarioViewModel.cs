@@ -1240,6 +1240,9 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
             }
         }
 
+        ICommand _estadoCommand;
+        public ICommand EstadoCommand => _estadoCommand ?? (_estadoCommand = new Command(() => Cidade = new CidadeDTO()));
+
         ICommand _cidadeCommand;
         public ICommand CidadeCommand => _cidadeCommand ?? (_cidadeCommand = new Command(async () => await ExecuteCidadeCommand()));
 

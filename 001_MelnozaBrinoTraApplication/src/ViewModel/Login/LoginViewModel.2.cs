@@ -147,6 +147,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
         {
             NomePraca = GlobalResources.Current.Praca.descricao;
             await CarregarAppCache();
+            if (await SecureStorage.GetAsync("passwordSigo") != null)
+                await LoginWithAutentication();
         }
 
         private async Task CarregarAppCache()
@@ -343,6 +345,12 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
 
         private void DirecionarUsuarioLogado()
         {
+            if (GlobalResources.Current.Usuario.novaSenha)
+            {
+                Device.BeginInvokeOnMainThread(async () => await NavigationService.PushAsync(new AlterarSenhaViewModel(Username)));
+                return;
+            }
+
             Device.BeginInvokeOnMainThread(() => { NavigationService.SetMainPage(NavigationService.GetPage(new MainViewModel())); });
         }
 

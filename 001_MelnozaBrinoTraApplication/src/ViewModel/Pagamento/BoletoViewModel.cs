@@ -550,6 +550,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
             });
 
             _integradorPagamento = integradorPagamento;
+            IsStone = integradorPagamento.Codigo == IntegradorPagamentoEnum.Stone.Codigo;
 
             _idBanco = idBanco;
             _pedidoId = pedidoId;

@@ -615,7 +615,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                         Device.BeginInvokeOnMainThread(async () =>
                         {
                             var pixViewModel = new PixViewModel(
-                                TipoPedidoEnum.BloquearViaCartao,
+                                TipoPedidoEnum.SegundaViaCartao,
                                 FormaPagamentoEnum.GetEnum(FormaPagamento.id), IdPedido, "", ValorComTaxa, true, false, false);
 
                             pixViewModel.OnPagamentoAprovado += OnPagamentoAprovado;

@@ -416,6 +416,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                     GlobalResources.Current.Praca.RawDescriptografado,
                     GlobalResources.Current.Usuario.usuarioId,
                     false,
+                    StatusPedidoTicketEnum.AguardandoPagamento,
                     StatusPedidoTicketEnum.AguardandoAtendimento,
                     StatusPedidoTicketEnum.Atendido,
                     StatusPedidoTicketEnum.Reagendado,
@@ -490,8 +491,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                         pedidos = pedidos?.Where(p => p.status != null && p.status == StatusFiltro.CodigoIngles);
                     }
 
-                    pedidos = pedidos.Where(p => p.ItemPedidoTicket.itemTicketStatusEnum != null &&
-                                          p.ItemPedidoTicket.status != "USED" &&
+                    pedidos = pedidos.Where(p => p.ItemPedidoTicket.status != "USED" &&
                                           p.ItemPedidoTicket.itemTicketStatusEnum != "USED");
 
 

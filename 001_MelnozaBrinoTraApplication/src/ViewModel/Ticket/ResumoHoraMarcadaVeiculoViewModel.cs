@@ -388,7 +388,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
         {
             try
             {
-                var result = await _cadastrosOperacionaisService.ObterTarifasBarcas(GlobalResources.Current.ParametrosCas, Trecho.line.id, Veiculo.Veiculo.ModelId, DataHoraViagem);
+                var result = await _cadastrosOperacionaisService.ObterTarifasBarcas(GlobalResources.Current.ParametrosCas, Trecho.line.id, _pedidoReagendamento.items.First().cardType.id, DataHoraViagem);
                 TarifaVeiculo = result.FirstOrDefault();
 
                 result = await _cadastrosOperacionaisService.ObterTarifasBarcas(GlobalResources.Current.ParametrosCas, Trecho.line.id, GlobalResources.Current.ParametrosBarcas.FirstOrDefault().tipoCartaoHoraMarcadaId, DataHoraViagem);
@@ -716,6 +716,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                         {
                             await ExecuteTermosUsoCommand();
                         });
+                        HideLoading();
+                        NotBusy();
                         return;
                     }
 

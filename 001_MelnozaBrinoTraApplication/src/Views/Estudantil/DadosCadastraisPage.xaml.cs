@@ -78,6 +78,7 @@ namespace Melnoza.BrinoTra.Application.Views.Estudantil
 
         void Entry_Completed(System.Object sender, System.EventArgs e)
         {
+            ViewModel.BuscarEnderecoCep(ViewModel.UsuarioDados.cep);
         }
 
         private void btnEstados_Clicked(object sender, EventArgs e)

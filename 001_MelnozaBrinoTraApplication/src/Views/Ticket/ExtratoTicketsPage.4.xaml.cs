@@ -53,14 +53,14 @@ namespace Melnoza.BrinoTra.Application.Views.Ticket
                 
                 Binding txtTicketCodigoBind = new Binding(".")
                 {
-                    Converter = (IValueConverter)Xamarin.Forms.Application.Current.Resources["LinhaExtratoTicketCodigoConverter"]
+                    Converter = (IValueConverter)Resources["LinhaExtratoTicketCodigoConverter"]
                 };
 
                 ticketCodigo.SetBinding(Label.TextProperty, txtTicketCodigoBind);
 
                 Binding ticketLabelCorBind = new Binding(".")
                 {
-                    Converter = (IValueConverter)Xamarin.Forms.Application.Current.Resources["StatusExtratoTicketColorConverter"]
+                    Converter = (IValueConverter)Resources["StatusExtratoTicketColorConverter"]
                 };
 
                 ticketCodigo.SetBinding(Label.TextColorProperty, ticketLabelCorBind);
@@ -78,7 +78,7 @@ namespace Melnoza.BrinoTra.Application.Views.Ticket
 
                 Binding ticketStatusIconBind = new Binding(".")
                 {
-                    Converter = (IValueConverter)Xamarin.Forms.Application.Current.Resources["StatusExtratoTicketIconConverter"]
+                    Converter = (IValueConverter)Resources["StatusExtratoTicketIconConverter"]
                 };
 
                 ticketStatusIcon.SetBinding(CachedImage.SourceProperty, ticketStatusIconBind);
@@ -99,7 +99,7 @@ namespace Melnoza.BrinoTra.Application.Views.Ticket
 
                 Binding ticketCampaignLabelCorBind = new Binding(".")
                 {
-                    Converter = (IValueConverter)Xamarin.Forms.Application.Current.Resources["StatusExtratoTicketColorConverter"]
+                    Converter = (IValueConverter)Resources["StatusExtratoTicketColorConverter"]
                 };
 
                 ticketCampaignLabel.SetBinding(Label.TextColorProperty, ticketCampaignLabelCorBind);
@@ -124,7 +124,7 @@ namespace Melnoza.BrinoTra.Application.Views.Ticket
 
                 Binding emissaoExtratoTicketColorBind = new Binding(".")
                 {
-                    Converter = (IValueConverter)Xamarin.Forms.Application.Current.Resources["StatusExtratoTicketColorConverter"]
+                    Converter = (IValueConverter)Resources["StatusExtratoTicketColorConverter"]
                 };
 
                 labelTicketEmissao.SetBinding(Label.TextColorProperty, emissaoExtratoTicketColorBind);
@@ -146,7 +146,7 @@ namespace Melnoza.BrinoTra.Application.Views.Ticket
 
                 Binding emissaoExtratoTicketCorBind = new Binding(".")
                 {
-                    Converter = (IValueConverter)Xamarin.Forms.Application.Current.Resources["StatusExtratoTicketColorConverter"]
+                    Converter = (IValueConverter)Resources["StatusExtratoTicketColorConverter"]
                 };
 
                 labelTicketEmissaoValue.SetBinding(Label.TextColorProperty, emissaoExtratoTicketCorBind);
@@ -166,12 +166,12 @@ namespace Melnoza.BrinoTra.Application.Views.Ticket
 
                 Binding ticketDescricaoBind = new Binding(".")
                 {
-                    Converter = (IValueConverter)Xamarin.Forms.Application.Current.Resources["StatusExtratoTicketDescricaoConverter"],
+                    Converter = (IValueConverter)Resources["StatusExtratoTicketDescricaoConverter"],
                 };
 
                 Binding ticketCorDescBind = new Binding(".")
                 {
-                    Converter = (IValueConverter)Xamarin.Forms.Application.Current.Resources["StatusExtratoTicketColorConverter"]
+                    Converter = (IValueConverter)Resources["StatusExtratoTicketColorConverter"]
                 };
 
                 ticketDescricao.SetBinding(Label.TextProperty, ticketDescricaoBind);
@@ -200,7 +200,7 @@ namespace Melnoza.BrinoTra.Application.Views.Ticket
 
                 Binding saldoExtratoTicketCorBind = new Binding(".")
                 {
-                    Converter = (IValueConverter)Xamarin.Forms.Application.Current.Resources["StatusExtratoTicketColorConverter"]
+                    Converter = (IValueConverter)Resources["StatusExtratoTicketColorConverter"]
                 };
 
                 ticketValor.SetBinding(Label.TextColorProperty, saldoExtratoTicketCorBind);

@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using Autofac;
 using Melnoza.BrinoTra.Application.IoC;
 using Melnoza.BrinoTra.Application.ViewModel.Ticket;
+using Melnoza.BrinoTra.Application.TemplateSelector;
 using Melnoza.BrinoTra.Infra.Application.Controls;
 using Melnoza.BrinoTra.Infra.Application.Navigation;
 using Melnoza.BrinoTra.Infra.Platform.Services;
@@ -45,6 +46,8 @@ namespace Melnoza.BrinoTra.Application.Views.Ticket
         public ExtratoTicketsPage()
         {
             InitializeComponent();
+            var seletor = (ExtratoTicketsTemplateSelector)Resources["extratoTicketsTemplateSelector"];
+            seletor.ExtratoOnibusTemplate = seletor.ExtratoBarcasTemplate = LoadDataTemplate();
             IoCContainer.Container.Resolve<IDevice>().SetStatusBarColor((Color)Xamarin.Forms.Application.Current.Resources["Primary"]);
             On<iOS>().SetLargeTitleDisplay(LargeTitleDisplayMode.Always);
             Xamarin.Forms.NavigationPage.SetBackButtonTitle(this, Xamarin.Forms.Application.Current.Resources["BackButtonTitle"].ToString());
