@@ -782,7 +782,10 @@ namespace Melnoza.BrinoTra.Phone
             return element as Page;
         }
 
-        private static Page LeafOf(Page page)
+        /// <summary>
+        /// The page a user sees inside navigation, side-menu and tabbed pages.
+        /// </summary>
+        internal static Page LeafOf(Page page)
         {
             while (true)
             {

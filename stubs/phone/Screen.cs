@@ -112,7 +112,7 @@ namespace Melnoza.BrinoTra.Phone
                 }
                 else
                 {
-                    _sb.AppendLine($"   (under the popup: {Describe(Leaf(basePage))})");
+                    _sb.AppendLine($"   (under the popup: {Describe(PhoneHost.LeafOf(basePage))})");
                     for (int i = 0; i < popups.Count - 1; i++)
                     {
                         _sb.AppendLine($"   (under the popup: {Describe(popups[i])})");
@@ -157,26 +157,6 @@ namespace Melnoza.BrinoTra.Phone
             }
         }
 
-        private static Page Leaf(Page page)
-        {
-            while (true)
-            {
-                switch (page)
-                {
-                    case NavigationPage navigation when navigation.CurrentPage != null:
-                        page = navigation.CurrentPage;
-                        continue;
-                    case FlyoutPage flyout when flyout.Detail != null:
-                        page = flyout.IsPresented ? flyout.Flyout : flyout.Detail;
-                        continue;
-                    case MultiPage<Page> multi when multi.CurrentPage != null:
-                        page = multi.CurrentPage;
-                        continue;
-                }
-                return page;
-            }
-        }
-
         private static string Describe(Page page)
         {
             string title = string.IsNullOrEmpty(page.Title) ? "" : $" \"{page.Title}\"";
@@ -203,7 +183,7 @@ namespace Melnoza.BrinoTra.Phone
                 {
                     if (flyout.IsPresented)
                     {
-                        notes.Add($"side menu open over {Leaf(flyout.Detail).GetType().Name}");
+                        notes.Add($"side menu open over {PhoneHost.LeafOf(flyout.Detail).GetType().Name}");
                         leaf = flyout.Flyout;
                     }
                     else
