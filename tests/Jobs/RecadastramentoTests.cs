@@ -138,13 +138,12 @@ namespace Melnoza.BrinoTra.Tests.Jobs
             return phone;
         }
 
-        private static void Caminhar(PhoneHost phone, string pagina)
+        /// <summary>
+        /// The state picker's change reaches the page once the data has loaded and may clear the
+        /// city (the page's own race); a user would pick it again.
+        /// </summary>
+        private static void CidadeDeNovo(PhoneHost phone)
         {
-            Assert.Equal("DadosCadastraisPage", Pagina(phone));
-            if (pagina == "DadosCadastraisPage") return;
-            phone.Run("wait 1");
-            // The state picker's change reaches the page once the data has loaded and may clear
-            // the city (the page's own race); a user would pick it again.
             phone.OnMainThread(() =>
             {
                 var vm = (DadosCadastraisViewModel)phone.CurrentPage.BindingContext;
@@ -155,6 +154,14 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                 }
                 return 0;
             });
+        }
+
+        private static void Caminhar(PhoneHost phone, string pagina)
+        {
+            Assert.Equal("DadosCadastraisPage", Pagina(phone));
+            if (pagina == "DadosCadastraisPage") return;
+            phone.Run("wait 1");
+            CidadeDeNovo(phone);
             phone.Run("tap \"AVANÇAR >\"");
             Assert.True(Alerta(phone).Contains("Seus dados serão atualizados"), phone.Screen());
             phone.Run("sim");
@@ -356,6 +363,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                 Assert.Contains("\"Logradouro*\" = \"Rua Gavião Peixoto\"", tela);
 
                 phone.Run("type Celular* 21988887777");
+                CidadeDeNovo(phone);
                 phone.Run("tap \"AVANÇAR >\"");
                 Assert.Contains("Seus dados serão atualizados", Alerta(phone));
                 phone.Run("sim");
