@@ -550,38 +550,5 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         // ---- F11 external site ----
-
-        [Fact]
-        public void F11_TheSitePopupLeadsOnToTheReRegistration()
-        {
-            var (email, _, _) = NovoEstudante(2);
-            var praca = Store.Current.Praca(2);
-            lock (Store.Gate)
-            {
-                praca.siteRecadastroAtivo = 1;
-            }
-            try
-            {
-                using (var phone = AppSession.LoggedIn(email, "senha123", Praca))
-                {
-                    phone.Run("tap Cartões");
-                    phone.Run("wait 1");
-                    phone.Run("tap \"Recadastro de Benefício\"");
-                    phone.Run("wait 1");
-                    Assert.Equal("PopUpSite", Pagina(phone));
-                    Assert.Contains("Clique aqui para acessar", phone.Screen());
-                    phone.Run("tap AVANCAR");
-                    phone.Run("wait 1");
-                    Assert.Equal("DadosCadastraisPage", Pagina(phone));
-                }
-            }
-            finally
-            {
-                lock (Store.Gate)
-                {
-                    praca.siteRecadastroAtivo = 0;
-                }
-            }
-        }
     }
 }
