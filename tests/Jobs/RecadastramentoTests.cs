@@ -469,7 +469,25 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                 phone.Run("answer " + Pdf);
                 phone.Run("tap \"AVANÇAR >\"");
                 Assert.Contains("O campo Documento de identidade é obrigatório.", Alerta(phone));
-                Assert.Equal("AnexarDocumentosPage", Pagina(phone));
+                phone.Run("ok");
+
+                // A document file must be a pdf or an image.
+                var anexar = Regex.Matches(phone.Screen(), "^\\s*(\\d+)\\. button \"Anexar\"$", RegexOptions.Multiline)[1].Groups[1].Value;
+                phone.Run("tap " + anexar);
+                phone.Run("pick Escolher Arquivo");
+                phone.Run("answer " + Arquivo("identidade.txt", System.Text.Encoding.ASCII.GetBytes("RG")));
+                Assert.Contains("Arquivo não suportado", Alerta(phone));
+                phone.Run("ok");
+                phone.Run("tap \"AVANÇAR >\"");
+                Assert.Contains("O campo Documento de identidade é obrigatório.", Alerta(phone));
+                phone.Run("ok");
+
+                phone.Run("tap " + anexar);
+                phone.Run("pick Escolher Arquivo");
+                phone.Run("answer " + Pdf);
+                phone.Run("tap \"AVANÇAR >\"");
+                phone.Run("wait 1");
+                Assert.Equal("AgendamentoPage", Pagina(phone));
             }
         }
 
@@ -550,5 +568,38 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         // ---- F11 external site ----
+
+        [Fact]
+        public void F11_TheSitePopupLeadsOnToTheReRegistration()
+        {
+            var (email, _, _) = NovoEstudante(2);
+            var praca = Store.Current.Praca(2);
+            lock (Store.Gate)
+            {
+                praca.siteRecadastroAtivo = 1;
+            }
+            try
+            {
+                using (var phone = AppSession.LoggedIn(email, "senha123", Praca))
+                {
+                    phone.Run("tap Cartões");
+                    phone.Run("wait 1");
+                    phone.Run("tap \"Recadastro de Benefício\"");
+                    phone.Run("wait 1");
+                    Assert.Equal("PopUpSite", Pagina(phone));
+                    Assert.Contains("device: opens https://recadastro.melnoza.example/regiao", phone.Run("tap " + Numero(phone, "link \"Clique aqui para acessar\"")));
+                    phone.Run("tap AVANCAR");
+                    phone.Run("wait 1");
+                    Assert.Equal("DadosCadastraisPage", Pagina(phone));
+                }
+            }
+            finally
+            {
+                lock (Store.Gate)
+                {
+                    praca.siteRecadastroAtivo = 0;
+                }
+            }
+        }
     }
 }

@@ -425,7 +425,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
             try
             {
                 var item = obj as RecDocumentoDTO;
-                var opcao = await DisplayActionSheetAsync("Anexar Foto", string.Empty, "Tirar Foto", "Escolher Foto");
+                var opcao = await DisplayActionSheetAsync("Anexar Foto", string.Empty, "Tirar Foto", "Escolher Foto", "Escolher Arquivo");
                 if (opcao.Equals("Tirar Foto"))
                 {
                     var file = await TirarFoto();
@@ -459,6 +459,16 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
                             item.Anexado = true;
                             return;
                         }
+                    }
+                }
+                else if (opcao.Equals("Escolher Arquivo"))
+                {
+                    var arquivo = await EscolherArquivo();
+                    if (arquivo != null)
+                    {
+                        item.Imagem = arquivo.DataArray;
+                        item.NomeArquivo = arquivo.FileName;
+                        item.Anexado = true;
                     }
                 }
             }

@@ -76,6 +76,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
         {
             Title = "Recadastro de Benefício";
             ConsultarSite = consultarSiteDTO;
+            viewModel = new MenuCartaoViewModel();
             InitializeIoC();
         }
 
@@ -132,7 +133,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
         {
             Device.BeginInvokeOnMainThread(async () => await NavigationService.PopPopupAsync());
             HideLoading();
-            viewModel = new MenuCartaoViewModel();
             await viewModel.ExecuteRecadastroEstudantilCommand();
         }
     }
