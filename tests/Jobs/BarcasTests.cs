@@ -16,20 +16,8 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         // An app user of its own in praça 1, so the orders a test makes are its own.
         private static (string email, string id) NovoUsuario()
         {
-            _ = BackendServer.Url;
-            var s = Store.Current;
-            lock (Store.Gate)
-            {
-                var id = s.NextId();
-                var email = $"barcas{id}@exemplo.com.br";
-                s.Usuarios.Add(new Usuario
-                {
-                    id = id, pracaId = 1, cpf = "11144477735", nome = "Teste Barcas " + id, dtNascimento = "1980-01-01", email = email, login = email,
-                    telefone = "(21) 99999-0000", senhaHash = Store.Hash("senha123"), logradouro = "Rua A", numero = "1", bairro = "Centro",
-                    cep = "24020005", cidadeId = 3303302,
-                });
-                return (email, id.ToString());
-            }
+            var u = Usuarios.Novo("barcas", "Teste Barcas", 1);
+            return (u.email, u.id.ToString());
         }
 
         // A paid booking of a vehicle (Fiat Uno, driver and one passenger) on a trip of PCA-ARA, as the backend keeps it.

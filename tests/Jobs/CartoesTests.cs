@@ -19,26 +19,17 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         // An app user of its own in praça 2, with one "Comum" card of its own or none.
         private static (string Email, Usuario Usuario, Cartao Cartao) NovoUsuario(bool comCartao)
         {
-            _ = BackendServer.Url;
+            var u = Usuarios.Novo("cartoes", "Teste Cartoes");
             var s = Store.Current;
             lock (Store.Gate)
             {
-                var id = s.NextId();
-                var email = $"cartoes{id}@exemplo.com.br";
-                var u = new Usuario
-                {
-                    id = id, pracaId = 2, cpf = Cpf(id), nome = "Teste Cartoes " + id, dtNascimento = "1990-01-01", email = email, login = email,
-                    telefone = "(21) 99999-0000", senhaHash = Store.Hash("senha123"), logradouro = "Rua A", numero = "1", bairro = "Centro",
-                    cep = "24020005", cidadeId = 3303302,
-                };
-                s.Usuarios.Add(u);
                 Cartao c = null;
                 if (comCartao)
                 {
                     c = NovoCartao(s.PortadorDoUsuario(u).usuId, 1, "Comum");
                     u.cartoes.Add(c.NumeroSerieCartao);
                 }
-                return (email, u, c);
+                return (u.email, u, c);
             }
         }
 
@@ -56,17 +47,6 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                 s.Seed.cartoes.Add(c);
                 return c;
             }
-        }
-
-        private static string Cpf(int n)
-        {
-            var d = (300000000 + n % 600000000).ToString().Select(c => c - '0').ToList();
-            for (int k = 0; k < 2; k++)
-            {
-                var r = d.Select((x, i) => x * (d.Count + 1 - i)).Sum() % 11;
-                d.Add(r < 2 ? 0 : 11 - r);
-            }
-            return string.Concat(d);
         }
 
         private static PhoneHost Entrar(string email) => AppSession.LoggedIn(email, "senha123", Praca);

@@ -15,20 +15,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         // An app user of its own in praça 2, for the tests that change the account.
         private static string NovoUsuario()
         {
-            _ = BackendServer.Url;
-            var s = Store.Current;
-            lock (Store.Gate)
-            {
-                var id = s.NextId();
-                var email = $"conta{id}@exemplo.com.br";
-                s.Usuarios.Add(new Usuario
-                {
-                    id = id, pracaId = 2, cpf = Cpf(id), nome = "Teste Conta " + id, dtNascimento = "1990-01-01", email = email, login = email,
-                    telefone = "(21) 99999-0000", senhaHash = Store.Hash("senha123"), logradouro = "Rua A", numero = "1", bairro = "Centro",
-                    cep = "24020005", cidadeId = 3303302,
-                });
-                return email;
-            }
+            return Usuarios.Novo("conta", "Teste Conta").email;
         }
 
         private static Usuario UsuarioPorLogin(string email)
@@ -37,17 +24,6 @@ namespace Melnoza.BrinoTra.Tests.Jobs
             {
                 return Store.Current.Usuarios.First(u => u.login == email);
             }
-        }
-
-        private static string Cpf(int n)
-        {
-            var d = (200000000 + n % 700000000).ToString().Select(c => c - '0').ToList();
-            for (int k = 0; k < 2; k++)
-            {
-                var r = d.Select((x, i) => x * (d.Count + 1 - i)).Sum() % 11;
-                d.Add(r < 2 ? 0 : 11 - r);
-            }
-            return string.Concat(d);
         }
 
         // The same phone started again, as the user opens the app a second time.
@@ -169,7 +145,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                 phone.Run("tap Selecione");
                 phone.Run($"pick {Praca}");
                 phone.Run("tap Cadastre-se");
-                phone.Run($"type CPF {Cpf(n)}");
+                phone.Run($"type CPF {Usuarios.Cpf(n)}");
                 phone.Run("type Nome Pedro Alves");
                 phone.Run("type \"Data de Nascimento\" 10/05/2012");
                 // The date is checked when its entry loses the focus.

@@ -22,19 +22,13 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         // 1 "Comum"), each in area entity 20710 (the holder's school).
         private static (string Email, Portador Portador, Cartao[] Cartoes) NovoEstudante(params int[] tipos)
         {
-            _ = BackendServer.Url;
+            var u = Usuarios.Novo("estudante", "Estudante Teste");
             var s = Store.Current;
             lock (Store.Gate)
             {
-                var id = s.NextId();
-                var email = $"estudante{id}@exemplo.com.br";
-                var u = new Usuario
-                {
-                    id = id, pracaId = 2, cpf = Cpf(id), nome = "Estudante Teste " + id, dtNascimento = "2006-05-20", email = email, login = email,
-                    telefone = "(21) 99999-1111", senhaHash = Store.Hash("senha123"), logradouro = "Rua A", numero = "10", bairro = "Centro",
-                    cep = "24020005", cidadeId = 3303302,
-                };
-                s.Usuarios.Add(u);
+                u.dtNascimento = "2006-05-20";
+                u.telefone = "(21) 99999-1111";
+                u.numero = "10";
                 var p = s.PortadorDoUsuario(u);
                 p.nomeMae = "Mãe Teste";
                 p.orgId = 20710;
@@ -50,19 +44,8 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                     u.cartoes.Add(c.NumeroSerieCartao);
                     return c;
                 }).ToArray();
-                return (email, p, cartoes);
+                return (u.email, p, cartoes);
             }
-        }
-
-        private static string Cpf(int n)
-        {
-            var d = (400000000 + n % 500000000).ToString().Select(c => c - '0').ToList();
-            for (int k = 0; k < 2; k++)
-            {
-                var r = d.Select((x, i) => x * (d.Count + 1 - i)).Sum() % 11;
-                d.Add(r < 2 ? 0 : 11 - r);
-            }
-            return string.Concat(d);
         }
 
         private static Recadastramento NovoRegistro(Portador p, Cartao c, string status, string justificativa = null)

@@ -17,19 +17,11 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         // An app user of its own in praça 2 with one "Comum" card (R$ 10,00; purchase maximum R$ 300,00) in the given status.
         private static (string Email, Usuario Usuario, Cartao Cartao) NovoUsuario(string statusCartao = "A")
         {
-            _ = BackendServer.Url;
+            var u = Usuarios.Novo("recarga", "Teste Recarga");
             var s = Store.Current;
             lock (Store.Gate)
             {
-                var id = s.NextId();
-                var email = $"recarga{id}@exemplo.com.br";
-                var u = new Usuario
-                {
-                    id = id, pracaId = 2, cpf = (80000000000L + id).ToString(), nome = "Teste Recarga " + id, dtNascimento = "1990-01-01", email = email, login = email,
-                    telefone = "(21) 99999-0000", senhaHash = Store.Hash("senha123"), logradouro = "Rua A", numero = "1", bairro = "Centro",
-                    cep = "24020005", cidadeId = 3303302,
-                };
-                s.Usuarios.Add(u);
+                var id = u.id;
                 var c = new Cartao
                 {
                     NumeroSerieCartao = (6000000000L + id).ToString(), CartaoId = 800000 + id, CalId = 1, usuId = s.PortadorDoUsuario(u).usuId, pracaId = 2, Status = statusCartao,
@@ -37,7 +29,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                 };
                 s.Seed.cartoes.Add(c);
                 u.cartoes.Add(c.NumeroSerieCartao);
-                return (email, u, c);
+                return (u.email, u, c);
             }
         }
 

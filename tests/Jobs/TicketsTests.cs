@@ -21,32 +21,8 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         // An app user of its own in praça 2, so the orders a test makes are its own.
         private static (string email, string id) NovoUsuario()
         {
-            _ = BackendServer.Url;
-            var s = Store.Current;
-            lock (Store.Gate)
-            {
-                var id = s.NextId();
-                var email = $"tickets{id}@exemplo.com.br";
-                s.Usuarios.Add(new Usuario
-                {
-                    id = id, pracaId = 2, cpf = Cpf(id), nome = "Teste Tickets " + id, dtNascimento = "1990-01-01", email = email, login = email,
-                    telefone = "(21) 99999-0000", senhaHash = Store.Hash("senha123"), logradouro = "Rua A", numero = "1", bairro = "Centro",
-                    cep = "24020005", cidadeId = 3303302,
-                });
-                return (email, id.ToString());
-            }
-        }
-
-        private static string Cpf(int n)
-        {
-            var d = (100000000 + n % 800000000).ToString().Select(c => c - '0').ToList();
-            for (int k = 0; k < 2; k++)
-            {
-                var soma = d.Select((x, i) => x * (d.Count + 1 - i)).Sum();
-                var r = soma % 11;
-                d.Add(r < 2 ? 0 : 11 - r);
-            }
-            return string.Concat(d);
+            var u = Usuarios.Novo("tickets", "Teste Tickets");
+            return (u.email, u.id.ToString());
         }
 
         // A bus order for line 101 placed for the user, paid or not, as the backend keeps it.
