@@ -7,7 +7,7 @@ using Melnoza.BrinoTra.Infra.Business.Entities;
 
 namespace Melnoza.BrinoTra.Application.Converter
 {
-    public partial class HoraMarcadaEmbarqueConverter : IValueConverter
+    public class HoraMarcadaEmbarqueConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
@@ -35,6 +35,11 @@ namespace Melnoza.BrinoTra.Application.Converter
             }
 
             return txtInformacao;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotImplementedException();
         }
     }
 }

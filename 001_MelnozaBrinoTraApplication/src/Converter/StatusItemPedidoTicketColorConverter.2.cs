@@ -6,7 +6,7 @@ using Xamarin.Forms;
 
 namespace Melnoza.BrinoTra.Application.Converter
 {
-    public partial class StatusItemPedidoTicketColorConverter : IValueConverter
+    public class StatusItemPedidoTicketColorConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
@@ -37,6 +37,11 @@ namespace Melnoza.BrinoTra.Application.Converter
                 return "#B22222";
 
             return colorDefault;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotImplementedException();
         }
     }
 }

@@ -6,7 +6,7 @@ using Xamarin.Forms;
 
 namespace Melnoza.BrinoTra.Application.Converter
 {
-    public partial class StatusItemPedidoTicketDescricaoConverter : IValueConverter
+    public class StatusItemPedidoTicketDescricaoConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
@@ -47,6 +47,11 @@ namespace Melnoza.BrinoTra.Application.Converter
                 return StatusItemPedidoTicketEnum.Ressarcido.Descricao;
 
             return string.Empty;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotImplementedException();
         }
     }
 }

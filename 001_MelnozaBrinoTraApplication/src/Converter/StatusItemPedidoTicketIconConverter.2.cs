@@ -5,7 +5,7 @@ using Xamarin.Forms;
 
 namespace Melnoza.BrinoTra.Application.Converter
 {
-    public partial class StatusItemPedidoTicketIconConverter : IValueConverter
+    public class StatusItemPedidoTicketIconConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
@@ -49,6 +49,11 @@ namespace Melnoza.BrinoTra.Application.Converter
             }
 
             return string.Empty;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotImplementedException();
         }
     }
 }

@@ -1,11 +1,29 @@
 namespace Melnoza.BrinoTra.Application.Converter
 {
+    using Melnoza.BrinoTra.Domain.Entity.Services.v1.TicketData;
     using System;
     using System.Globalization;
     using Xamarin.Forms;
 
-    public partial class StatusItemPedidoTicketIconConverter : IValueConverter
+    public class StatusItemPedidoTicketIconConverter : IValueConverter
     {
+        /// <summary>Method to convert value</summary>
+        /// <returns>
+        /// Returns a icon or null if is not a accepted value
+        /// </returns>
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            if ((value as StatusItemPedidoTicket? ?? default(StatusItemPedidoTicket))
+                == StatusItemPedidoTicket.Confirmado) return "OkTicket.png";
+            if ((value as StatusItemPedidoTicket? ?? default(StatusItemPedidoTicket))
+                == StatusItemPedidoTicket.Pendente) return "PendenteTicket.png";
+            if ((value as StatusItemPedidoTicket? ?? default(StatusItemPedidoTicket))
+                == StatusItemPedidoTicket.Consumido) return "ConfirmadoTicket.png";
+            if ((value as StatusItemPedidoTicket? ?? default(StatusItemPedidoTicket))
+                == StatusItemPedidoTicket.Cancelado) return "CanceladoTicket.png";
+            return null;
+        }
+
         /// <summary>Method to convert back to source value type</summary>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {

@@ -8,7 +8,7 @@ using Melnoza.BrinoTra.Infra.Business.Entities.Enums;
 
 namespace Melnoza.BrinoTra.Application.Converter
 {
-    public partial class TipoItemPedidoTicketDescricaoConverter : IValueConverter
+    public class TipoItemPedidoTicketDescricaoConverter : IValueConverter
     {
         #region "Metodos"
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
@@ -50,6 +50,11 @@ namespace Melnoza.BrinoTra.Application.Converter
             }
 
             return descricao;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotImplementedException();
         }
         #endregion
     }

@@ -4,8 +4,15 @@ using Xamarin.Forms;
 
 namespace Melnoza.BrinoTra.Application.TemplateSelector
 {
-    public partial class MeusTicketsTemplateSelector : DataTemplateSelector
+    public class MeusTicketsTemplateSelector : DataTemplateSelector
     {
+        #region Public Properties
+
+        public DataTemplate TicketOnibusTemplate { get; set; }
+        public DataTemplate TicketBarcasTemplate { get; set; }
+        public DataTemplate TicketBarcasHoraMarcadaTemplate { get; set; }
+        #endregion
+
         #region Public Methods
 
         protected override DataTemplate OnSelectTemplate(object item, BindableObject container)

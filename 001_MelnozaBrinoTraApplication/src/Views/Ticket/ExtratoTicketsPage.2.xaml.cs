@@ -8,7 +8,12 @@ using Xamarin.Forms.Xaml;
 
 namespace Melnoza.BrinoTra.Application.Views.Ticket
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ExtratoTicketsPage : SearchPage, IViewFor<ExtratoTicketsViewModel>
     {
+        public ExtratoTicketsPage() : base()
+        {
+            InitializeComponent();
+        }
     }
 }
