@@ -558,6 +558,43 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
         }
 
         /// <summary>
+        /// View cartão selecionado pelo usuario
+        /// </summary>
+        public StatusPrimeiraViaViewModel(GetRecadastramentoDTO recadastramento, List<CartaoDTO> cartoes, PeriodoRecadastramento periodo)
+        {
+            InitializeIoC();
+
+            Recadastramento = recadastramento;
+
+            AgendamentoVisivel = false;
+
+            if (recadastramento.cartao != null && recadastramento.cartao.cardSerialNumber != null)
+            {
+                this.Title = "Recadastramento Estudantil";
+                PossuiCartao = true;
+
+                Cartao = GlobalResources.Current.CartoesUsuario.FirstOrDefault(c => c.NumeroSerieCartao == Recadastramento.cartao.cardSerialNumber);
+                
+                if (Cartao == null) 
+                {
+                   Device.BeginInvokeOnMainThread(async () =>
+                   {
+                        await NavigationService.PopPopupAsync();
+                        await this.DisplayAlertAsync("Atenção!", "Houve um problema ao associar a solicitação de recadastramento com o CPF autenticado. Entre em contato pelo fale conosco para saber mais.", "OK");
+                    });
+
+                    return;
+                }
+
+                cartaoDescricao = "Cartão: " + this.Cartao.NumeroSerieCartao;
+                tipoCartao = "Tipo: " + this.Cartao.AreaPermiteRecarga.TipoCartaoDesc;
+                listCartoes = cartoes;
+            }
+            else
+                this.Title = "Cadastramento";
+        }
+
+        /// <summary>
         /// View após finalizar o recadastramento
         /// </summary>
         public StatusPrimeiraViaViewModel(GetRecadastramentoDTO recadastramento, int selecionaOrg, int tipId, bool StatusAguardarAprovacao)

@@ -346,6 +346,39 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
             }
         }
 
+        public StatusRecadastramentoViewModel(GetRecadastramentoDTO recadastramento, List<CartaoDTO> cartoes, PeriodoRecadastramento periodo)
+        {
+            InitializeIoC();
+            Recadastramento = recadastramento;
+            AgendamentoVisivel = false;
+
+            if (recadastramento.cartao != null && recadastramento.cartao.cardSerialNumber != null)
+            {
+                this.Title = "Recadastramento Estudantil";
+                PossuiCartao = true;
+                Cartao = GlobalResources.Current.CartoesUsuario.FirstOrDefault(c => c.NumeroSerieCartao == Recadastramento.cartao.cardSerialNumber);
+
+                if (Cartao == null)
+                {
+                    Device.BeginInvokeOnMainThread(async () =>
+                    {
+                        await this.NavigationService.PopPopupAsync();
+                        await this.DisplayAlertAsync("Atenção!", "Houve um problema ao associar a solicitação de recadastramento com o CPF autenticado. Entre em contato pelo fale conosco para saber mais.", "OK");
+                    });                    
+                }
+                else
+                {
+                    cartaoDescricao = "Cartão: " + Cartao.NumeroSerieCartao;
+                    tipoCartao = "Tipo: " + Cartao.AreaPermiteRecarga.TipoCartaoDesc;
+                    listCartoes = cartoes;
+                }
+            }
+            else
+            {
+                this.Title = "Cadastramento";
+            }
+        }
+
         public StatusRecadastramentoViewModel(GetRecadastramentoDTO recadastramento, int selecionaOrg, int tipId, bool StatusAguardarAprovacao)
         {
             InitializeIoC();

@@ -1,0 +1,6 @@
+namespace Melnoza.BrinoTra.Infra.Business.Entities
+{
+    public class PeriodoRecadastramento
+    {
+    }
+}
