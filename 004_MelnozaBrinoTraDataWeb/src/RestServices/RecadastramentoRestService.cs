@@ -464,36 +464,86 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
 
         #region Consultas pela praça
 
+        /// <summary>
+        /// Lists a user's cards open to re-registration, with the praça's token. The user id goes
+        /// into the path unencoded.
+        /// </summary>
         public async Task<ICollection<RecadastramentoCartaoDTO>> ListarCartaoesUsuario(string urlBase, PracaSegurancaDTO pracaSeguranca, string idUsuario)
         {
-            return await ConsultarPelaPraca<List<RecadastramentoCartaoDTO>>(urlBase + $"/recadastramento/cartoes/{idUsuario}", pracaSeguranca);
+            try
+            {
+                string URL = urlBase + $"/recadastramento/cartoes/{idUsuario}";
+                var _method = HttpMethod.Get;
+                using (var _client = new AsyncRestClient<List<RecadastramentoCartaoDTO>>())
+                {
+                    _client.InitializeHttpClientwithToken(pracaSeguranca.AuthToken);
+                    var _result = await _client.SendAsync(_method, URL, Headers);
+                    if (_result == null)
+                    {
+                        throw new RestException(GenericErrorMessage);
+                    }
+
+                    return _result;
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
 
+        /// <summary>
+        /// Looks up an address by CEP, with the praça's token.
+        /// </summary>
         public async Task<EnderecoCepDTO> ConsultarEnderecoPorCEP(string urlBase, PracaSegurancaDTO pracaSeguranca, string cep)
         {
-            return await ConsultarPelaPraca<EnderecoCepDTO>(urlBase + $"/recadastramento/ceps/{cep}", pracaSeguranca);
+            try
+            {
+                string URL = urlBase + $"/recadastramento/ceps/{cep}";
+                var _method = HttpMethod.Get;
+                using (var _client = new AsyncRestClient<EnderecoCepDTO>())
+                {
+                    _client.InitializeHttpClientwithToken(pracaSeguranca.AuthToken);
+                    var _result = await _client.SendAsync(_method, URL, Headers);
+                    if (_result == null)
+                    {
+                        throw new RestException(GenericErrorMessage);
+                    }
+
+                    return _result;
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
 
+        /// <summary>
+        /// Reads the distance between two CEPs, with the praça's token. The distance comes as the
+        /// JSON text of the reply's "resposta".
+        /// </summary>
         public async Task<ConsultarDistanciaDTO> ConsultarDistanciaEntreEnderecos(string urlBase, PracaSegurancaDTO pracaSeguranca, string postalCodeOrigem, string postalCodeDestino)
         {
-            var response = await ConsultarPelaPraca<ConsultarDistanciaResponseDTO>(urlBase + $"/recadastramento/distancia?origem={postalCodeOrigem}&destino={postalCodeDestino}", pracaSeguranca);
-            if (!response._success)
-                throw new RestException(GenericErrorMessage);
-            // The distance comes as the JSON text of the reply's "resposta".
-            return JsonConvert.DeserializeObject<ConsultarDistanciaDTO>(response.resposta);
-        }
-
-        private async Task<T> ConsultarPelaPraca<T>(string url, PracaSegurancaDTO pracaSeguranca) where T : class
-        {
-            using (var _client = new AsyncRestClient<T>())
+            try
             {
-                _client.InitializeHttpClientwithToken(pracaSeguranca.AuthToken);
-                var _result = await _client.SendAsync(HttpMethod.Get, url, Headers);
-                if (_result == null)
+                string URL = urlBase + $"/recadastramento/distancia?origem={postalCodeOrigem}&destino={postalCodeDestino}";
+                var _method = HttpMethod.Get;
+                using (var _client = new AsyncRestClient<ConsultarDistanciaResponseDTO>())
                 {
-                    throw new RestException(GenericErrorMessage);
+                    _client.InitializeHttpClientwithToken(pracaSeguranca.AuthToken);
+                    var _result = await _client.SendAsync(_method, URL, Headers);
+                    if (_result == null || !_result._success)
+                    {
+                        throw new RestException(GenericErrorMessage);
+                    }
+
+                    return JsonConvert.DeserializeObject<ConsultarDistanciaDTO>(_result.resposta);
                 }
-                return _result;
+            }
+            catch (Exception ex)
+            {
+                throw ex;
             }
         }
 

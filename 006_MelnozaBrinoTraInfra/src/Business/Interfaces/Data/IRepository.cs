@@ -12,8 +12,6 @@ namespace Melnoza.BrinoTra.Infra.Business.Interfaces.Data
 
         void Delete(TEntity entity);
 
-        IEnumerable<TEntity> FindAll();
-
         IEnumerable<TEntity> Find(Expression<Func<TEntity, bool>> predicate);
     }
 }

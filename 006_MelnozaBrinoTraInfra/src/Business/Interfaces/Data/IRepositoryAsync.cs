@@ -15,7 +15,5 @@ namespace Melnoza.BrinoTra.Infra.Business.Interfaces.Data
         Task UpdateAsync(TEntity entity);
 
         Task DeleteAsync(TEntity entity);
-
-        Task DeleteAllAsync();
     }
 }

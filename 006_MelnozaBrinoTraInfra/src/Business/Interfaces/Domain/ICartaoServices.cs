@@ -16,8 +16,6 @@ namespace Melnoza.BrinoTra.Infra.Business.Interfaces.Domain
 
         Task<bool> NomearCartao(string usuarioId, string numeroSerieCartao, string nomeCartao);
 
-        Task<IEnumerable<TipoCartaoDTO>> ObterTiposCartao(CartaoDTO cartao);
-
         Task<IEnumerable<CartaoDTO>> ConsultarCartoesCpf(string host, PracaSegurancaDTO raw, string usuarioId, IList<TiposCartaoRecadastramentoDTO> tiposPermitidos, string cpf = "");
 
         Task<IEnumerable<CartaoDTO>> ConsultarCartoesCpf(string host, PracaSegurancaDTO raw, string usuarioId, ICollection<TiposPermitidoDTO> tiposPermitidos, string cpf = "");

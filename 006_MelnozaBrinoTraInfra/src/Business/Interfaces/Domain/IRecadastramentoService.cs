@@ -16,8 +16,6 @@ namespace Melnoza.BrinoTra.Infra.Business.Interfaces.Domain
 
         Task<RecadastramentoSalvoDTO> SalvarRecadastramento(string casUsername, string casPassword, string casUrl, int casDatabase, string baseServiceUrl, object dados);
 
-        bool PermiteRecadastramento(IList<int> tipoCartao, IList<TiposCartaoRecadastramentoDTO> listaCartoesPermiteRec);
-
         Task<CardHistoryDTO> getHistoricoDeBloqueio(string casUsername, string casPassword, string casUrl, int casDatabase, string baseServiceUrl, string numeroCartao);
 
         Task<ICollection<ParametrosRecEstudantilDTO>> getPeriodosRecadastramento(string casUsername, string casPassword, string casUrl, int casDatabase, string baseServiceUrl, string idUsuario, ICollection<CartaoDTO> cartoesUsuario);

@@ -18,8 +18,6 @@ namespace Melnoza.BrinoTra.Infra.Business.Interfaces.Domain
 
         Task<SolicitarPrimeiraViaDTO> SolicitarPrimeiraVia(string urlBase, PracaSegurancaDTO pracaSeguranca, int usuarioId, int usuarioSistema, int orgId, int id, double valorServico, double taxa, int operacaoTaxa, TipoPedidoEnum TipoPedido, FormaPagamentoEnum FormaPagamentoEnum, StatusPedidoEnum StatusPedidoEnum);
 
-        Task<SolicitarPrimeiraViaDTO> SolicitarPrimeiraViaParaAprovar(string urlBase, PracaSegurancaDTO pracaSeguranca, int usuarioId, int usuarioSistema, int orgId, int id, double valorServico, double taxa, int operacaoTaxa, TipoPedidoEnum tipoPedido, FormaPagamentoEnum formaPagamento, StatusPedidoEnum statusPedido);
-
         Task<SolicitarSegundaViaDTO> SolicitarSegundaVia(string urlBase, PracaSegurancaDTO pracaSeguranca, int usuarioId, int usuarioSistema, int orgId, int id, int idRestricao, double valorServico, double taxa, int operacaoTaxa, int formaPagamento, string cpf);
 
         Task<SolicitarBloqueioCartaoDTO> SolicitarBloqueioCartao(string urlBase, PracaSegurancaDTO pracaSeguranca, int usuarioId, int usuarioSistema, int carId, int idRestricao, string descricaoRestricao, double valorServico, double taxa, int operacaoTaxa, int formaPagamento);

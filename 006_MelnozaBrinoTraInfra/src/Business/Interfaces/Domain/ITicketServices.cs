@@ -63,15 +63,11 @@ namespace Melnoza.BrinoTra.Infra.Business.Interfaces.Domain
 
         Task SalvarTicketsPedido(string pedidoId, ICollection<TicketGeradoDTO> tickets);
 
-        Task<IEnumerable<TicketGeradoDTO>> ObterTicketsPedido(string pedidoId);
-
         Task<TicketGeradoDTO> ObterTicketPedido(string pedidoId, string itemPedidoId);
 
         CarrinhoCompraBarcasDTO CalcularCarrinhoComprasHoraMarcada(ModeloVeiculoDTO modelo, MarcaVeiculoDTO marca, int quantidadePassageiros, TarifaBarcasDTO tarifaVeiculo, TarifaBarcasDTO tarifaPassageiro, ProdutoBarcasDTO produtoBarcas);
 
         CarrinhoCompraBarcasDTO MontarCarrinhoPedidoHoraMarcadaVeiculo(PedidoTicketBarcasDTO pedido, ItensPedidoTicketVeiculoDTO itensPedido, bool primeiroReagendamento);
-
-        Task<IEnumerable<TaxaDTO>> ConsultarTaxa(string urlBase, PracaSegurancaDTO pracaSeguranca);
 
         bool ValidarTicketExpirado(DateTime ticketExpirationDate, DateTime dataHoraAtual, IFormatProvider culture);
 
@@ -98,8 +94,6 @@ namespace Melnoza.BrinoTra.Infra.Business.Interfaces.Domain
         bool ValidarTicketExpirado(DateTime ticketExpirationDate, IFormatProvider culture);
 
         Task<RessarcimentoDTO> DiasParaAnaliseRessarcimento(string baseUrl, PracaSegurancaDTO pracaSeguranca);
-
-        Task<AlterarStatusDTO> AlterarStatusPedidoUsado(string baseUrl, PracaSegurancaDTO pracaSeguranca, string pedidoId);
 
         Task<AlterarStatusDTO> AlterarStatusItemPedido(string baseUrl, PracaSegurancaDTO pracaSeguranca, string pedidoId, string status);
 

@@ -26,8 +26,6 @@ namespace Melnoza.BrinoTra.Infra.Business.Interfaces.Domain
 
         Task<CepDTO> ConsultarCep(string urlBase, PracaSegurancaDTO pracaSeguranca, string cep);
 
-        Task<UsuarioDTO> ConsultarUsuarioSocial(string urlBase, PracaSegurancaDTO segurancaPraca, RedeSocialEnum redeSocial, string socialId, bool throwWebServiceErrors = true);
-
         Task<AtualizarUsuarioDTO> AtualizarUsuario(string urlBase, PracaSegurancaDTO pracaSeguranca, string idUsuario, string nome, string telefone, EnderecoDTO endereco);
 
         Task<EsqueciSenhaDTO> EsqueciSenha(string urlBase, PracaSegurancaDTO segurancaPraca, string login);

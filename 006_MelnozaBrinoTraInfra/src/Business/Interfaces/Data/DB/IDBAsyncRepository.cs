@@ -13,8 +13,6 @@ namespace Melnoza.BrinoTra.Infra.Business.Interfaces.Data.DB
 
         Task DeleteAsync(TEntity entity);
 
-        Task<IEnumerable<TEntity>> FindAll();
-
         Task<IEnumerable<TEntity>> FindAsync(Expression<Func<TEntity, bool>> predicate);
     }
 }

@@ -4,8 +4,5 @@ namespace Melnoza.BrinoTra.Infra.Business.Interfaces.Data.DB
 {
     public interface IDBContext : IDisposable
     {
-        void DiscardChanges();
-
-        void SaveChanges();
     }
 }
