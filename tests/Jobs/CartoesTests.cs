@@ -329,6 +329,22 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
+        public void BackOnTheFirstCardPaymentPageReturnsToTheCardMenu()
+        {
+            var (email, _, _) = NovoUsuario(comCartao: false);
+            using (var phone = MenuCartoes(email))
+            {
+                phone.Run("tap \"Solicitação de 1ª Via de Cartão\"");
+                phone.Run("pick 1");
+                phone.Run("sim");
+                Assert.Equal("PrimeiraViaCartaoPage", Pagina(phone));
+                phone.Run("back");
+                phone.Run("wait 1");
+                Assert.Equal("MenuCartaoPage", Pagina(phone));
+            }
+        }
+
+        [Fact]
         public void AFirstCardOfATypeInAReRegistrationPeriodGoesToTheRegistrationData()
         {
             var (email, _, _) = NovoUsuario(comCartao: false);

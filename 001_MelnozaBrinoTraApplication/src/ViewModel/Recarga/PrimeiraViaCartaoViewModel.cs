@@ -53,6 +53,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
         private SolicitarPrimeiraViaDTO _primeiraViaDTO;
         private ICommand _valorCommand;
         private ICommand _comprarCommand;
+        private ICommand _voltarCommand;
         #endregion
 
         #region Propriedades
@@ -489,6 +490,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                 });
             }
         }
+
+        public ICommand VoltarCommand => _voltarCommand ?? (_voltarCommand = new Command(async () => await NavigationService.PopAsync()));
 
         public ICommand ComprarCommand => _comprarCommand ?? (_comprarCommand = new Command(async () => await ExecuteComprarCommand()));
         public virtual async Task ExecuteComprarCommand()

@@ -14,6 +14,12 @@ namespace Melnoza.BrinoTra.Application.Views.Recarga
     {
         private ExtPicker pickerFormaPagamento;
 
+        protected override bool OnBackButtonPressed()
+        {
+            ViewModel.VoltarCommand.Execute(null);
+            return true;
+        }
+
         private static T GetResource<T>(string key)
         {
             return (T)Xamarin.Forms.Application.Current.Resources[key];
