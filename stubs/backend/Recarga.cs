@@ -225,6 +225,7 @@ namespace Melnoza.BrinoTra.Backend
                     e["eventos"] = s.Seed.eventos.Where(x => x.usuId == usuId).OrderByDescending(x => x.dataHora).Select(x => new
                     {
                         x.id, x.dataHora, x.origem, x.linha, x.pontoVendaId, tipoDebito = new { codigo = x.tipoDebito }, x.numeroSerieCartao, x.saldo, x.valor,
+                        tipoCartao = s.Cartao(praca, x.numeroSerieCartao)?.Areas.FirstOrDefault()?.TipoCartaoDesc,
                     }).ToList();
                     return Api.Reply(e);
                 }
@@ -411,10 +412,7 @@ namespace Melnoza.BrinoTra.Backend
                 int tipoCartao = carId;
                 if (segunda)
                 {
-                    // The app sends the chosen card's first area's TipoArea as carId (SegundaViaCartaoViewModel,
-                    // SelecionarSegundaViaCartaoViewModel): the holder's card with that area, or the card of that id.
-                    cartaoAtual = s.Seed.cartoes.FirstOrDefault(c => c.pracaId == praca && c.usuId == usuId && c.CartaoId == carId)
-                        ?? s.Seed.cartoes.FirstOrDefault(c => c.pracaId == praca && c.usuId == usuId && c.Areas.FirstOrDefault()?.TipoArea == carId);
+                    cartaoAtual = s.Seed.cartoes.FirstOrDefault(c => c.pracaId == praca && c.usuId == usuId && c.CartaoId == carId);
                     if (cartaoAtual == null) return Api.Reply(new Dictionary<string, object> { ["Codigo"] = 400, ["Mensagem"] = "Cartão não encontrado para este usuário." }, 400);
                     tipoCartao = cartaoAtual.Areas.First().TipoCartaoId;
                 }
@@ -460,8 +458,10 @@ namespace Melnoza.BrinoTra.Backend
                 var c = s.Seed.cartoes.FirstOrDefault(x => x.pracaId == praca && x.CartaoId == carId && x.usuId == usuId);
                 if (u == null || c == null) return Api.Reply(new Dictionary<string, object> { ["Codigo"] = 400, ["Mensagem"] = "Cartão não encontrado para este usuário." }, 400);
                 if (c.Status == "D") return Api.Reply(new Dictionary<string, object> { ["Codigo"] = 400, ["Mensagem"] = "Este cartão já está bloqueado." }, 409);
-                if (s.PedidosRecarga.Any(p => p.pracaId == praca && p.tipoPedido == "bloqueio" && Abertos.Contains(p.status) && p.Itens.Any(i => i.carId == carId)))
-                    return Api.Reply(new Dictionary<string, object> { ["Codigo"] = 400, ["Mensagem"] = "Já existe um pedido de bloqueio para este cartão em análise." }, 409);
+                var existente = s.PedidosRecarga.FirstOrDefault(p => p.pracaId == praca && p.tipoPedido == "bloqueio" && Abertos.Contains(p.status) && p.Itens.Any(i => i.carId == carId));
+                // Format the app splits on ':' (parts 2 and 4: order, status).
+                if (existente != null)
+                    return Api.Reply(new Dictionary<string, object> { ["Codigo"] = 400, ["Mensagem"] = $"Já existe um pedido de bloqueio para este cartão:Pedido:{existente.PedidoId}:Status:{s.StatusRecarga(existente.status)}" }, 409);
                 double valor = Api.Num(b, "valorServico"), taxa = Api.Num(b, "taxa");
                 int forma = Api.Int(b, "pendenciaIdSindic");
                 bool pago = valor + taxa <= 0 || forma == 0;
