@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using Melnoza.BrinoTra.Backend;
 using Melnoza.BrinoTra.Phone;
 using Melnoza.BrinoTra.Tests.App;
@@ -10,30 +10,31 @@ using Xunit;
 
 namespace Melnoza.BrinoTra.Tests.Jobs
 {
-    /// <summary>Cards (Ônibus build, praça 2): card menu, my cards, add / rename / remove, statement,
-    /// requests, first and second copy, block, pickup photo.</summary>
+    /// <summary>Cards (Ônibus build, praça 2; Barcas build, praça 1, where card requests are free):
+    /// card menu, my cards, add / rename / remove, statement, requests, first and second copy, block,
+    /// pickup photo.</summary>
     public class CartoesTests
     {
         private const string Praca = "Região Metropolitana";
 
-        // An app user of its own in praça 2, with one "Comum" card of its own or none.
-        private static (string Email, Usuario Usuario, Cartao Cartao) NovoUsuario(bool comCartao)
+        // An app user of its own in praça 2 (or 1), with one "Comum" ("Barcas Comum") card of its own or none.
+        private static (string Email, Usuario Usuario, Cartao Cartao) NovoUsuario(bool comCartao, int praca = 2)
         {
-            var u = Usuarios.Novo("cartoes", "Teste Cartoes");
+            var u = Usuarios.Novo("cartoes", "Teste Cartoes", praca);
             var s = Store.Current;
             lock (Store.Gate)
             {
                 Cartao c = null;
                 if (comCartao)
                 {
-                    c = NovoCartao(s.PortadorDoUsuario(u).usuId, 1, "Comum");
+                    c = praca == 1 ? NovoCartao(s.PortadorDoUsuario(u).usuId, 11, "Barcas Comum", 1) : NovoCartao(s.PortadorDoUsuario(u).usuId, 1, "Comum");
                     u.cartoes.Add(c.NumeroSerieCartao);
                 }
                 return (u.email, u, c);
             }
         }
 
-        private static Cartao NovoCartao(int usuId, int tipo, string descricao)
+        private static Cartao NovoCartao(int usuId, int tipo, string descricao, int praca = 2)
         {
             var s = Store.Current;
             lock (Store.Gate)
@@ -41,7 +42,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                 var id = s.NextId();
                 var c = new Cartao
                 {
-                    NumeroSerieCartao = (7000000000L + id).ToString(), CartaoId = 900000 + id, CalId = 1, usuId = usuId, pracaId = 2,
+                    NumeroSerieCartao = (7000000000L + id).ToString(), CartaoId = 900000 + id, CalId = 1, usuId = usuId, pracaId = praca,
                     Areas = { new Area { TipoCartaoId = tipo, TipoCartaoDesc = descricao, Saldo = 10.0, dataAtualizacaoSaldo = DateTime.UtcNow } },
                 };
                 s.Seed.cartoes.Add(c);
@@ -49,19 +50,20 @@ namespace Melnoza.BrinoTra.Tests.Jobs
             }
         }
 
-        private static PhoneHost Entrar(string email) => AppSession.LoggedIn(email, "senha123", Praca);
+        private static PhoneHost Entrar(string email, bool barcas) =>
+            barcas ? AppSession.LoggedIn(email, "senha123", "Barcas", AppSession.Barcas) : AppSession.LoggedIn(email, "senha123", Praca);
 
-        private static PhoneHost MenuCartoes(string email)
+        private static PhoneHost MenuCartoes(string email, bool barcas = false)
         {
-            var phone = Entrar(email);
+            var phone = Entrar(email, barcas);
             phone.Run("tap Cartões");
             phone.Run("wait 1");
             return phone;
         }
 
-        private static PhoneHost MeusCartoes(string email)
+        private static PhoneHost MeusCartoes(string email, bool barcas = false)
         {
-            var phone = MenuCartoes(email);
+            var phone = MenuCartoes(email, barcas);
             phone.Run("tap \"Recarga de Cartão\"");
             phone.Run("tap \"Meus Cartões\"");
             phone.Run("wait 1");
@@ -69,38 +71,6 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         private static string Pagina(PhoneHost phone) => phone.CurrentPage.GetType().Name;
-
-        // Praça 2 with a free first copy whose "Comum" type asks for the pickup photo, for the
-        // length of one test.
-        private static void ComPrimeiraViaGratisComFoto(Action corpo)
-        {
-            var praca = Store.Current.Praca(2);
-            var comum = praca.cartoesPrimeiraVia.First(c => c["id"]?.GetValue<string>() == "1");
-            double pv, pvr;
-            string foto;
-            lock (Store.Gate)
-            {
-                pv = praca.valorServico["primeiraVia"];
-                pvr = praca.valorServico["primeiraViaComRecarga"];
-                foto = comum["verificarControleVisual"]?.GetValue<string>();
-                praca.valorServico["primeiraVia"] = 0;
-                praca.valorServico["primeiraViaComRecarga"] = 0;
-                comum["verificarControleVisual"] = "1";
-            }
-            try
-            {
-                corpo();
-            }
-            finally
-            {
-                lock (Store.Gate)
-                {
-                    praca.valorServico["primeiraVia"] = pv;
-                    praca.valorServico["primeiraViaComRecarga"] = pvr;
-                    comum["verificarControleVisual"] = foto;
-                }
-            }
-        }
 
         // ---- C0 card menu ----
 
@@ -120,6 +90,22 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                 phone.Run("tap \"Solicitação de 1ª Via de Cartão\"");
                 Assert.Contains("1 - Comum", phone.Screen());
                 Assert.DoesNotContain("Estudante", phone.Screen());
+            }
+        }
+
+        [Fact]
+        public void ThePickersListTheirItemsOnceWhenTheMenuReappears()
+        {
+            using (var phone = MenuCartoes("maria@exemplo.com.br"))
+            {
+                phone.Run("tap \"Recarga de Cartão\"");
+                phone.Run("back");
+                phone.Run("wait 1");
+                phone.Run("tap \"Solicitação de 1ª Via de Cartão\"");
+                Assert.Single(Regex.Matches(phone.Screen(), "1 - Comum"));
+                phone.Run("cancel");
+                phone.Run("tap \"Bloqueio de cartão\"");
+                Assert.Single(Regex.Matches(phone.Screen(), "1-Perda"));
             }
         }
 
@@ -154,6 +140,19 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                 tela = phone.Screen();
                 Assert.Contains("0009876543", tela);
                 Assert.DoesNotContain("0001234567", tela);
+            }
+        }
+
+        [Fact]
+        public void OnTheBarcasPracaTappingACardOpensItsTopUp()
+        {
+            using (var phone = MeusCartoes("ana@exemplo.com.br", barcas: true))
+            {
+                // The list's only item.
+                phone.Run("tap 6");
+                phone.Run("wait 1");
+                Assert.Equal("ComprarRecargaCartaoPage", Pagina(phone));
+                Assert.Contains("1100200300", phone.Screen());
             }
         }
 
@@ -272,6 +271,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                 Assert.Equal("ExtratoUsuarioPage", Pagina(phone));
                 Assert.Contains("Evento: Utilização", phone.Screen());
                 Assert.Contains("Evento: Recarga", phone.Screen());
+                Assert.Contains("Área: Comum", phone.Screen());
 
                 phone.Run("tap \"Filtrar por Origem\"");
                 phone.Run("pick Recarga");
@@ -341,37 +341,34 @@ namespace Melnoza.BrinoTra.Tests.Jobs
             }
         }
 
-        // ---- C14 pickup photo (after a free first copy of a type that asks for it) ----
+        // ---- C14 pickup photo (after a free first copy of a type that asks for it: praça 1's) ----
 
         [Fact]
         public void AFreeFirstCardAsksForThePickupPhotoAndSavesIt()
         {
-            var (email, usuario, _) = NovoUsuario(comCartao: false);
+            var (email, usuario, _) = NovoUsuario(comCartao: false, praca: 1);
             var foto = Path.Combine(Path.GetTempPath(), $"cartoes-foto-{usuario.id}.jpg");
             File.WriteAllBytes(foto, Convert.FromBase64String("/9j/4AAQSkZJRgABAQEASABIAAD/2wBDAP//////////////////////////////////////////////////////////////////////////////////////wgALCAABAAEBAREA/8QAFBABAAAAAAAAAAAAAAAAAAAAAP/aAAgBAQABPxA="));
-            ComPrimeiraViaGratisComFoto(() =>
+            using (var phone = MenuCartoes(email, barcas: true))
             {
-                using (var phone = MenuCartoes(email))
-                {
-                    phone.Run("tap \"Solicitação de 1ª Via de Cartão\"");
-                    phone.Run("pick 1");
-                    Assert.Contains("Tem certeza que você deseja solicitar um novo cartão Comum ?", phone.Screen());
-                    phone.Run("sim");
-                    Assert.Contains("Para o cartão selecionado é necessário anexar uma foto.", phone.Screen());
-                    phone.Run("ok");
-                    Assert.Equal("FotoPage", Pagina(phone));
+                phone.Run("tap \"Solicitação de 1ª Via de Cartão\"");
+                phone.Run("pick 1");
+                Assert.Contains("Tem certeza que você deseja solicitar um novo cartão Barcas Comum ?", phone.Screen());
+                phone.Run("sim");
+                Assert.Contains("Para o cartão selecionado é necessário anexar uma foto.", phone.Screen());
+                phone.Run("ok");
+                Assert.Equal("FotoPage", Pagina(phone));
 
-                    var pedido = Store.Current.PedidosRecarga.Single(p => p.usuarioSistemaId == usuario.id);
-                    Assert.Equal("aguardandoAtendimento", pedido.status);
+                var pedido = Store.Current.PedidosRecarga.Single(p => p.usuarioSistemaId == usuario.id);
+                Assert.Equal("aguardandoAtendimento", pedido.status);
 
-                    phone.Run("tap \"Escolher Foto\"");
-                    phone.Run($"answer {foto}");
-                    phone.Run("tap \"AVANÇAR >\"");
-                    // With the photo saved, the pickup address.
-                    Assert.Contains("Dirija - se a ao posto de atendimento para retirar seu cartão. Avenida Visconde do Rio Branco, 500", phone.Screen());
-                    Assert.False(string.IsNullOrEmpty(Store.Current.PortadorDoUsuario(usuario).foto));
-                }
-            });
+                phone.Run("tap \"Escolher Foto\"");
+                phone.Run($"answer {foto}");
+                phone.Run("tap \"AVANÇAR >\"");
+                // With the photo saved, the pickup address.
+                Assert.Contains("Dirija - se a ao posto de atendimento para retirar seu cartão. Praça Quinze de Novembro, 1", phone.Screen());
+                Assert.False(string.IsNullOrEmpty(Store.Current.PortadorDoUsuario(usuario).foto));
+            }
         }
 
         // ---- C12 second copy ----
@@ -405,13 +402,31 @@ namespace Melnoza.BrinoTra.Tests.Jobs
             }
         }
 
+        [Fact]
+        public void AFreeSecondCopyIsOrderedForTheChosenCard()
+        {
+            var (email, usuario, cartao) = NovoUsuario(comCartao: true, praca: 1);
+            using (var phone = MenuCartoes(email, barcas: true))
+            {
+                phone.Run("tap \"Solicitação de 2ª Via de Cartão\"");
+                phone.Run("pick 3-Dano");
+                Assert.Contains("Tem certeza que deseja continuar?", phone.Screen());
+                phone.Run("sim");
+                phone.Run($"tap {cartao.NumeroSerieCartao}");
+                phone.Run("sim");
+                Assert.Contains("Dirija - se a ao posto de atendimento para retirar seu cartão", phone.Screen());
+                var pedido = Store.Current.PedidosRecarga.Single(p => p.usuarioSistemaId == usuario.id);
+                Assert.Equal(cartao.NumeroSerieCartao, pedido.Itens[0].NumeroSerieCartao);
+            }
+        }
+
         // ---- C13 block ----
 
         [Fact]
         public void AFreeBlockBlocksTheChosenCard()
         {
-            var (email, _, cartao) = NovoUsuario(comCartao: true);
-            using (var phone = MenuCartoes(email))
+            var (email, _, cartao) = NovoUsuario(comCartao: true, praca: 1);
+            using (var phone = MenuCartoes(email, barcas: true))
             {
                 phone.Run("tap \"Bloqueio de cartão\"");
                 phone.Run("pick 2-Roubo/Furto");
@@ -431,33 +446,28 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         public void ABlockWithAFeeGoesToThePaymentChoiceWithItsAmount()
         {
             var (email, usuario, cartao) = NovoUsuario(comCartao: true);
-            var praca = Store.Current.Praca(2);
-            double antes;
-            lock (Store.Gate) { antes = praca.valorServico["bloqueio"]; praca.valorServico["bloqueio"] = 8.0; }
-            try
+            using (var phone = MenuCartoes(email))
             {
-                using (var phone = MenuCartoes(email))
-                {
-                    phone.Run("tap \"Bloqueio de cartão\"");
-                    phone.Run("pick 1-Perda");
-                    Assert.Contains("Você será redirecionado para a tela de pagamento.", phone.Screen());
-                    phone.Run("sim");
-                    phone.Run("tap 3");
-                    phone.Run("sim");
-                    Assert.Equal("PagarBloqueioViaCartaoPage", Pagina(phone));
-                    Assert.Contains("R$ 8,00", phone.Screen());
-                    phone.Run("pick Selecione 1");
-                    phone.Run("tap Pagar");
-                    Assert.Equal("CartaoCreditoPage", Pagina(phone));
-                    Assert.Contains("PAGAR R$ 8,00", phone.Screen());
-                    var pedido = Store.Current.PedidosRecarga.Single(p => p.usuarioSistemaId == usuario.id);
-                    Assert.Equal("bloqueio", pedido.tipoPedido);
-                    Assert.Equal("aguardandoPagamento", pedido.status);
-                }
-            }
-            finally
-            {
-                lock (Store.Gate) { praca.valorServico["bloqueio"] = antes; }
+                phone.Run("tap \"Bloqueio de cartão\"");
+                phone.Run("pick 1-Perda");
+                Assert.Contains("Você será redirecionado para a tela de pagamento.", phone.Screen());
+                phone.Run("sim");
+                phone.Run("tap 3");
+                phone.Run("sim");
+                Assert.Equal("PagarBloqueioViaCartaoPage", Pagina(phone));
+                Assert.Contains("R$ 8,00", phone.Screen());
+                phone.Run("pick Selecione 1");
+                phone.Run("tap Pagar");
+                Assert.Equal("CartaoCreditoPage", Pagina(phone));
+                Assert.Contains("PAGAR R$ 8,00", phone.Screen());
+                var pedido = Store.Current.PedidosRecarga.Single(p => p.usuarioSistemaId == usuario.id);
+                Assert.Equal("bloqueio", pedido.tipoPedido);
+                Assert.Equal("aguardandoPagamento", pedido.status);
+
+                // Asked again while that block awaits payment.
+                phone.Run("back");
+                phone.Run("tap Pagar");
+                Assert.Contains("Já existe um pedido aguardando pagamento.", phone.Screen());
             }
         }
 

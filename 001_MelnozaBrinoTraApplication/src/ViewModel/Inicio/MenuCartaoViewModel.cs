@@ -740,11 +740,10 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Inicio
 
                 //PERCORRE PARA ADICIONAR NA CONTROLLER
                 TiposCartao.Clear();
+                TiposPermitePrimeiraViaNovamente.Clear();
                 // The four lists filled below are parallel to Cartoes and use the "value- name"
                 // layout that ExecuteNavigateFowardCommand splits on '-'. TiposCartao uses "id -
                 // name" instead. Changing a separator here means changing that parsing too.
-                // TiposCartao is cleared first; the constructor created it, so the Clear never
-                // meets null.
                 foreach (var cartao in Cartoes)
                 {
                     TiposCartao.Add(cartao.id + " - " + cartao.nome);
@@ -828,6 +827,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Inicio
                     ShowLoading("Carregando parametrizações...");
                     MotivosRestricoes = await _recargaServices.MotivosRestricoesCartoes(GlobalResources.Current.Usuario.funcionalidade.recarga.host, GlobalResources.Current.Praca.RawDescriptografado);
 
+                    MotivosRestricao.Clear();
                     foreach (var m in MotivosRestricoes)
                     {
                         MotivosRestricao.Add(m.id + "-" + m.descricao);

@@ -246,12 +246,12 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
 
                 await ConsultarCartoes();
 
+                await carregarParametroListaFrequentes();
                 if (GlobalResources.Current.Usuario.funcionalidade.recadastramento != null 
                     && GlobalResources.Current.Usuario.funcionalidade.recadastramento.id > 0
                     && GlobalResources.Current.Usuario.funcionalidade.recadastramento.host != null
                     && GlobalResources.Current.Usuario.funcionalidade.recadastramento.host.Count() > 0) {
 
-                    await carregarParametroListaFrequentes();
                     if (parametroControleFrequencia != null && parametroControleFrequencia.active)
                     {
                         await ConsultarCartoesCpf();

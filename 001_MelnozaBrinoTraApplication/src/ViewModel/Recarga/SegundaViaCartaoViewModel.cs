@@ -524,7 +524,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                 var usuario = await _usuarioServices.ConsultarUsuPeloUss(GlobalResources.Current.Praca.host, GlobalResources.Current.Praca.RawDescriptografado, int.Parse(GlobalResources.Current.Usuario.usuarioId));
                 var response = await _recargaServices.SolicitarSegundaVia(GlobalResources.Current.Usuario.funcionalidade.recarga.host, GlobalResources.Current.Praca.RawDescriptografado,
                    usuario.usuId, int.Parse(GlobalResources.Current.Usuario.usuarioId), usuario.orgId,
-                    int.Parse(Cartao.Areas.FirstOrDefault().TipoArea.ToString()), int.Parse(IdRestricao), Valor, ValorTaxa, Operacao, FormaPagamento.id, GlobalResources.Current.DadosUsuario.cpf);
+                    Cartao.CartaoId, int.Parse(IdRestricao), Valor, ValorTaxa, Operacao, FormaPagamento.id, GlobalResources.Current.DadosUsuario.cpf);
 
                 var pedidoViaCartaoDTO = new PedidoViaCartaoDTO();
                 if(response.pedidos != null)

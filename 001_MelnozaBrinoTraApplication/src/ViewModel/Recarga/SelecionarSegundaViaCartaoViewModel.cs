@@ -488,7 +488,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                         int usuarioID = Int32.Parse(Cartao.UsuarioId);
                         var usuarioUss = await _usuarioServices.ConsultarUsuPeloUss(GlobalResources.Current.Praca.host, GlobalResources.Current.Praca.RawDescriptografado, Int32.Parse(GlobalResources.Current.Usuario.usuarioId));
 
-                        var pedidoSegundaVia = await _recargaServices.SolicitarSegundaVia(GlobalResources.Current.Usuario.funcionalidade.recarga.host, GlobalResources.Current.Praca.RawDescriptografado, usuarioID, Int32.Parse(GlobalResources.Current.Usuario.usuarioId), usuarioUss.orgId, Int32.Parse(Cartao.Areas.FirstOrDefault().TipoArea.ToString()), Int32.Parse(IdRestricao), Valor, ValorTaxa, Operacao, 0, GlobalResources.Current.DadosUsuario.cpf);
+                        var pedidoSegundaVia = await _recargaServices.SolicitarSegundaVia(GlobalResources.Current.Usuario.funcionalidade.recarga.host, GlobalResources.Current.Praca.RawDescriptografado, usuarioID, Int32.Parse(GlobalResources.Current.Usuario.usuarioId), usuarioUss.orgId, Cartao.CartaoId, Int32.Parse(IdRestricao), Valor, ValorTaxa, Operacao, 0, GlobalResources.Current.DadosUsuario.cpf);
 
                         if (pedidoSegundaVia.codigo == 400 && pedidoSegundaVia.mensagem.Contains("existe um pedido"))
                         {
