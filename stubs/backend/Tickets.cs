@@ -214,7 +214,8 @@ namespace Melnoza.BrinoTra.Backend
                     var p = Pedido(s, praca, Api.Str(b, "IdPedido"));
                     var prod = s.Seed.produtos.FirstOrDefault(x => x.id == Api.Str(b, "IdProduto"));
                     if (p == null || prod == null) return Api.Reply(Env(false, "Pedido ou produto não encontrado.", 2), 404);
-                    var item = new JsonObject { ["id"] = s.NextId().ToString(), ["productId"] = prod.id, ["description"] = prod.description, ["value"] = Api.Num(b, "Valor"), ["paid"] = false };
+                    // The app records the product once its charge (the order's, complement "-R") is approved: it is paid with that charge.
+                    var item = new JsonObject { ["id"] = s.NextId().ToString(), ["productId"] = prod.id, ["description"] = prod.description, ["value"] = Api.Num(b, "Valor"), ["paid"] = s.Cobrancas.Any(c => c.orderCode == p.id.ToString() && c.complementCode == "-R" && c.status == "PAGA") };
                     p.produtos.Add(item);
                     var e = Env(true, null, 0); e["Id"] = item["id"]!.ToString();
                     return Api.Reply(e, 201);

@@ -234,7 +234,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
-        public void ASecondRescheduleIsPricedAndSentToTheCardPayment()
+        public void ASecondRescheduleIsPricedAndTakesTheNewTripOnceItsChargeIsPaid()
         {
             var (email, id) = NovoUsuario();
             var p = PedidoHoraMarcada(id, reagendamentos: 1);
@@ -246,11 +246,31 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                 Assert.Equal("CartaoCreditoPage", phone.CurrentPage.GetType().Name);
                 // Fares again plus the rescheduling fee (R$ 10,00) on the vehicle and the passenger fare.
                 Assert.Contains("PAGAR R$ 72,70", phone.Screen());
+                phone.Run("type \"Número do cartão\" 4111111111111111");
+                phone.Run("type \"Nome impresso\" ANA B LIMA");
+                phone.Run("tap 8");
+                phone.Run("pick 12");
+                phone.Run("tap 10");
+                phone.Run("pick 3");
+                phone.Run("type \"Código de segurança\" 123");
+                phone.Run("tap PAGAR");
+                phone.Run("sim");
+                lock (Store.Gate)
+                {
+                    Assert.Equal(1, p.reagendamentos);
+                    Assert.Equal(anterior, p.scheduleId);
+                }
+                // Once its charge is paid, paying again takes the new trip.
+                phone.Run("ok");
+                lock (Store.Gate) Store.Current.MarcarCobrancaPaga(Store.Current.Cobrancas.Last(c => c.orderCode == p.id.ToString() && c.complementCode == "-R").id);
+                phone.Run("tap PAGAR");
+                phone.Run("sim");
+                Assert.Contains("O ticket foi reagendado com sucesso.", Dialogos(phone));
             }
             lock (Store.Gate)
             {
-                Assert.Equal(1, p.reagendamentos);
-                Assert.Equal(anterior, p.scheduleId);
+                Assert.Equal(2, p.reagendamentos);
+                Assert.NotEqual(anterior, p.scheduleId);
             }
         }
     }
