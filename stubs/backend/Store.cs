@@ -166,6 +166,7 @@ namespace Melnoza.BrinoTra.Backend
         public List<Organizacao> organizacoes { get; set; } = new();
         public List<SeedPosto> postos { get; set; } = new();
         public List<TipoDocumento> tiposDocumento { get; set; } = new();
+        public List<Recadastramento> recadastramentos { get; set; } = new();
     }
 
     public class SeedUsuario { public int pracaId { get; set; } public string cpf { get; set; } public string nome { get; set; } public string dtNascimento { get; set; } public string email { get; set; } public string telefone { get; set; } public string senha { get; set; } public string logradouro { get; set; } public string numero { get; set; } public string complemento { get; set; } public string bairro { get; set; } public string cep { get; set; } public int cidadeId { get; set; } public List<string> cartoes { get; set; } = new(); }
@@ -320,6 +321,7 @@ namespace Melnoza.BrinoTra.Backend
 
             foreach (var e in seed.eventos) e.dataHora = now.AddDays(-e.diasAtras).AddHours(-e.id % 12);
             foreach (var c in seed.cartoes) foreach (var a in c.Areas) a.dataAtualizacaoSaldo = now.AddHours(-6);
+            foreach (var r in seed.recadastramentos) { r.criado = now.AddDays(-3); s.Recadastramentos.Add(r); }
             foreach (var p in seed.periodos) { p.dataInicial = hoje.AddDays(p.inicioDias).ToUniversalTime(); p.dataFinal = hoje.AddDays(p.fimDias).AddHours(23).AddMinutes(59).ToUniversalTime(); }
 
             foreach (var u in seed.usuarios)

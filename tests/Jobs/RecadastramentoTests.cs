@@ -317,6 +317,23 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
+        public void F3_EditAndChangeCardOpenTheirPages()
+        {
+            // Seeded: two student cards, the first one's record refused.
+            using (var phone = PeloMenuCartoes("lucas@exemplo.com.br"))
+            {
+                phone.Run("tap EDITAR");
+                Assert.Equal("DadosCadastraisPage", Pagina(phone));
+                Assert.Contains("0007770001", phone.Screen());
+                phone.Run("up");
+                phone.Run("tap \"Recadastro de Benefício\"");
+                phone.Run("wait 2");
+                phone.Run("tap \"Alterar Cartão\"");
+                Assert.Equal("SelecionarCartaoPage", Pagina(phone));
+            }
+        }
+
+        [Fact]
         public void F3_AnApprovedRecordShowsTheServicePostAndNoEdit()
         {
             var (email, p, cartoes) = NovoEstudante(2);
