@@ -31,7 +31,8 @@ shows: tap Entrar, type ""E-mail"" ana@exemplo.com.br):
                      page, else goes back (the page's OnBackButtonPressed first)
   up                 the navigation bar's back arrow (pops the page)
   menu               open / close the side menu
-  nfc used|rejected  hold the phone to a validator that accepts / rejects the NFC ticket
+  nfc used|rejected  hold the phone to a validator that accepts / rejects the NFC ticket (the
+                     screen right after the app takes it is shown first)
   wait [S]           let S seconds pass (default 1) and show the screen
   show               show the screen again
   help, quit
@@ -743,6 +744,9 @@ Lines starting with # are comments.
                 default:
                     throw new ShellException("nfc used or nfc rejected");
             }
+            // The app shows the validator's answer for a 2-second Task.Delay, which settling waits
+            // out: the screen right after the app took the event, before the usual one.
+            Report("right after it the app shows:\n" + new ScreenWriter(this).Write().TrimEnd());
         }
 
         private void RemoveClosedDialogs()

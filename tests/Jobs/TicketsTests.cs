@@ -250,7 +250,9 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                     phone.Run("tap \"TOQUE PARA GERAR O TICKET\"");
                     Assert.Contains("AGUARDANDO LEITURA...", phone.Screen());
                     // SUCESSO shows for two seconds, then the offer to generate again.
-                    Assert.Contains("TOQUE PARA GERAR O TICKET", phone.Run("nfc used"));
+                    var saida = phone.Run("nfc used");
+                    Assert.Contains("label \"SUCESSO\"", saida);
+                    Assert.Contains("TOQUE PARA GERAR O TICKET", saida);
                 }
             }
             finally
