@@ -152,7 +152,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
-        public void MyTicketsOpensTheBookingsDetailAndUseOutsideTheWindowWarnsThenShowsTheTicket()
+        public void MyTicketsOpensTheBookingsDetailAndUseOutsideTheWindowOnlyWarns()
         {
             var (email, id) = NovoUsuario();
             var p = PedidoHoraMarcada(id);
@@ -169,7 +169,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                 phone.Run("tap \"Usar Ticket\"");
                 Assert.Contains("O prazo de utilização do Ticket é de " + embarque.AddMinutes(-30).ToString("dd/MM/yyyy HH:mm"), Dialogos(phone));
                 phone.Run("ok");
-                Assert.Equal("UsarTicketPage", phone.CurrentPage.GetType().Name);
+                Assert.Equal("DetalheTicketPage", phone.CurrentPage.GetType().Name);
             }
         }
 

@@ -59,12 +59,17 @@ namespace Melnoza.BrinoTra.Tests.Jobs
             {
                 phone.Run("tap Selecione");
                 phone.Run($"pick {Praca}");
-                phone.Run($"tap \"{Praca}\"");
+                // The start page's picker, still bound to the praças, is reset by each new list.
+                var saida = phone.Run($"tap \"{Praca}\"");
                 Assert.Equal("AlterarLocalidadePage", Pagina(phone));
                 phone.Run("tap Selecione");
-                phone.Run("pick Barcas");
+                saida += phone.Run("pick Barcas");
                 Assert.Equal("LoginPage", Pagina(phone));
                 Assert.Contains("label \"Barcas\"", phone.Screen());
+                saida += phone.Run("tap Barcas");
+                phone.Run("tap Selecione");
+                saida += phone.Run($"pick {Praca}");
+                Assert.DoesNotContain("unhandled exception", saida);
             }
         }
 
@@ -160,6 +165,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                 phone.Run("tap \"Carregar endereço a partir do CEP\"");
                 phone.Run("type Número 10");
                 Assert.Contains("entry \"Cidade\" = \"Niterói\"", phone.Screen());
+                Assert.Contains("entry \"Estado\" = \"Rio de Janeiro\"", phone.Screen());
                 phone.Run("tap \"Termo de uso\"");
                 Assert.Equal("ExibirTermoUso", Pagina(phone));
                 phone.Run("back");

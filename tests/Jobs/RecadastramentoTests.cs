@@ -266,15 +266,28 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
-        public void F2_TheSideMenuRoutesLikeTheCardMenu()
+        public void F2_TheSideMenuRoutesLikeTheCardMenuAndTheChosenCardIsSent()
         {
-            var (email, _, _) = NovoEstudante(2, 2);
+            var (email, p, cartoes) = NovoEstudante(2, 2);
             using (var phone = AppSession.LoggedIn(email, "senha123", Praca))
             {
                 phone.Run("menu");
                 phone.Run("tap \"Recadastramento Estudantil\"");
                 phone.Run("wait 2");
                 Assert.Contains("SelecionarCartaoPage", phone.Screen());
+                phone.Run("menu");
+                phone.Run("tap " + Numero(phone, "item 2"));
+                phone.Run("tap \"AVANÇAR >\"");
+                phone.Run("wait 2");
+                Caminhar(phone, "ResumoPage");
+                phone.Run("tap FINALIZAR");
+                phone.Run("sim");
+                phone.Run("wait 1");
+                Assert.Contains("Solicitação enviada para análise com sucesso.", Alerta(phone));
+                lock (Store.Gate)
+                {
+                    Assert.Equal(cartoes[1].NumeroSerieCartao, Store.Current.Recadastramentos.Single(r => r.idUsuario == p.usuId).numeroSerieCartao);
+                }
             }
         }
 
@@ -333,7 +346,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         // ---- F5 personal data ----
 
         [Fact]
-        public void F5_PersonalDataLooksTheCepUpAndIsSaved()
+        public void F5_PersonalDataLooksTheCepUpAndIsSavedWithTheStateAndCityChosen()
         {
             var (email, p, _) = NovoEstudante(2);
             using (var phone = Ate(email, "DadosCadastraisPage"))
@@ -346,6 +359,12 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                 Assert.Contains("\"Logradouro*\" = \"Rua Gavião Peixoto\"", tela);
 
                 phone.Run("type Celular* 21988887777");
+                var lupas = Regex.Matches(phone.Screen(), "^\\s*(\\d+)\\. button \"ic_pesquisa.png\"$", RegexOptions.Multiline);
+                phone.Run("tap " + lupas[0].Groups[1].Value);
+                phone.Run("pick São Paulo");
+                phone.Run("tap " + lupas[1].Groups[1].Value);
+                phone.Run("tap " + Numero(phone, "item 2"));
+                phone.Run("tap Selecionar");
                 CidadeDeNovo(phone);
                 phone.Run("tap \"AVANÇAR >\"");
                 Assert.Contains("Seus dados serão atualizados", Alerta(phone));
@@ -358,6 +377,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                     Assert.Equal("Rua Gavião Peixoto", p.logradouro);
                     Assert.Equal("21988887777", p.telefone);
                     Assert.Equal("2006-05-20", p.dtNascimento);
+                    Assert.Equal((35, 3509502), (p.estadoId, p.cidadeId));
                 }
             }
         }

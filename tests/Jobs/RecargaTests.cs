@@ -292,11 +292,9 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                 // The history lists orders past payment only.
                 Assert.Contains("Não há pedidos.", phone.Screen());
 
+                // Paid meanwhile: the page pulled down shows it.
                 Assert.True(Store.Current.MarcarCobrancaPaga(cobranca.id));
-                phone.Run("menu");
-                phone.Run("tap \"Recarga de Cartão\"");
-                phone.Run("wait 1");
-                phone.Run("tap \"Extrato de Recargas\"");
+                phone.Run("refresh 7");
                 phone.Run("wait 1");
                 Assert.Contains("Efetivado", phone.Screen());
                 phone.Run("tap ic_boleto.png");
@@ -369,6 +367,22 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                 {
                     Assert.Equal(1, Store.Current.Cobrancas.Count(x => x.orderCode == pix.PedidoId.ToString()));
                 }
+            }
+        }
+
+        [Fact]
+        public void C8_UmPedidoPagoNoMeioTempoApareceAoPuxarALista()
+        {
+            var (email, u, c) = NovoUsuario();
+            var (_, cobranca, _, _) = Pedidos(u, c);
+            using (var phone = Entrar(email))
+            {
+                phone.Run("tap \"Meus Pedidos\"");
+                phone.Run("wait 1");
+                Store.Current.MarcarCobrancaPaga(cobranca.txid);
+                phone.Run("refresh 6");
+                phone.Run("wait 1");
+                Assert.Contains("label \"Efetivado\"", phone.Screen());
             }
         }
 

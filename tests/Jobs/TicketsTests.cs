@@ -181,6 +181,32 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
+        public void TheDebitCardsRefusalAtThe3DSecureStepIsShown()
+        {
+            var (email, _) = NovoUsuario();
+            using (var phone = Entrar(email))
+            {
+                phone.Run("tap Tickets");
+                phone.Run("tap \"Comprar Tickets\"");
+                phone.Run("tap \"101 - Centro / Rodoviária\"");
+                phone.Run("pick Selecione Cartão de Débito");
+                phone.Run("tap Comprar");
+                phone.Run("type \"Número do cartão\" 4111111111111111");
+                phone.Run("type \"Nome impresso\" MARIA A SOUZA");
+                phone.Run("tap 8");
+                phone.Run("pick 12");
+                phone.Run("tap 10");
+                phone.Run("pick 3");
+                phone.Run("type \"Código de segurança\" 123");
+                phone.Run("tap PAGAR");
+                phone.Run("sim");
+                phone.Run("wait 2");
+                Assert.Contains("Não foi possível confirmar o pagamento", string.Join("\n", phone.DialogTexts));
+                Assert.Equal("CartaoCreditoPage", phone.CurrentPage.GetType().Name);
+            }
+        }
+
+        [Fact]
         public void AnOrderAwaitingPaymentIsListedAndOffersANewPurchase()
         {
             var (email, id) = NovoUsuario();
@@ -194,6 +220,27 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                 Assert.Contains("Deseja fazer uma nova compra?", string.Join("\n", phone.DialogTexts));
                 phone.Run("sim");
                 Assert.Equal("LinhasTarifasPage", phone.CurrentPage.GetType().Name);
+            }
+        }
+
+        [Fact]
+        public void AnOrderPaidMeanwhileShowsOnceTheListIsPulledDown()
+        {
+            var (email, id) = NovoUsuario();
+            var pedido = NovoPedido(id, pago: false);
+            using (var phone = Entrar(email))
+            {
+                phone.Run("tap Tickets");
+                phone.Run("tap \"Meus Tickets\"");
+                Assert.Contains("Aguardando Pagamento", phone.Screen());
+                lock (Store.Gate)
+                {
+                    pedido.pago = true;
+                    pedido.status = "aguardandoAtendimento";
+                    pedido.items[0].status = "PENDING";
+                }
+                phone.Run("refresh 5");
+                Assert.DoesNotContain("Aguardando Pagamento", phone.Screen());
             }
         }
 

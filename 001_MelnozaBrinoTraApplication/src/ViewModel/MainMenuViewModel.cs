@@ -382,6 +382,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel
                     {
                         if (GlobalResources.Current.Usuario.funcionalidade.recadastramento.tiposCartao.Count(t => t.id == cartao.AreaPermiteRecarga.TipoCartaoId) > 0)
                         {
+                            cartao.Periodo = PeriodoRec;
                             cartoesRecadastramento.Add(cartao);
                         }
                     }

@@ -470,7 +470,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
             Title = "Dados Cadastrais";
 
             Cartao = cartao;
-            PeriodoRec = cartao.Periodo;
+            PeriodoRec = periodoRec;
 
             InitializeIoC();
         }
@@ -943,6 +943,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
 
             if (Cidade != null)
             {
+                this.UsuarioDados.estado = Estado.id;
                 this.UsuarioDados.cidade = Cidade.id;
             }
 

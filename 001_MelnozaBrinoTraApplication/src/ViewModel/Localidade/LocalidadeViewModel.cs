@@ -266,6 +266,11 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Localidade
 
         public virtual async Task ExecuteLocalidadeCommand()
         {
+            if (GlobalResources.Current.Praca == null)
+            {
+                return ;
+            }
+
             await SalvarPracaCache();
             await Task.Delay(500);
             Device.BeginInvokeOnMainThread(() =>

@@ -1198,9 +1198,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
                 Bairro = endereco.bairro;
                 Logradouro = endereco.rua;
 
-                // Estado is replaced by a new object first, and its id and descricao are filled in
-                // afterwards.
-                Estado = new EstadoDTO();
                 var estado = UFEnum.GetCodigo(endereco.uf);
 
                 if(Bairro == null)
@@ -1211,8 +1208,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
 
                 // int.Parse throws FormatException on a non-numeric code, which the AppException
                 // handler below does not catch.
-                Estado.id = int.Parse(estado.Codigo);
-                Estado.descricao = estado.Descricao;
+                Estado = new EstadoDTO { id = int.Parse(estado.Codigo), descricao = estado.Descricao };
 
                 // If no city description equals endereco.cidade exactly (ordinal ==), Cidade stays
                 // this empty object, which is not null. With duplicate descriptions the last match

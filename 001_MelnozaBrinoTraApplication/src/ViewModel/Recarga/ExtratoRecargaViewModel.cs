@@ -326,6 +326,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
             try {
                 Refreshing();
                 await CarregarPedidos(true);
+                await FiltrarPedidos(string.Empty);
                 NotRefreshing();
                 SetHasRecords();
             } catch (AppException ex) {

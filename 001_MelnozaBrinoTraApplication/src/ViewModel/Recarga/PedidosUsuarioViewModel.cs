@@ -377,6 +377,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
 			{
 				Refreshing();
 				await CarregarPedidos(true);
+				await FiltrarPedidos(string.Empty);
 				NotRefreshing();
 				SetHasRecords();
 			}

@@ -833,6 +833,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
 
         private void OnPagamentoNaoAprovado(object sender, EventArgs e)
         {
+            DisplayErrorAlert("Atenção!", "Não foi possível confirmar o pagamento, verifique os dados e tente novamente.");
         }
 
         #endregion [COMANDOS DA TELA]

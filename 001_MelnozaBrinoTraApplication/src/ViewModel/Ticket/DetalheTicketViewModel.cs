@@ -364,8 +364,11 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                             {
                                 DisplayWarningAlert("Atenção", "O prazo de utilização do Ticket é de " + this.ValidadeTicketHoraMarcada.DataMinima.ToString("dd/MM/yyyy HH:mm") + " até " + this.ValidadeTicketHoraMarcada.DataMaxima.ToString("dd/MM/yyyy HH:mm"));
                             }
-                            TicketDTO ticket = await this.EmitirTicket();
-                            Device.BeginInvokeOnMainThread(async () => await NavigationService.PushAsync(new UsarTicketViewModel(this.PedidoTicket, ticket)));
+                            else
+                            {
+                                TicketDTO ticket = await this.EmitirTicket();
+                                Device.BeginInvokeOnMainThread(async () => await NavigationService.PushAsync(new UsarTicketViewModel(this.PedidoTicket, ticket)));
+                            }
                         }
                         else
                         {

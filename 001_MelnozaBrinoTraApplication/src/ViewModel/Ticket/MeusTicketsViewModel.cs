@@ -904,6 +904,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                 Refreshing();
 
                 await CarregarPedidosTickets();
+                await FiltrarPedidos(string.Empty);
 
                 NotRefreshing();
                 SetHasRecords();
