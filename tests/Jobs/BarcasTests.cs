@@ -246,15 +246,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                 Assert.Equal("CartaoCreditoPage", phone.CurrentPage.GetType().Name);
                 // Fares again plus the rescheduling fee (R$ 10,00) on the vehicle and the passenger fare.
                 Assert.Contains("PAGAR R$ 72,70", phone.Screen());
-                phone.Run("type \"Número do cartão\" 4111111111111111");
-                phone.Run("type \"Nome impresso\" ANA B LIMA");
-                phone.Run("tap 8");
-                phone.Run("pick 12");
-                phone.Run("tap 10");
-                phone.Run("pick 3");
-                phone.Run("type \"Código de segurança\" 123");
-                phone.Run("tap PAGAR");
-                phone.Run("sim");
+                CartaoCredito.Pagar(phone, "ANA B LIMA");
                 lock (Store.Gate)
                 {
                     Assert.Equal(1, p.reagendamentos);

@@ -224,15 +224,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
             {
                 Pagar(phone, "2000", "2");
                 Assert.Equal("Cartão de Débito", phone.CurrentPage.Title);
-                phone.Run("type \"Número do cartão\" 4111111111111111");
-                phone.Run("type \"Nome impresso\" MARIA A SOUZA");
-                phone.Run("tap 8");
-                phone.Run("pick 12");
-                phone.Run("tap 10");
-                phone.Run("pick 3");
-                phone.Run("type \"Código de segurança\" 123");
-                phone.Run("tap PAGAR");
-                var saida = phone.Run("sim");
+                var saida = CartaoCredito.Pagar(phone, "MARIA A SOUZA");
                 saida += phone.Run("wait 2");
 
                 var cobranca = UltimaCobranca(UltimoPedido(u));

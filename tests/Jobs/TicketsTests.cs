@@ -191,15 +191,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                 phone.Run("tap \"101 - Centro / Rodoviária\"");
                 phone.Run("pick Selecione Cartão de Débito");
                 phone.Run("tap Comprar");
-                phone.Run("type \"Número do cartão\" 4111111111111111");
-                phone.Run("type \"Nome impresso\" MARIA A SOUZA");
-                phone.Run("tap 8");
-                phone.Run("pick 12");
-                phone.Run("tap 10");
-                phone.Run("pick 3");
-                phone.Run("type \"Código de segurança\" 123");
-                phone.Run("tap PAGAR");
-                phone.Run("sim");
+                CartaoCredito.Pagar(phone, "MARIA A SOUZA");
                 phone.Run("wait 2");
                 Assert.Contains("Não foi possível confirmar o pagamento", string.Join("\n", phone.DialogTexts));
                 Assert.Equal("CartaoCreditoPage", phone.CurrentPage.GetType().Name);
