@@ -197,13 +197,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                 Assert.Contains("Código de segurança inválido.", tela);
                 Assert.DoesNotContain("Preencha o número do cartão", tela);
 
-                phone.Run("tap 8");
-                phone.Run("pick 12");
-                phone.Run("tap 10");
-                phone.Run("pick 3");
-                phone.Run("type \"Código de segurança\" 123");
-                phone.Run("tap PAGAR");
-                phone.Run("sim");
+                CartaoCredito.Pagar(phone, "MARIA A SOUZA");
                 phone.Run("wait 1");
                 Assert.Contains(phone.DialogTexts, d => d.Contains("Não foi possível confirmar o pagamento, verifique os dados e tente novamente."));
 
