@@ -11,7 +11,7 @@ namespace Melnoza.BrinoTra.Application.Converter
         #region "Metodos"
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            if (string.IsNullOrEmpty(value.ToString()) || string.IsNullOrWhiteSpace(value.ToString()))
+            if (value == null || string.IsNullOrEmpty(value.ToString()) || string.IsNullOrWhiteSpace(value.ToString()))
             {
                 value = 0;
             }
