@@ -40,6 +40,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Endereco
 
         protected IKeyboardHelper _keyboardHelper;
 
+        private readonly Task _resolucaoTask;
+
         /* DTO */
         private EstadoDTO Estado
         {
@@ -121,7 +123,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Endereco
         public SelecaoCidadeViewModel(EstadoDTO estado)
         {
             Title = "Cidade";
-            Task.Run(() =>
+            _resolucaoTask = Task.Run(() =>
             {
                 NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                 _enderecoServices = IoCContainer.Container.Resolve<IEnderecoServices>();
@@ -143,6 +145,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Endereco
             {
                 Busy();
                 Refreshing();
+                await _resolucaoTask;
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     _keyboardHelper.HideKeyboard();
@@ -161,6 +164,11 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Endereco
                     await DisplayAlertAsync("Atenção!", apex.Message, "OK");
                     await NavigationService.PopPopupAsync();
                 });
+            }
+            finally
+            {
+                NotBusy();
+                NotRefreshing();
             }
         }
         public async Task<ICollection<CidadeDTO>> CarregarCidades()
