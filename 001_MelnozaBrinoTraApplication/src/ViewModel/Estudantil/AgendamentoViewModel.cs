@@ -246,7 +246,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
             {
                 NavigationService = IoC.IoCContainer.Container.Resolve<Infra.Application.Navigation.INavigationService>();
                 _recadastramentoService = IoC.IoCContainer.Container.Resolve<IRecadastramentoService>();
-            });
+            }).Wait();
         }
 
         private async Task CarregarPostosAtendimento()
