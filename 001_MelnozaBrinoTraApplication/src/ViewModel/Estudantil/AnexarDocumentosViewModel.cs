@@ -256,9 +256,16 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
         {
             get
             {
-                return new Command<string>((url) =>
+                return new Command<string>(async (url) =>
                 {
-                    Launcher.OpenAsync(new Uri(url));
+                    try
+                    {
+                        await Launcher.OpenAsync(new Uri(url));
+                    }
+                    catch (Exception ex)
+                    {
+                        await DisplayAlertAsync("Atenção!", ex.Message, "OK");
+                    }
                 });
             }
         }
@@ -269,7 +276,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
                 NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                 _recadastramentoService = IoCContainer.Container.Resolve<IRecadastramentoService>();
                 _usuarioServices = IoCContainer.Container.Resolve<IUsuarioServices>();
-            });
+            }).Wait();
         }
         public ICommand NavigateBackCommand
         {
@@ -432,7 +439,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
                     if (file != null)
                     {
                         item.Anexado = true;
-                        item.NomeArquivo = file.Path.Substring(file.Path.LastIndexOf(@"/"), file.Path.Length - file.Path.LastIndexOf(@"/"));
+                        item.NomeArquivo = file.Path.Substring(file.Path.LastIndexOf(@"/") + 1);
                         using (file)
                         {
                             using (var stream = file.GetStream())
@@ -450,12 +457,13 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
                     var file = await EscolherFoto();
                     if (file != null)
                     {
+                        using (file)
                         using (var stream = file.GetStream())
                         {
                             MemoryStream ms = new MemoryStream();
                             stream.CopyTo(ms);
                             item.Imagem = ms.ToArray();
-                            item.NomeArquivo = file.Path.Substring(file.Path.LastIndexOf(@"/"), file.Path.Length - file.Path.LastIndexOf(@"/"));
+                            item.NomeArquivo = file.Path.Substring(file.Path.LastIndexOf(@"/") + 1);
                             item.Anexado = true;
                             return;
                         }
