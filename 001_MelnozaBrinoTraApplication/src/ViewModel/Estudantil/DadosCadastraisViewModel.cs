@@ -553,7 +553,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
                 _enderecoServices = IoCContainer.Container.Resolve<IEnderecoServices>();
                 _keyboardHelper = IoCContainer.Container.Resolve<IKeyboardHelper>();
                 _recadastramentoService = IoCContainer.Container.Resolve<IRecadastramentoService>();
-            });
+            }).Wait();
         }
 
         private void ValidarDadosSensiveis()
@@ -768,7 +768,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
             try
             {
                 UsuarioDados.cep = Regex.Replace(UsuarioDados.cep, "[^0-9]", "");
-                UsuarioDados.numero = Regex.Replace(UsuarioDados.numero, "[^0-9]", "");
+                UsuarioDados.numero = UsuarioDados.numero != null ? Regex.Replace(UsuarioDados.numero, "[^0-9]", "") : null;
                 UsuarioDados.telefone = Regex.Replace(UsuarioDados.telefone, "[^0-9]", "");
                 
 
@@ -805,9 +805,12 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
                     GlobalResources.Current.organizacaoId.ToString()
                 );
                 UsuarioDados = result;
-                this.Estado = this.Estados.FirstOrDefault(e => e.id == UsuarioDados.estado);
-                this.Cidade = new CidadeDTO { id = UsuarioDados.cidade };
-                this.Cidade = await this.CunsultarCidade();
+                this.Estado = UsuarioDados == null ? null : this.Estados.FirstOrDefault(e => e.id == UsuarioDados.estado);
+                if (this.Estado != null)
+                {
+                    this.Cidade = new CidadeDTO { id = UsuarioDados.cidade };
+                    this.Cidade = await this.CunsultarCidade();
+                }
             }
             catch (Exception tg)
             {
@@ -842,9 +845,12 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
                     UsuarioDados = result;
                 }
 
-                this.Estado = this.Estados.FirstOrDefault(e => e.id == UsuarioDados.estado);
-                this.Cidade = new CidadeDTO { id = UsuarioDados.cidade };
-                this.Cidade = await this.CunsultarCidade();
+                this.Estado = UsuarioDados == null ? null : this.Estados.FirstOrDefault(e => e.id == UsuarioDados.estado);
+                if (this.Estado != null)
+                {
+                    this.Cidade = new CidadeDTO { id = UsuarioDados.cidade };
+                    this.Cidade = await this.CunsultarCidade();
+                }
             }
             catch (Exception tg)
             {
