@@ -121,11 +121,11 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
         }
         private void InitializeIoC()
         {
-            _ = Task.Run(() =>
+            new Action(() =>
             {               
                 NavigationService = IoCContainer.Container.Resolve<INavigationService>();                
                 _recadastramentoService = IoCContainer.Container.Resolve<IRecadastramentoService>();                
-            });
+            }).Invoke();
         }
         private async Task ValidarDistancia()
         {
