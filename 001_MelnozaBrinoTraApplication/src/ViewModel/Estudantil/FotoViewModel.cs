@@ -228,7 +228,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
             Task.Run(() =>
 			{
                 NavigationService = IoCContainer.Container.Resolve<INavigationService>();
-            });
+            }).Wait();
         }
 
         public async Task Inicializar()
@@ -245,6 +245,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
                     Observacoes = GlobalResources.Current.TemplateInfoFotoRecadastramento.texto;
                 else
                     Observacoes = "Tire ou escolha uma foto do seu rosto.";
+
+                ShowLoading("Carregando...");
                 
                 
                 if(SomenteControleVisual || PrimeiraViaComRecarga) 
@@ -258,8 +260,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
                     }
                 }
                 
-
-                ShowLoading("Carregando...");
 
                 NotBusy();
             }
@@ -349,6 +349,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
                 pickMedia.CompressionQuality = 92;
                 using (MediaFile file = await MediaHelper.PickPhotoAsync(pickMedia))
                 {
+                    if (file == null)
+                        return;
                     using (Stream stream = file.GetStream())
                     {
                         var manualStream = new MemoryStream();
@@ -358,8 +360,10 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
                     TirouFoto = Foto != null;
                 }
             }
-            catch (Exception)
-            { }
+            catch (Exception ex)
+            {
+                Device.BeginInvokeOnMainThread(async () => await DisplayAlertAsync("Atenção!", ex.Message, "OK"));
+            }
         }
         
         public ICommand TirarFotoCommand =>
