@@ -82,11 +82,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
 
         private void InitializeIoC()
         {
-            Task.Run(() =>
-            {
-                NavigationService = IoCContainer.Container.Resolve<INavigationService>();
-                _usuarioServices = IoCContainer.Container.Resolve<IUsuarioServices>();
-            });
+            NavigationService = IoCContainer.Container.Resolve<INavigationService>();
+            _usuarioServices = IoCContainer.Container.Resolve<IUsuarioServices>();
         }
 
         public async Task Inicializar()
@@ -113,9 +110,16 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
         }
 
         public ICommand ClickCommand =>
-            new Command<string>((url) =>
+            new Command<string>(async (url) =>
             {
-                Launcher.OpenAsync(new Uri(url));
+                try
+                {
+                    await Launcher.OpenAsync(new Uri(url));
+                }
+                catch (Exception ex)
+                {
+                    await DisplayAlertAsync("Atenção!", ex.Message, "OK");
+                }
             });
 
         public ICommand CancelarCommand =>
