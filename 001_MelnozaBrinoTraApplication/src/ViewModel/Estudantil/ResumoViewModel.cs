@@ -376,6 +376,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
 
                 Busy();
                 
+                await iocTask;
                 await CarregarEstados();
                 await ObterDadosUsuario();
                 await CalcHeightListView();
@@ -405,7 +406,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
         #region IoC
         private void InitializeIoC()
         {
-            Task.Run(() =>
+            iocTask = Task.Run(() =>
             {
                 NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                 _recadastramentoService = IoCContainer.Container.Resolve<IRecadastramentoService>();
@@ -437,6 +438,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
             {
                 UsuarioDados = await this._recadastramentoService.getDadosCadastrais(GlobalResources.Current.ParametrosCas.CasUsername, GlobalResources.Current.ParametrosCas.CasPassword, GlobalResources.Current.ParametrosCas.CasUrl, GlobalResources.Current.ParametrosCas.CasDatabase, GlobalResources.Current.Usuario.funcionalidade.recadastramento.host, GlobalResources.Current.UsuarioIdRecadastramento);
             }
+            if (UsuarioDados == null)
+                return;
             Estado = Estados.FirstOrDefault(e => e.id == UsuarioDados.estado);
             Cidade = new CidadeDTO { id = UsuarioDados.cidade };
 
@@ -695,5 +698,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
         private EstadoDTO estado;
         private ICollection<CidadeDTO> cidades;
         private CidadeDTO cidade;
+        private Task iocTask;
     }
 }
