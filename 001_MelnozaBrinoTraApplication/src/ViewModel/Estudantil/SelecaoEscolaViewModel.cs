@@ -164,7 +164,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
            {
                NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                _recadastramentoService = IoCContainer.Container.Resolve<IRecadastramentoService>();
-           });
+           }).Wait();
         }
 
         #region Commands
