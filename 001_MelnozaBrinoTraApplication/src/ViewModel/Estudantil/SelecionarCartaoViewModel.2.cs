@@ -55,7 +55,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
                 _cartaoServices = IoCContainer.Container.Resolve<ICartaoServices>();
                 _recadastramentoService = IoCContainer.Container.Resolve<IRecadastramentoService>();
                 _device = IoCContainer.Container.Resolve<IDevice>();
-            });
+            }).Wait();
         }
 
         #region Commands
@@ -107,7 +107,16 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
             {
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    var historico = await BuscarHistoricoDeBloqueio(Cartao.NumeroSerieCartao);
+                    CardHistoryDTO historico;
+                    try
+                    {
+                        historico = await BuscarHistoricoDeBloqueio(Cartao.NumeroSerieCartao);
+                    }
+                    catch (Exception ex)
+                    {
+                        await DisplayAlertAsync("Atenção!", ex.Message, "OK");
+                        return;
+                    }
 
                     if(historico.statusCartao == 2 && historico.bloqueiaRecadastro == true)
                     {
