@@ -78,13 +78,10 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Localidade
 
         public AlterarLocalidadeViewModel()
         {
-            Task.Run(() =>
-            {
-                NavigationService = IoCContainer.Container.Resolve<INavigationService>();
-                _pracaServices = IoCContainer.Container.Resolve<IPracaServices>();
-                _appServices = IoCContainer.Container.Resolve<IAppServices>();
-                _device = IoCContainer.Container.Resolve<IDevice>();
-            });
+            NavigationService = IoCContainer.Container.Resolve<INavigationService>();
+            _pracaServices = IoCContainer.Container.Resolve<IPracaServices>();
+            _appServices = IoCContainer.Container.Resolve<IAppServices>();
+            _device = IoCContainer.Container.Resolve<IDevice>();
         }
 
         public async Task Inicializar()
