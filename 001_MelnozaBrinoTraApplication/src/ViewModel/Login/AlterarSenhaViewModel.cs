@@ -95,11 +95,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
         public AlterarSenhaViewModel(string usuario)
         {
             Title = "Alterar senha";
-            Task.Run(() =>
-            {
-                NavigationService = IoCContainer.Container.Resolve<INavigationService>();
-                _usuarioServices = IoCContainer.Container.Resolve<IUsuarioServices>();
-            });
+            NavigationService = IoCContainer.Container.Resolve<INavigationService>();
+            _usuarioServices = IoCContainer.Container.Resolve<IUsuarioServices>();
             Usuario = usuario;
             CodigoAcesso = string.Empty;
             NovaSenha = string.Empty;
@@ -185,6 +182,13 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
                     {
                         await DisplayAlertAsync(alterarSenha.Mensagem);
                         NavigationService.SetMainPage(NavigationService.GetPage(new MainViewModel()));
+                    });
+                }
+                else
+                {
+                    Device.BeginInvokeOnMainThread(async () =>
+                    {
+                        await DisplayAlertAsync("Atenção!", alterarSenha.Mensagem, "OK");
                     });
                 }
 
