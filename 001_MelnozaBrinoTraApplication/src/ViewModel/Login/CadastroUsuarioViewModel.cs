@@ -838,9 +838,9 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
         }
 
         /// <summary>
-        /// Services are resolved on a thread-pool task that the constructor does not await. Until
-        /// it completes, NavigationService, the service fields and KeyboardHelper are null, and
-        /// every command and Inicializar assume it has finished.
+        /// Services are resolved on a thread-pool task that the constructor waits for, so
+        /// NavigationService, the service fields and KeyboardHelper are set before any command or
+        /// Inicializar runs.
         /// </summary>
         void InitializeIoC()
         {
@@ -854,7 +854,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
                 _cadastrosOperacionaisService = IoCContainer.Container.Resolve<ICadastrosOperacionaisService>();
 
                 KeyboardHelper = IoCContainer.Container.Resolve<IKeyboardHelper>();
-            });
+            }).Wait();
         }
 
         #endregion
@@ -970,13 +970,20 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
             }
 
 
-            // This reset overwrites whatever the birth-date check left here, including the
-            // minor-age message. On submit only emptiness is checked, and the date is not parsed
-            // again.
+            // This reset overwrites whatever the birth-date check left here, and on submit the
+            // date is checked again through CompletedCommandExecuted.
             DataNascimentoErro = string.Empty;
             if (string.IsNullOrEmpty(DataNascimento) || string.IsNullOrWhiteSpace(DataNascimento))
             {
                 DataNascimentoErro = "Preencha a data de nascimento";
+            }
+            else
+            {
+                var controleParentalIdade = ControleParentalIdade;
+                var aceitoMenorIdade = AceitoMenorIdade;
+                CompletedCommandExecuted();
+                ControleParentalIdade |= controleParentalIdade;
+                AceitoMenorIdade &= aceitoMenorIdade || !controleParentalIdade;
             }
 
             CPFErro = string.Empty;
@@ -1105,8 +1112,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
             }
 
             // Besides every error string being empty, both the terms acceptance and
-            // AceitoMenorIdade must be true. A form whose birth-date field was never left through
-            // EntryUnfocused fails here with no field error shown. ComplementoErro is never
+            // AceitoMenorIdade must be true. The birth-date check run above sets AceitoMenorIdade
+            // for an accepted date. ComplementoErro is never
             // assigned in this class, so it stays empty.
             return
                 string.IsNullOrEmpty(CPFErro) && string.IsNullOrWhiteSpace(CPFErro) &&
@@ -1123,6 +1130,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
                 string.IsNullOrEmpty(ComplementoErro) && string.IsNullOrWhiteSpace(ComplementoErro) &&
                 string.IsNullOrEmpty(BairroErro) && string.IsNullOrWhiteSpace(BairroErro) &&
                 string.IsNullOrEmpty(CEPErro) && string.IsNullOrWhiteSpace(CEPErro) &&
+                string.IsNullOrEmpty(EstadoErro) && string.IsNullOrEmpty(CidadeErro) &&
                 string.IsNullOrEmpty(ConfirmacaoEmailErro) && Aceito && AceitoMenorIdade;
         }
 
@@ -1146,7 +1154,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
             if (IsBusy)
                 return;
 
-            if (CEP != null || string.IsNullOrEmpty(CEP))
+            if (!string.IsNullOrEmpty(CEP))
             {
                 try
                 {
@@ -1211,9 +1219,9 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
                 Estado = new EstadoDTO { id = int.Parse(estado.Codigo), descricao = estado.Descricao };
 
                 // If no city description equals endereco.cidade exactly (ordinal ==), Cidade stays
-                // this empty object, which is not null. With duplicate descriptions the last match
+                // null, so the form reports it as missing. With duplicate descriptions the last match
                 // wins.
-                Cidade = new CidadeDTO();
+                Cidade = null;
                 var cidades = await _enderecoServices.ConsultarCidades(GlobalResources.Current.Praca.host, GlobalResources.Current.Praca.RawDescriptografado, Estado.id);
                 foreach (var eachItem in cidades)
                 {
@@ -1237,7 +1245,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
         }
 
         ICommand _estadoCommand;
-        public ICommand EstadoCommand => _estadoCommand ?? (_estadoCommand = new Command(() => Cidade = new CidadeDTO()));
+        public ICommand EstadoCommand => _estadoCommand ?? (_estadoCommand = new Command(() => Cidade = null));
 
         ICommand _cidadeCommand;
         public ICommand CidadeCommand => _cidadeCommand ?? (_cidadeCommand = new Command(async () => await ExecuteCidadeCommand()));
@@ -1523,7 +1531,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
         /// <summary>
         /// Runs when the birth-date entry loses focus and expects "dd/MM/yyyy". For example,
         /// "05/03/2010" gives day 5, month 3, year 2010. A missing part, a non-number or an
-        /// impossible date throws, and the catch rethrows it.
+        /// impossible date throws, and the catch shows it as a field error.
         /// </summary>
         void CompletedCommandExecuted()
         {
@@ -1585,9 +1593,9 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
                     AceitoMenorIdade = true;
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                throw ex;
+                DataNascimentoErro = "Data de nascimento inválida";
             }
         }
         #endregion
