@@ -22,6 +22,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
         private string _passwordError;
         private UsuarioDTO _dadosUsuario;
         private ObservableCollection<EmailAdmDTO> _emailDestinatario;
+        private Task _resolucaoServicos;
 
         public string UsernameError
         {
@@ -91,7 +92,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
         {
             Title = "Configuração da conta";
 
-            Task.Run(() =>
+            _resolucaoServicos = Task.Run(() =>
             {
                 NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                 _keyboardHelper = IoCContainer.Container.Resolve<IKeyboardHelper>();
@@ -141,6 +142,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
             {
                 ShowLoading("Carregando...");
                 Busy();
+                await _resolucaoServicos;
 
                 if (ValidarFormulario())
                 {
@@ -168,6 +170,13 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
                                         _ = DisplaySuccessAlert("Sucesso", "Conta excluída com sucesso.");
                                     });
 
+                                }
+                                else
+                                {
+                                    Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
+                                    {
+                                        _ = DisplayErrorAlert("Atenção", response.mensagem);
+                                    });
                                 }
                             }
                             catch (Exception es)
@@ -202,9 +211,13 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    _ = NavigationService.PopAsync();
-                    _ = DisplayErrorAlert("Atenção", "Credenciais inválidas, tente novamente.");
+                    _ = DisplayErrorAlert("Atenção", se.Message);
                 });
+            }
+            finally
+            {
+                HideLoading();
+                NotBusy();
             }
         }
 
@@ -218,7 +231,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
 
                 return usuario != null && !usuario.NaoEncontrado && dadosUsuario != null;
             }
-            catch (Exception e)
+            catch (RestException e)
             {
                 return false;
             }
