@@ -137,12 +137,9 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
         {
             Title = "Fale Conosco";
 
-            Task.Run(() =>
-            {
-                NavigationService = IoCContainer.Container.Resolve<INavigationService>();
-                _keyboardHelper = IoCContainer.Container.Resolve<IKeyboardHelper>();
-                _usuarioServices = IoCContainer.Container.Resolve<IUsuarioServices>();
-            });
+            NavigationService = IoCContainer.Container.Resolve<INavigationService>();
+            _keyboardHelper = IoCContainer.Container.Resolve<IKeyboardHelper>();
+            _usuarioServices = IoCContainer.Container.Resolve<IUsuarioServices>();
         }
 
         public async Task Inicializar()
@@ -205,7 +202,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
             }
             catch (Exception eu)
             {
-
+                System.Diagnostics.Debug.WriteLine(eu);
             }
 
             if (emailAdm == null)
@@ -234,6 +231,13 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
                     var assunto = "Fale Conosco - MoviCard";
                     var mensagem = "Nome: " + Nome + "\n Telefone: " + Telefone;
                     var destinatarios = new List<string>();
+                    if (emailAdm == null)
+                    {
+                        HideLoading();
+                        NotBusy();
+                        await DisplayAlertAsync("Erro ao carregar email destinatário. Entre em contato com o posto de atendimento.");
+                        return;
+                    }
                     destinatarios.Add(emailAdm.valorParam);
 
                     var message = new EmailMessage
@@ -271,6 +275,16 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     await DisplayAlertAsync("Atenção!", ex.Message, "OK");
+                });
+            }
+            catch (Exception ex)
+            {
+                HideLoading();
+                NotBusy();
+                System.Diagnostics.Debug.WriteLine(ex);
+                Device.BeginInvokeOnMainThread(async () =>
+                {
+                    await DisplayAlertAsync("Atenção!", "Não foi possível enviar a mensagem. Tente novamente.", "OK");
                 });
             }
         }
