@@ -210,7 +210,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
             var usuarioAutenticado = await _usuarioServices.AutenticarUsuario(GlobalResources.Current.Praca.host, GlobalResources.Current.Praca.RawDescriptografado, Username, Password);
             var dadosUsuario = await _usuarioServices.ConsultarUsuario(GlobalResources.Current.Praca.host, GlobalResources.Current.Praca.RawDescriptografado, Username);
 
-            if (passwordRecover == null || String.IsNullOrEmpty(passwordRecover) || String.IsNullOrWhiteSpace(passwordRecover))
+            if ((passwordRecover == null || String.IsNullOrEmpty(passwordRecover) || String.IsNullOrWhiteSpace(passwordRecover))
+                && usuarioAutenticado != null && !usuarioAutenticado.NaoEncontrado && dadosUsuario != null)
             {
                 var passwordSave = await SecureStorage.GetAsync("passwordSigo");
                 if (passwordSave != null) { passwordSavedLocally = passwordSave; }
@@ -337,10 +338,17 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
 
         #region Command
 
-        public ICommand ClickCommand => new Command<String>((url) =>
+        public ICommand ClickCommand => new Command<String>(async (url) =>
         {
             url = "https://www.portal.example/politica-de-privacidade/";
-            Launcher.OpenAsync(new Uri(url));
+            try
+            {
+                await Launcher.OpenAsync(new Uri(url));
+            }
+            catch (Exception ex)
+            {
+                await base.DisplayAlertAsync("Atenção!", ex.Message, "OK");
+            }
         });
 
         private void DirecionarUsuarioLogado()
