@@ -28,6 +28,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
         private IRecargaServices _recargaServices;
         private IAdyenService _adyenService;
         private readonly IntegradorPagamentoEnum _integradorPagamento;
+        private readonly Task _servicosResolvidos;
 
         private string _nome;
         public string Nome
@@ -541,7 +542,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
         {
             Title = "Boleto";
 
-            Task.Run(() =>
+            _servicosResolvidos = Task.Run(() =>
             {
                 NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                 _recargaServices = IoCContainer.Container.Resolve<IRecargaServices>();
@@ -566,6 +567,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
 
         public async Task Inicializar()
         {
+            await _servicosResolvidos;
+
             if (IsBusy)
                 return;
 
@@ -669,6 +672,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
 
         public virtual async Task ExecutePagarCommand()
         {
+            await _servicosResolvidos;
+
             if (IsBusy)
                 return;
 
