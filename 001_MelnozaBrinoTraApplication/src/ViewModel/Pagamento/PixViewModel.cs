@@ -30,6 +30,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
 
         private IPagamentoServices _pagamentoServices;
 
+        private Task _resolverServicosTask;
+
         private PagamentoPixDTO _pixResponse;
         private PagamentoPixDTO PixResponse
         {
@@ -271,7 +273,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
             bool horaMarcada,
             bool reagendamento)
         {
-            Task.Run(() =>
+            _resolverServicosTask = Task.Run(() =>
             {
                 _device = IoCContainer.Container.Resolve<IDevice>();
                 NavigationService = IoCContainer.Container.Resolve<INavigationService>();
@@ -299,7 +301,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
             string dataEmissao
             )
         {
-            Task.Run(() =>
+            _resolverServicosTask = Task.Run(() =>
             {
                 _device = IoCContainer.Container.Resolve<IDevice>();
                 NavigationService = IoCContainer.Container.Resolve<INavigationService>();
@@ -327,6 +329,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
 
             try
             {
+                await _resolverServicosTask;
+
                 PhotoPix = "img_pix.png";
 
                 if (GlobalResources.Current.Usuario.funcionalidade.exibirQrCodePagamento != null)
@@ -488,7 +492,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
             }
             catch(Exception e )
             {
-                throw e;
+                await DisplayAlertAsync("Atenção!", e.Message, "OK");
             }
             finally
             {
