@@ -181,6 +181,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                 _recargaServices = IoCContainer.Container.Resolve<IRecargaServices>();
                 _cartaoServices = IoCContainer.Container.Resolve<ICartaoServices>();
                 _keyboardHelper = IoCContainer.Container.Resolve<IKeyboardHelper>();
+                _device = IoCContainer.Container.Resolve<IDevice>();
             });
             IdRestricao = id;
             Descricao = nome;
@@ -335,6 +336,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
             if (IsBusy)
                 return;
 
+            Busy();
             try
             {
                 if (await DisplayQuestionAsync("Atenção!", "Tem certeza que você deseja bloquear o cartão " + Cartao.CartaoId.ToString() + " selecionado?"))
@@ -366,7 +368,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                                 await NavigationService.PushAsync(new MenuCartaoViewModel());
                             });
                         }
-                        else if (result.codigo == 500)
+                        else if (result.codigo >= 400)
                         {
                             await DisplayAlertAsync("Atenção!", result.mensagem, "OK");
                         }
@@ -392,6 +394,10 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                 {
                     await DisplayAlertAsync("Atenção!", appEx.Message, "OK");
                 });
+            }
+            finally
+            {
+                NotBusy();
             }
         }
     }
