@@ -46,6 +46,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
         private bool _haInfoAdicional;
 
         private SalvarPedidoDTO _pedidoRecarga;
+        private bool _valorAcimaMaximo;
 
         private ICommand _valorCommand;
         private ICommand _comprarCommand;
@@ -244,7 +245,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                 _recargaServices = IoCContainer.Container.Resolve<IRecargaServices>();
                 _pagamentoServices = IoCContainer.Container.Resolve<IPagamentoServices>();
                 _taxaServices = IoCContainer.Container.Resolve<ITaxaServices>();
-            });
+            }).Wait();
 
             Cartao = cartao;
         }
@@ -296,7 +297,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
 
         private void CarregarFormasPagamento()
         {
-            FormasPagamento = new ObservableCollection<FormasPagamentoDTO>(GlobalResources.Current.Usuario?.funcionalidade?.recarga?.formasPagamento);
+            FormasPagamento = new ObservableCollection<FormasPagamentoDTO>(GlobalResources.Current.Usuario?.funcionalidade?.recarga?.formasPagamento ?? Enumerable.Empty<FormasPagamentoDTO>());
 
             if (FormasPagamento.Count == 1) FormaPagamento = FormasPagamento[0];
 
@@ -512,7 +513,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                 {
                     _pedidoRecarga = await SolicitarPedidoRecarga();
 
-                    if (_pedidoRecarga == null)
+                    if (_pedidoRecarga == null && !_valorAcimaMaximo)
                     {
                         DisplayErrorAlert("Atenção!", "Não foi possível criar o pedido. Tente novamente.");
                     }
@@ -546,6 +547,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
         {
             try
             {
+                _valorAcimaMaximo = false;
 
                 var cmm = await _recargaServices.CMMMaximo(GlobalResources.Current.Usuario.funcionalidade.recarga.host, GlobalResources.Current.Praca.RawDescriptografado, Cartao.AreaPermiteRecarga.TipoCartaoId, Cartao.CartaoId);
                 if (cmm.Codigo == 210 || cmm.Codigo == 211)
@@ -567,6 +569,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                                 base.DisplayErrorAlert("Atenção", $"O valor máximo permitido para compra é R${cmm.CMMResult}\nTente fazer uma compra de até no máximo esse valor.");
                             });
 
+                            _valorAcimaMaximo = true;
                             return null;
                         }
                     }
