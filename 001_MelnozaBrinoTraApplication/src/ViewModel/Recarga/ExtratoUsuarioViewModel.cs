@@ -26,11 +26,12 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
         protected IRecargaServices _recargaServices;
         protected IKeyboardHelper _keyboardHelper;
         private IUsuarioServices _usuarioServices;
+        private Task _resolucaoServicos;
 
         public ExtratoUsuarioViewModel()
         {
             Title = "Extrato do Usuário";
-            Task.Run(() =>
+            _resolucaoServicos = Task.Run(() =>
             {
                 this.NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                 _recargaServices = IoCContainer.Container.Resolve<IRecargaServices>();
@@ -244,6 +245,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
         {
             try
             {
+                await _resolucaoServicos;
 
                 var usu = await _usuarioServices.ConsultarUsuPeloUss(GlobalResources.Current.Praca.host, GlobalResources.Current.Praca.RawDescriptografado, Int32.Parse(GlobalResources.Current.Usuario.usuarioId));
 
