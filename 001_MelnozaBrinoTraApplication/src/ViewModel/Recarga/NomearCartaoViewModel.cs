@@ -61,7 +61,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                 this.NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                 _recargaServices = IoCContainer.Container.Resolve<IRecargaServices>();
                 _cartaoServices = IoCContainer.Container.Resolve<ICartaoServices>();
-            });
+            }).Wait();
             _cartoesViewModel = cartoesViewModel;
             Cartao = cartao;
             NomeCartao = Cartao.Nome;
