@@ -25,6 +25,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
         protected ITaxaServices _taxaServices;
 
 		private SalvarPedidoDTO _pedido;
+		private bool _alertaExibido;
 
 		ObservableCollection<FormasPagamentoDTO> _formaPagamento { get; set; }
         public ObservableCollection<FormasPagamentoDTO> FormasPagamento 
@@ -320,7 +321,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
 
         private void CarregarFormasPagamento()
         {
-			FormasPagamento = new ObservableCollection<FormasPagamentoDTO>(GlobalResources.Current.Usuario?.funcionalidade?.recarga?.formasPagamento);
+			var formas = GlobalResources.Current.Usuario?.funcionalidade?.recarga?.formasPagamento;
+			FormasPagamento = formas != null ? new ObservableCollection<FormasPagamentoDTO>(formas) : new ObservableCollection<FormasPagamentoDTO>();
 
             if (FormasPagamento.Count == 1)
             {
@@ -367,7 +369,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                 {
                     _pedido = await SolicitarPedido();
                     
-					if (_pedido == null)
+					if (_pedido == null && !_alertaExibido)
 					{
 						DisplayErrorAlert ("Atenção!", "Não foi possível criar o pedido. Tente novamente.");							
 					}
@@ -393,12 +395,14 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
         {
             try
             {
+                _alertaExibido = false;
                 int UsuarioId = int.Parse(Cartao.UsuarioId);
 
                 SolicitarBloqueioCartaoDTO resultado = await _recargaServices.SolicitarBloqueioCartao(GlobalResources.Current.Usuario.funcionalidade.recarga.host, GlobalResources.Current.Praca.RawDescriptografado, UsuarioId, int.Parse(GlobalResources.Current.Usuario.usuarioId), Cartao.CartaoId, IdRestricao, Descricao, Valor, ValorTaxa, OperacaoTaxa, FormaPagamento.id);
 
                 if (resultado.codigo == 400 && resultado.mensagem.Contains("existe um pedido"))
                 {
+                    _alertaExibido = true;
                     String[] msg = resultado.mensagem.Split(':');
                     String protocolo = msg[2];
                     String statusPedido = msg[4];
@@ -444,6 +448,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                 }
                 else if (resultado.codigo == 500)
                 {
+                    _alertaExibido = true;
                     await DisplayAlertAsync("Atenção!", resultado.mensagem, "OK");
 
                 }
