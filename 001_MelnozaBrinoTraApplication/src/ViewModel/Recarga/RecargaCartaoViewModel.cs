@@ -16,13 +16,14 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
     public class RecargaCartaoViewModel: NavigationViewModel, INotifyPropertyChanged
     {
         private IDevice _deviceInstance;
+        private readonly Task _resolveTask;
         private IDevice _device { get => _deviceInstance; set { if (Equals(_deviceInstance, value)) return; _deviceInstance = value; OnPropertyChanged(nameof(_device)); } }
         #region Construtor
 
         public RecargaCartaoViewModel()
         {            
             Title = "Recarga de cartão";
-            Task.Run(() =>
+            _resolveTask = Task.Run(() =>
             {
                 NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                 _device = IoCContainer.Container.Resolve<IDevice>();
@@ -32,6 +33,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
         #endregion
         public void MinimizeApp()
         {            
+            _resolveTask.Wait();
             _device.MinimizeApp();
         }
         #region Command Meus Cartões
@@ -46,10 +48,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
             {
                 Busy();
 
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await NavigationService.PushAsync(new CartoesViewModel());
-                });
+                await _resolveTask;
+                await NavigationService.PushAsync(new CartoesViewModel());
 
                 NotBusy();
             }
@@ -77,10 +77,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
             {
                 Busy();
 
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await NavigationService.PushAsync(new ExtratoRecargaViewModel());
-                });
+                await _resolveTask;
+                await NavigationService.PushAsync(new ExtratoRecargaViewModel());
 
                 NotBusy();
             }
