@@ -369,7 +369,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
 
                 Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
                 {
-                    _keyboardHelper.HideKeyboard();
+                    _keyboardHelper?.HideKeyboard();
                 });
 
                 HideLoading();
@@ -457,6 +457,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
 
             try
             {
+                Busy();
                 Boolean continuar = await DisplayQuestionAsync("Atenção!", "Após a criaçao do pedido, aguarde o atendimendo pelo backoffice. Deseja Continuar?");
                 if (continuar)
                 {
@@ -526,6 +527,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                         HideLoading();
                     }
                 }
+                NotBusy();
 
             }
             catch (AppException ex)
