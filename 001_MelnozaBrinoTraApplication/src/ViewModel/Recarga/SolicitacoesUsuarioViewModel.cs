@@ -41,6 +41,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
         private StatusPrimeiraViaDTO _statusPrimeiraVia;
         private ObservableCollection<FormasPagamentoDTO> _formasPagamento;
         private IntegradorPagamentoEnum _integrador;
+        private Task _resolucaoServicos;
 
         private IDevice _device
         {
@@ -190,7 +191,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
         {
             Title = "Solicitações do Usuário";
 
-            Task.Run(() =>
+            _resolucaoServicos = Task.Run(() =>
             {
                 NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                 _recargaServices = IoCContainer.Container.Resolve<IRecargaServices>();
@@ -214,6 +215,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
 
             try
             {
+                await _resolucaoServicos;
                 ShowLoading("Carregando...");
                 Busy();
                 SetHasRecords();
@@ -338,7 +340,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                 Busy();
                 SetHasRecords();
 
-                var filtro = obj?.ToString();
+                var filtro = obj?.ToString() ?? string.Empty;
 
                 await FiltrarPedidos(filtro);
 
@@ -403,6 +405,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                 Refreshing();
 
                 await CarregarPedidos(true);
+                await FiltrarPedidos(Filtro ?? string.Empty);
 
                 NotRefreshing();
                 SetHasRecords();
@@ -460,8 +463,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                             StatusPrimeiraVia = null;
                             HideLoading();
                         }
-                        HideLoading();
                     }
+                    HideLoading();
 
                     if (StatusPrimeiraVia != null)
                     {
@@ -473,7 +476,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                 }
                 else if (Pedido.Status.Equals(StatusPedidoRecargaEnum.AguardandoPagamento.Descricao))
                 {
-                    FormasPagamento = new ObservableCollection<FormasPagamentoDTO>(GlobalResources.Current.Usuario?.funcionalidade?.recarga?.formasPagamento);
+                    FormasPagamento = new ObservableCollection<FormasPagamentoDTO>(GlobalResources.Current.Usuario?.funcionalidade?.recarga?.formasPagamento ?? Enumerable.Empty<FormasPagamentoDTO>());
 
                     var formaPagamento = FormaPagamentoEnum.GetEnumDescricao(Pedido.charging.FirstOrDefault().formaPagamento);
 
