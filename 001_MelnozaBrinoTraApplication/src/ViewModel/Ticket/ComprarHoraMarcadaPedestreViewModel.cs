@@ -285,6 +285,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                 ShowLoading("Carregando...");
                 Busy();
 
+                await this.PreencherCarrinhoCompra();
+
                 await this.NavigationService.PushAsync(new ResumoHoraMarcadaPedestreViewModel(DataHoraViagem, Trecho, Pedestres, ValorCompra, ValorTaxa, ValorTotal));
             }
             catch (AppException e)
