@@ -24,6 +24,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
 
         protected ITicketServices _ticketServices;
         protected ICadastrosOperacionaisService _cadastrosOperacionaisService;
+        private readonly Task _servicosResolvidos;
 
         private DateTime _dataHoraViagem;
         public DateTime DataHoraViagem
@@ -375,7 +376,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
             Vagas = vagas;
             TituloBotaoConfirmar = "Confirmar";
 
-            Task.Run(() =>
+            _servicosResolvidos = Task.Run(() =>
             {
                 NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                 _ticketServices = IoCContainer.Container.Resolve<ITicketServices>();
@@ -394,6 +395,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                 ShowLoading("Carregando...");
                 Busy();
 
+                await _servicosResolvidos;
                 await CarregarMarcas();
 
                 HideLoading();
@@ -409,6 +411,11 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                     await DisplayAlertAsync("Atenção!", ex.Message, "OK");
                     await NavigationService.PopAsync();
                 });
+            }
+            finally
+            {
+                HideLoading();
+                NotBusy();
             }
         }
 
@@ -646,10 +653,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                 {
                     if (SelecaoCompleta)
                     {
-                        Device.BeginInvokeOnMainThread(async () =>
-                        {
-                            await DisplayQuestionAsync("Atenção!", "As informações da compra serão atualizadas, continuar?");
-                        });
+                        if (!await DisplayQuestionAsync("Atenção!", "As informações da compra serão atualizadas, continuar?"))
+                            return;
                     }
                     CarregarVeiculo();
                     await CarregarProduto();
