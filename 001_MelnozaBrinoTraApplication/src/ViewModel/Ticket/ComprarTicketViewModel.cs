@@ -296,7 +296,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                 _ticketServices = IoCContainer.Container.Resolve<ITicketServices>();
                 _taxaServices = IoCContainer.Container.Resolve<ITaxaServices>();
 
-            });
+            }).Wait();
            
             LinhaTarifa = linhaTarifa;
             Quantidade = 1;
@@ -400,9 +400,9 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                 }
                 else if (LinhaTarifa.rates[0].rate != 0)
                 {
-                    TaxaCalculadaDTO taxa = await _taxaServices.CalcularTaxaTicketPorPagamento(GlobalResources.Current.Usuario.funcionalidade.recarga.host, GlobalResources.Current.Praca.RawDescriptografado, Quantidade, LinhaTarifa.rates[0].rate, LinhaTarifa.Tarifa.cardType.id, formaPagamentoId);
+                    TaxaCalculadaDTO taxa = await _taxaServices.CalcularTaxaTicketPorPagamento(GlobalResources.Current.Usuario.funcionalidade.recarga.host, GlobalResources.Current.Praca.RawDescriptografado, Quantidade, LinhaTarifa.rates[0].rate, LinhaTarifa.rates[0].cardType.id, formaPagamentoId);
                     if (taxa.detalhes.Count == 0)
-                        taxa = await _taxaServices.CalcularTaxaTicket(GlobalResources.Current.Usuario.funcionalidade.recarga.host, GlobalResources.Current.Praca.RawDescriptografado, Quantidade, LinhaTarifa.Tarifa.rate, LinhaTarifa.Tarifa.cardType.id);
+                        taxa = await _taxaServices.CalcularTaxaTicket(GlobalResources.Current.Usuario.funcionalidade.recarga.host, GlobalResources.Current.Praca.RawDescriptografado, Quantidade, LinhaTarifa.rates[0].rate, LinhaTarifa.rates[0].cardType.id);
                     Taxas = new ObservableCollection<DetalheTaxaDTO>(taxa.detalhes);
 
                     ValorComTaxa = Valor > 0 ? Valor + taxa.valorTaxa : 0;
