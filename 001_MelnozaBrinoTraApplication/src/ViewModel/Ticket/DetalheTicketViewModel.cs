@@ -17,6 +17,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
     {
         protected ITicketServices _ticketServices;
 
+        private readonly Task _resolucaoServicos;
+
         PedidoTicketBarcasDTO _pedidoTicket;
         public PedidoTicketBarcasDTO PedidoTicket
         {
@@ -197,7 +199,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
 
             Title = "Detalhe do Ticket";
 
-            Task.Run(() =>
+            _resolucaoServicos = Task.Run(() =>
             {
                 NavigationService = Autofac.ResolutionExtensions.Resolve<Infra.Application.Navigation.INavigationService>(IoCContainer.Container);
                 _ticketServices = Autofac.ResolutionExtensions.Resolve<ITicketServices>(IoCContainer.Container);
@@ -209,6 +211,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
 
         public async Task Inicializar()
         {
+            await _resolucaoServicos;
+
             if (IsBusy)
                 return;
 
