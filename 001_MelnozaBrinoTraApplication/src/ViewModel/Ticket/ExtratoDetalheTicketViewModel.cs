@@ -15,6 +15,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
     {
         protected ITicketServices _ticketServices;
 
+        private readonly Task _resolucaoServicos;
+
         PedidoTicketBarcasDTO _pedidoTicket;
         public PedidoTicketBarcasDTO PedidoTicket
         {
@@ -124,7 +126,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
         {
             Title = "Extrato - Detalhe";
 
-            Task.Run(() =>
+            _resolucaoServicos = Task.Run(() =>
             {
                 NavigationService = Autofac.ResolutionExtensions.Resolve<Infra.Application.Navigation.INavigationService>(IoCContainer.Container);
                 _ticketServices = Autofac.ResolutionExtensions.Resolve<ITicketServices>(IoCContainer.Container);
@@ -134,6 +136,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
 
         public async Task Inicializar()
         {
+            await _resolucaoServicos;
+
             if (IsBusy)
                 return;
 
@@ -159,6 +163,14 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
 
                 Device.BeginInvokeOnMainThread(async () => { await DisplayAlertAsync("Atenção!", ex.Message, "OK"); await NavigationService.PopAsync(); });
             }
+            catch (Exception)
+            {
+                HideLoading();
+
+                NotBusy();
+
+                throw;
+            }
         }
 
         private async Task CarregarPedidoTicket()
@@ -172,7 +184,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                     this._itemExtrato.ticketId);
                 this.Viagem = this.PedidoTicket.trip.FirstOrDefault();
                 this.DataHoraEmbarque = this.Viagem.tripTime.UTCToLocalTime();
-                this.DataHoraValidade = this.PedidoTicket.ItemPedidoTicket.ticketExpirationDate.Value.UTCToLocalTime();
+                if (this.PedidoTicket.ItemPedidoTicket.ticketExpirationDate.HasValue)
+                    this.DataHoraValidade = this.PedidoTicket.ItemPedidoTicket.ticketExpirationDate.Value.UTCToLocalTime();
             }
             catch (Exception ex)
             {
