@@ -58,6 +58,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
 
         protected IKeyboardHelper _keyboardHelper;
 
+        private readonly Task _servicosResolvidos;
+
         private IEnumerable<ItemExtratoTicketDTO> _extratoBruto;
 
         private ObservableCollection<ItemExtratoTicketDTO> _extrato;
@@ -321,7 +323,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
 
 
 
-			Task.Run(() =>
+			_servicosResolvidos = Task.Run(() =>
 
 				{
 
@@ -365,6 +367,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
 
         public async Task Inicializar()
         {
+            await _servicosResolvidos;
+
             if (IsBusy)
             {
                 return;
@@ -393,6 +397,12 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                     await DisplayAlertAsync("Atenção!", e.Message, "OK");
                     await NavigationService.PopAsync();
                 });
+            }
+            catch (Exception)
+            {
+                HideLoading();
+                NotBusy();
+                throw;
             }
         }
 
@@ -574,6 +584,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                 Refreshing();
 
                 await CarregarExtratoTickets(true);
+                await FiltrarExtrato(Filtro ?? string.Empty);
 
                 NotRefreshing();
 
