@@ -19,11 +19,12 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
     {        
         protected ITicketServices _ticketServices;
         protected IKeyboardHelper _keyboardHelper;
+        private readonly Task _servicosResolvidos;
 
         public LinhasTarifasViewModel()
         {
             Title = "Comprar Tickets";
-            Task.Run(() =>
+            _servicosResolvidos = Task.Run(() =>
             {
                 NavigationService = IoC.Container.Resolve<INavigationService>();
                 _ticketServices = IoC.Container.Resolve<ITicketServices>();
@@ -40,6 +41,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
         }
 
         private System.Collections.ObjectModel.ObservableCollection<LinhaTarifaDTO> _linhasTarifas;
+        private System.Collections.ObjectModel.ObservableCollection<LinhaTarifaDTO> _linhasTarifasCompletas;
         public System.Collections.ObjectModel.ObservableCollection<LinhaTarifaDTO> LinhasTarifas
         {
             get
@@ -168,6 +170,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
 
         public async Task Inicializar()
         {
+            await _servicosResolvidos;
+
             try
             {
                 if (IsBusy) return;
@@ -205,6 +209,13 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                     await NavigationService.PopAsync();
                 });
             }
+            catch (System.Exception)
+            {
+                HideLoading();
+                NotBusy();
+                SetHasRecords();
+                throw;
+            }
         }     
         
         private async Task CarregarLinhasTarifas()
@@ -216,6 +227,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                 null);
 
             this.LinhasTarifas = new System.Collections.ObjectModel.ObservableCollection<LinhaTarifaDTO>(result);
+            _linhasTarifasCompletas = this.LinhasTarifas;
         }
 
         private async Task CarregarLinhasTarifasPorTipo(string linhas, string tipoId)
@@ -228,6 +240,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                 tipoId);
 
             LinhasTarifas = new System.Collections.ObjectModel.ObservableCollection<LinhaTarifaDTO>(result);
+            _linhasTarifasCompletas = LinhasTarifas;
         }
 
         private async Task SalvarLinhaFavorita()
@@ -420,8 +433,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
             {
                 await Task.Run(() =>
                 {
-                    var linhas = LinhasTarifas.Where(p => (p.line != null && p.line.code.ToLower().Contains(filtro.ToLower())) ||
-                                                          (p.line != null && p.line.description.ToLower().Contains(filtro.ToLower())));
+                    var linhas = (_linhasTarifasCompletas ?? LinhasTarifas).Where(p => (p.line != null && (p.line.code ?? string.Empty).ToLower().Contains((filtro ?? string.Empty).ToLower())) ||
+                                                          (p.line != null && (p.line.description ?? string.Empty).ToLower().Contains((filtro ?? string.Empty).ToLower())));
 
                     this.LinhasTarifas = new System.Collections.ObjectModel.ObservableCollection<LinhaTarifaDTO>(linhas);
                 });
