@@ -64,7 +64,11 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                                 Busy();
 
                                 Device.BeginInvokeOnMainThread(async () => {
-                                        await NavigationService.PopPopupAsync();
+                                        try {
+                                                await NavigationService.PopPopupAsync();
+                                        } catch (AppException ex) {
+                                                await base.DisplayAlertAsync("Atenção!", ex.Message, "OK");
+                                        }
                                 });
 
                                 NotBusy();
@@ -93,12 +97,17 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                                 Busy();
 
                                 Device.BeginInvokeOnMainThread(async () => {
+                                        try {
 
-                                        var vm = new TrechosHoraMarcadaViewModel();
-                                        vm.ParametrizarReagendamento(_pedidoTicket.IsHoraMarcadaVeiculo, _pedidoTicket.IsHoraMarcadaPedestre, _pedidoTicket, _itensPedido);
+                                                var vm = new TrechosHoraMarcadaViewModel();
+                                                vm.ParametrizarReagendamento(_pedidoTicket.IsHoraMarcadaVeiculo, _pedidoTicket.IsHoraMarcadaPedestre, _pedidoTicket, _itensPedido);
 
-                                        await NavigationService.PopPopupAsync();
-                                        await NavigationService.PushAsync(vm);
+                                                await NavigationService.PopPopupAsync();
+                                                await NavigationService.PushAsync(vm);
+                                        } catch (AppException ex) {
+                                                HideLoading();
+                                                await base.DisplayAlertAsync("Atenção!", ex.Message, "OK");
+                                        }
                                 });
                         
                                 NotBusy();
