@@ -152,9 +152,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                         ValorTaxa = valorTaxa;
                         Valortotal = valortotal;
 
-                        Task.Run(() => {
-                                NavigationService = IoCContainer.Container.Resolve<INavigationService>();
-                        });
+                        NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                 }
 
                 public async Task Inicializar()
