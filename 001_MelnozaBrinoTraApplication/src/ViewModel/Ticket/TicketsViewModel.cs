@@ -53,7 +53,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                 this.NavigationService = IoCContainer.Container.Resolve<INavigationService>();
 
                 this._device = IoCContainer.Container.Resolve<IDevice>();
-            });
+            }).Wait();
         }
 
         public void MinimizeApp()
@@ -245,6 +245,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
             catch (AppException ex)
             {
                 this.NotBusy();
+                this.HideLoading();
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     await this.DisplayAlertAsync("Atenção!", ex.Message, "OK");
