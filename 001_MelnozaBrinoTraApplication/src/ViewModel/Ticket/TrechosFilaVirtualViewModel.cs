@@ -5,6 +5,7 @@ using Melnoza.BrinoTra.Infra.Navigation.ViewModel;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Linq;
@@ -173,7 +174,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                 this.ShowLoading("Carregando...");
                 this.Busy();
 
-                DateTime dataViagem = Convert.ToDateTime(DataViagem.ToString("dd/MM/yyyy") + " " + Tickets.FirstOrDefault() + ":00");
+                DateTime dataViagem = DateTime.ParseExact(DataViagem.ToString("dd/MM/yyyy") + " " + Tickets.FirstOrDefault() + ":00", "dd/MM/yyyy HH:mm:ss", CultureInfo.CurrentCulture);
 
                 Device.BeginInvokeOnMainThread(async () =>
                 {
