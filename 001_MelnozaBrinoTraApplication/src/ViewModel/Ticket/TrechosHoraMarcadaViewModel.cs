@@ -206,9 +206,11 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
 
         #endregion
 
+        private readonly Task _resolverServicos;
+
         public TrechosHoraMarcadaViewModel()
         {
-            Task.Run(() =>
+            _resolverServicos = Task.Run(() =>
             {
                 NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                 _ticketServices = IoCContainer.Container.Resolve<ITicketServices>();
@@ -263,6 +265,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                 ShowLoading("Carregando...");
                 Busy();
 
+                await _resolverServicos;
                 await CarregarTrechos();
                 // The calendar must be loaded before any search. CarregarViagens filters
                 // departures against DatasReagendamento when rescheduling.
