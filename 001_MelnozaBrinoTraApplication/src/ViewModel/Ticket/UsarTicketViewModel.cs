@@ -288,6 +288,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
 
         private int _tempoGerarTicketNFC;
 
+        private Task _servicosResolvidos;
+
         private bool processandoUsoTicket;
         private bool _processandoUsoTicket
         {
@@ -308,7 +310,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
         {
             Title = "Meus Tickets";
 
-            Task.Run(() =>
+            _servicosResolvidos = Task.Run(() =>
             {
                 NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                 _ticketServices = IoCContainer.Container.Resolve<ITicketServices>(); 
@@ -338,6 +340,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
             try
             {
                 Busy();
+                await _servicosResolvidos;
                 
                 if (PedidoTicket.IsBarcas == false)
                 {
@@ -353,7 +356,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
 
                 NotBusy();
             }
-            catch (AppException ex)
+            catch (Exception ex)
             {
                 NotBusy();
                 Device.BeginInvokeOnMainThread(async () =>
@@ -372,8 +375,10 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                 {
                     NFC_HCE_Habilitado = true;
 
-                    GlobalResources.Current.HCETicketUsed += async (object sender, EventArgs e) => await ProcessarTicketUsado();
-                    GlobalResources.Current.HCETicketRejected += async (object sender, EventArgs e) => await ProcessarTicketRejeitado();
+                    GlobalResources.Current.HCETicketUsed -= Current_HCETicketUsed;
+                    GlobalResources.Current.HCETicketUsed += Current_HCETicketUsed;
+                    GlobalResources.Current.HCETicketRejected -= Current_HCETicketRejected;
+                    GlobalResources.Current.HCETicketRejected += Current_HCETicketRejected;
                 }
             }
         }
@@ -455,8 +460,11 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                         _tempoGerarTicketNFC = 0;
                         _timerGerarTicketIniciado = false;
                         GlobalResources.Current.PodeGerarTicketNFC = false;
-                        StatusGerarTicketNFC = StatusGerarTicketNFCEnum.DESLIGADO;
-                        InstrucaoGerarNFC = INSTRUCAO_GERAR_NFC_DESLIGADO;
+                        if (StatusGerarTicketNFC == StatusGerarTicketNFCEnum.LIGADO)
+                        {
+                            StatusGerarTicketNFC = StatusGerarTicketNFCEnum.DESLIGADO;
+                            InstrucaoGerarNFC = INSTRUCAO_GERAR_NFC_DESLIGADO;
+                        }
                     }
                     else
                     {
@@ -504,7 +512,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                 {
                     var timeToShowOnUi = ContarTempo(Ticket.ExpirationDate);
 
-                    if (timeToShowOnUi.Hours == 0 && timeToShowOnUi.Minutes == 0 && timeToShowOnUi.Seconds == 0)
+                    if (timeToShowOnUi <= TimeSpan.Zero)
                     {
                         DisplayErrorAlert("Atenção!", "O prazo de utilização do Ticket expirou");
                         Device.BeginInvokeOnMainThread(async () => await NavigationService.PopAsync());
@@ -556,7 +564,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
 
                     var timeToShowOnUi = ContarTempo(Ticket.ValidadeTicketHoraMarcada.DataMaxima);
 
-                    if (timeToShowOnUi.Hours == 0 && timeToShowOnUi.Minutes == 0 && timeToShowOnUi.Seconds == 0)
+                    if (timeToShowOnUi <= TimeSpan.Zero)
                     {
                         DisplayErrorAlert("Atenção!", "O prazo de utilização do Ticket expirou");
                         Device.BeginInvokeOnMainThread(async () => await NavigationService.PopAsync());
@@ -575,7 +583,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
 
         private TimeSpan ContarTempo(DateTime ticketExpirationDate)
         {
-            _segundosValidadeGastos++;
+            _segundosValidadeGastos = (long)_validadeTicket.Subtract(ticketExpirationDate.Subtract(DateTime.UtcNow)).TotalSeconds;
 
             //Reduzir
             var timeToShowOnUi = _validadeTicket.Subtract(TimeSpan.FromSeconds(_segundosValidadeGastos));
