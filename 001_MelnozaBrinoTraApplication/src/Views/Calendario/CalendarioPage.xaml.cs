@@ -74,7 +74,7 @@ namespace Melnoza.BrinoTra.Application.Views.Calendario
                 var cellDate = ((CalendarDateCell)dayCell).Date;
                 if (cellDate.Kind == DateTimeKind.Utc)
                     cellDate = cellDate.UTCToLocalTime(CultureInfo.CurrentCulture);
-                if (cellDate.Date < DateTime.UtcNow.Date ||
+                if (cellDate.Date < DateTime.Now.Date ||
                     cellDate < ViewModel.DataMinima.Date ||
                     cellDate > ViewModel.DataMaxima.Date)
                 {
