@@ -102,10 +102,13 @@ namespace Melnoza.BrinoTra.Application.Views.Inicio
 
 		private async void Cartao_picker_novamente_SelectedIndexChanged(object sender, EventArgs e)
 		{
+			if (cartao_picker_novamente.SelectedItem == null)
+				return;
+
 			var strCartao = cartao_picker_novamente.SelectedItem.ToString();
 			var splitCartao = strCartao.Split('-');
 			var id = splitCartao[0]; // ID do cartão
-			var nome = splitCartao[1]; // Nome do cartão
+			var nome = splitCartao.Length > 1 ? splitCartao[1] : ""; // Nome do cartão
 
 			await Task.Run(async () =>
 			{
