@@ -53,6 +53,8 @@ namespace Melnoza.BrinoTra.Application.Views.Recarga
             grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
             grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(5, GridUnitType.Star) });
             grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
@@ -67,7 +69,7 @@ namespace Melnoza.BrinoTra.Application.Views.Recarga
             };
             Grid.SetRow(iconeStatus, 0);
             Grid.SetColumn(iconeStatus, 0);
-            Grid.SetRowSpan(iconeStatus, 3);
+            Grid.SetRowSpan(iconeStatus, 5);
             iconeStatus.SetBinding(CachedImage.SourceProperty, new Binding(".", converter: (IValueConverter)GetStaticResource("StatusCartaoIconConverter")));
             grid.Children.Add(iconeStatus);
 
@@ -92,7 +94,7 @@ namespace Melnoza.BrinoTra.Application.Views.Recarga
             };
             Grid.SetRow(seta, 0);
             Grid.SetColumn(seta, 3);
-            Grid.SetRowSpan(seta, 3);
+            Grid.SetRowSpan(seta, 5);
             grid.Children.Add(seta);
 
             var tipoLabel = new Label
