@@ -65,7 +65,7 @@ namespace Melnoza.BrinoTra.Application.Views.Recarga
 
         private void Entry_TextChanged(object sender, TextChangedEventArgs e)
         {  
-            if (e != null && e.OldTextValue != null && e.NewTextValue.ToUpper().Equals("R$ 0,0"))
+            if (e != null && e.OldTextValue != null && e.NewTextValue != null && e.NewTextValue.ToUpper().Equals("R$ 0,0"))
             {
                 var entry = (Entry)sender;
                 entry.Text = "R$ 0,00";
