@@ -91,7 +91,7 @@ namespace Melnoza.BrinoTra.Application.Views.Recarga
 
         private void txtSearch_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (e.NewTextValue == null)
+            if (string.IsNullOrEmpty(e.NewTextValue))
             {
                 if (ViewModel != null && ViewModel.FiltroCommand != null)
                     ViewModel.FiltroCommand.Execute("");
