@@ -22,6 +22,8 @@ public partial class MeusTicketsPage: SearchPage, IViewFor<MeusTicketsViewModel>
         RowDefinitions = {
           new RowDefinition { Height = GridLength.Auto },
           new RowDefinition { Height = GridLength.Auto },
+          new RowDefinition { Height = GridLength.Auto },
+          new RowDefinition { Height = GridLength.Auto },
           new RowDefinition { Height = GridLength.Auto }
         },
         ColumnDefinitions = {
