@@ -94,7 +94,7 @@ namespace Melnoza.BrinoTra.Application.Views.Ticket
                     VerticalOptions = LayoutOptions.Center,
                     HorizontalOptions = LayoutOptions.Center
                 };
-                Grid.SetRow(valueLabel, 4);
+                Grid.SetRow(valueLabel, 3);
                 Grid.SetColumn(valueLabel, 1);
                 valueLabel.SetBinding(Label.TextProperty, new Binding(".", converter: (IValueConverter)FindResource("MeusTicketsBarcasValorConverter"), stringFormat: "{0:C}"));
                 valueLabel.SetBinding(Label.TextColorProperty, new Binding(".", converter: (IValueConverter)FindResource("StatusItemPedidoTicketColorConverter")));
