@@ -24,7 +24,7 @@ namespace Melnoza.BrinoTra.Data.DB.SQLite
         {
             var taskCreateTable = Database.CreateTableAsync<TEntity>();
 
-            Task.Run(() => { taskCreateTable.Wait(); });
+            taskCreateTable.Wait();
         }
 
         public virtual async Task InsertAsync(TEntity entity)
