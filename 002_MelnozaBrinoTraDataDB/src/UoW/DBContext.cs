@@ -17,16 +17,19 @@ namespace Melnoza.BrinoTra.Data.DB.UoW
             _sqliteContext = context;
 
             _connection = _sqliteContext.GetConnection();
+            _connection.BeginTransaction();
         }
 
         public void DiscardChanges()
         {
             _connection.Rollback();
+            _connection.BeginTransaction();
         }
 
         public void SaveChanges()
         {
             _connection.Commit();
+            _connection.BeginTransaction();
         }
 
         protected virtual void Dispose(bool disposing)
