@@ -69,7 +69,7 @@ namespace Melnoza.BrinoTra.Data.LocalStorage.Repository
                 {
                     var list = await FindAllAsync();
                     var newList = list.ToList();
-                    var entityToRemove = list?.Where(c=> c.line.code == entity.line.code)?.FirstOrDefault();
+                    var entityToRemove = list?.Where(c=> c.UsuarioId == entity.UsuarioId && c.line.code == entity.line.code)?.FirstOrDefault();
                     newList.Remove(entityToRemove);
 
                     newList.Add(entity);
