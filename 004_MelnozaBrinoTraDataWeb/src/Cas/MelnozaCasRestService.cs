@@ -67,10 +67,10 @@ namespace Melnoza.BrinoTra.Data.Web.Cas
                 // RestException.
                 throw new AppException("Não foi possível completar a requisição. Por favor tente novamente.");
             }
-            catch (Exception)
+            catch (Exception ex) when (!(ex is AppException))
             {
-                // Every other failure, including RestException from login and JSON errors from
-                // deserialising, reaches the caller as InternetConnectionException.
+                // Every other failure except AppException, including RestException from login and
+                // JSON errors from deserialising, reaches the caller as InternetConnectionException.
                 throw new InternetConnectionException("Não foi possível completar a requisição. Por favor tente novamente.");
             }
         }
@@ -89,7 +89,7 @@ namespace Melnoza.BrinoTra.Data.Web.Cas
             {
                 throw new AppException("Não foi possível completar a requisição. Por favor tente novamente.");
             }
-            catch (Exception)
+            catch (Exception ex) when (!(ex is AppException))
             {
                 throw new InternetConnectionException("Não foi possível completar a requisição. Por favor tente novamente.");
             }
@@ -140,7 +140,7 @@ namespace Melnoza.BrinoTra.Data.Web.Cas
             {
                 throw new AppException("Não foi possível completar a requisição. Por favor tente novamente.");
             }
-            catch (Exception)
+            catch (Exception ex) when (!(ex is AppException))
             {
                 throw new InternetConnectionException("Não foi possível completar a requisição. Por favor tente novamente.");
             }
@@ -160,7 +160,7 @@ namespace Melnoza.BrinoTra.Data.Web.Cas
             {
                 throw new AppException("Não foi possível completar a requisição. Por favor tente novamente.");
             }
-            catch (Exception)
+            catch (Exception ex) when (!(ex is AppException))
             {
                 throw new InternetConnectionException("Não foi possível completar a requisição. Por favor tente novamente.");
             }
@@ -206,7 +206,7 @@ namespace Melnoza.BrinoTra.Data.Web.Cas
             {
                 throw new AppException("Não foi possível completar a requisição. Por favor tente novamente.");
             }
-            catch (Exception)
+            catch (Exception ex) when (!(ex is AppException))
             {
                 throw new InternetConnectionException("Não foi possível completar a requisição. Por favor tente novamente.");
             }
@@ -226,7 +226,7 @@ namespace Melnoza.BrinoTra.Data.Web.Cas
             {
                 throw new AppException("Não foi possível completar a requisição. Por favor tente novamente.");
             }
-            catch (Exception)
+            catch (Exception ex) when (!(ex is AppException))
             {
                 throw new InternetConnectionException("Não foi possível completar a requisição. Por favor tente novamente.");
             }
@@ -273,7 +273,7 @@ namespace Melnoza.BrinoTra.Data.Web.Cas
             {
                 throw new AppException("Não foi possível completar a requisição. Por favor tente novamente.");
             }
-            catch (Exception)
+            catch (Exception ex) when (!(ex is AppException))
             {
                 throw new InternetConnectionException("Não foi possível completar a requisição. Por favor tente novamente.");
             }
@@ -293,7 +293,7 @@ namespace Melnoza.BrinoTra.Data.Web.Cas
             {
                 throw new AppException("Não foi possível completar a requisição. Por favor tente novamente.");
             }
-            catch (Exception)
+            catch (Exception ex) when (!(ex is AppException))
             {
                 throw new InternetConnectionException("Não foi possível completar a requisição. Por favor tente novamente.");
             }
@@ -422,25 +422,26 @@ namespace Melnoza.BrinoTra.Data.Web.Cas
                     handler.CookieContainer.Add(new Uri(url), cookie);
                 }
 
-                HttpClient httpClient = new HttpClient(handler);
-
-                if (!string.IsNullOrEmpty(_jSession) && !string.IsNullOrWhiteSpace(_jSession))
+                using (HttpClient httpClient = new HttpClient(handler))
                 {
-                    httpClient.DefaultRequestHeaders.Add("Cookie", _jSession);
+                    if (!string.IsNullOrEmpty(_jSession) && !string.IsNullOrWhiteSpace(_jSession))
+                    {
+                        httpClient.DefaultRequestHeaders.Add("Cookie", _jSession);
+                    }
+
+                    var content = new FormUrlEncodedContent(parameters);
+
+                    var response = await httpClient.PostAsync(new Uri(url), content);
+
+                    // A successful login answers with a redirect, so 302 and 307 count as success
+                    // here. Any other non-2xx status throws with the response body as its message.
+                    if (!response.IsSuccessStatusCode && response.StatusCode != HttpStatusCode.Found && response.StatusCode != HttpStatusCode.RedirectKeepVerb)
+                    {
+                        throw new Exception(await response.Content.ReadAsStringAsync());
+                    }
+
+                    return response;
                 }
-
-                var content = new FormUrlEncodedContent(parameters);
-
-                var response = await httpClient.PostAsync(new Uri(url), content);
-
-                // A successful login answers with a redirect, so 302 and 307 count as success
-                // here. Any other non-2xx status throws with the response body as its message.
-                if (!response.IsSuccessStatusCode && response.StatusCode != HttpStatusCode.Found && response.StatusCode != HttpStatusCode.RedirectKeepVerb)
-                {
-                    throw new Exception(await response.Content.ReadAsStringAsync());
-                }
-
-                return response;
             }
             catch (Exception ex)
             {
@@ -528,18 +529,19 @@ namespace Melnoza.BrinoTra.Data.Web.Cas
                     UseCookies = true
                 };
 
-                var httpClient = new HttpClient(handler);
-
-                var response = await httpClient.SendAsync(httpRequestMessage);
-				
-                // With redirect on, redirects are followed before this check. A 302 only reaches
-                // here when redirects are off, and it is accepted rather than thrown.
-                if (!response.IsSuccessStatusCode && response.StatusCode != HttpStatusCode.Found)
+                using (var httpClient = new HttpClient(handler))
                 {
-                    throw new Exception(await response.Content.ReadAsStringAsync());
+                    var response = await httpClient.SendAsync(httpRequestMessage);
+
+                    // With redirect on, redirects are followed before this check. A 302 only reaches
+                    // here when redirects are off, and it is accepted rather than thrown.
+                    if (!response.IsSuccessStatusCode && response.StatusCode != HttpStatusCode.Found)
+                    {
+                        throw new Exception(await response.Content.ReadAsStringAsync());
+                    }
+
+                    return response;
                 }
-				
-                return response;
             }
             catch (Exception ex)
             {
@@ -576,15 +578,16 @@ namespace Melnoza.BrinoTra.Data.Web.Cas
                     CookieContainer = new CookieContainer()
                 };
 
-                var httpClient = new HttpClient(handler);
-
-                var response = await httpClient.SendAsync(httpRequestMessage);
-                if (!response.IsSuccessStatusCode && response.StatusCode != HttpStatusCode.Found)
+                using (var httpClient = new HttpClient(handler))
                 {
-                    throw new Exception(await response.Content.ReadAsStringAsync());
-                }
+                    var response = await httpClient.SendAsync(httpRequestMessage);
+                    if (!response.IsSuccessStatusCode && response.StatusCode != HttpStatusCode.Found)
+                    {
+                        throw new Exception(await response.Content.ReadAsStringAsync());
+                    }
 
-                return response;
+                    return response;
+                }
             }
             catch (Exception ex)
             {
@@ -613,19 +616,21 @@ namespace Melnoza.BrinoTra.Data.Web.Cas
                     CookieContainer = new CookieContainer()
                 };
 
-                HttpClient httpClient = new HttpClient(handler);
-                httpClient.DefaultRequestHeaders.Add("Cookie", cookie);
-
-                StringContent content = new StringContent(jsonParameters, Encoding.UTF8, "application/json");
-
-                var response = await httpClient.PutAsync(new Uri(url), content);
-
-                if (!response.IsSuccessStatusCode && response.StatusCode != HttpStatusCode.Found && response.StatusCode != HttpStatusCode.RedirectKeepVerb)
+                using (HttpClient httpClient = new HttpClient(handler))
                 {
-                    throw new Exception(await response.Content.ReadAsStringAsync());
-                }
+                    httpClient.DefaultRequestHeaders.Add("Cookie", cookie);
 
-                return response;
+                    StringContent content = new StringContent(jsonParameters, Encoding.UTF8, "application/json");
+
+                    var response = await httpClient.PutAsync(new Uri(url), content);
+
+                    if (!response.IsSuccessStatusCode && response.StatusCode != HttpStatusCode.Found && response.StatusCode != HttpStatusCode.RedirectKeepVerb)
+                    {
+                        throw new Exception(await response.Content.ReadAsStringAsync());
+                    }
+
+                    return response;
+                }
             }
             catch (Exception ex)
             {
@@ -654,29 +659,32 @@ namespace Melnoza.BrinoTra.Data.Web.Cas
                     CookieContainer = new CookieContainer()
                 };
 
-                HttpClient httpClient = new HttpClient(handler);
-                httpClient.DefaultRequestHeaders.Add("Cookie", cookie);
-
-                StringContent content = new StringContent(jsonParameters, Encoding.UTF8, "application/json");
-
-                var response = await httpClient.PostAsync(new Uri(url), content);
-				
-				// A 302 answer to the POST is followed by hand, re-sending the same JSON body to
-				// the Location. A new content object is built because the one already sent may
-				// have been disposed by HttpClient.
-				if (!response.IsSuccessStatusCode && response.StatusCode == HttpStatusCode.Found)
-				{
-					string urlRedirect = response.Headers.Location.ToString();
-					content = new StringContent(jsonParameters, Encoding.UTF8, "application/json");
-					response = await httpClient.PostAsync(new Uri(urlRedirect), content);
-				}
-
-				if (!response.IsSuccessStatusCode && response.StatusCode != HttpStatusCode.Found && response.StatusCode != HttpStatusCode.RedirectKeepVerb)
+                using (HttpClient httpClient = new HttpClient(handler))
                 {
-                    string result = await response.Content.ReadAsStringAsync();
-                }
+                    httpClient.DefaultRequestHeaders.Add("Cookie", cookie);
 
-                return response;
+                    StringContent content = new StringContent(jsonParameters, Encoding.UTF8, "application/json");
+
+                    var response = await httpClient.PostAsync(new Uri(url), content);
+
+                    // A 302 answer to the POST is followed by hand, re-sending the same JSON body to
+                    // the Location. A new content object is built because the one already sent may
+                    // have been disposed by HttpClient.
+                    if (!response.IsSuccessStatusCode && response.StatusCode == HttpStatusCode.Found)
+                    {
+                        string urlRedirect = response.Headers.Location.ToString();
+                        content = new StringContent(jsonParameters, Encoding.UTF8, "application/json");
+                        response = await httpClient.PostAsync(new Uri(urlRedirect), content);
+                    }
+
+                    if (!response.IsSuccessStatusCode && response.StatusCode != HttpStatusCode.Found && response.StatusCode != HttpStatusCode.RedirectKeepVerb)
+                    {
+                        string result = await response.Content.ReadAsStringAsync();
+                        throw new Exception(result);
+                    }
+
+                    return response;
+                }
             }
             catch (Exception ex)
             {
