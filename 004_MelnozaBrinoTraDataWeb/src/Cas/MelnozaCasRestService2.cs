@@ -20,6 +20,7 @@ namespace Melnoza.BrinoTra.Data.Web.Cas
     public class MelnozaCasRestService2
     {
         private HttpClient _httpClient;
+        private bool _httpClientAutoRedirect;
 
         private String _username { get; set; }
         private String _password { get; set; }
@@ -33,20 +34,25 @@ namespace Melnoza.BrinoTra.Data.Web.Cas
         public MelnozaCasRestService2() { }
 
         /// <summary>
-        /// Builds the client once per instance and returns that same client afterwards. cookieJar
-        /// is used only when no client exists yet.
+        /// Builds the client when none exists or when autoRedirect differs from the current one,
+        /// and otherwise returns that same client. cookieJar is used only when a client is built.
         /// </summary>
         private System.Net.Http.HttpClient GetHttpClient(bool autoRedirect, CookieContainer cookieJar = null)
         {
-            if (_httpClient == null)
+            if (_httpClient == null || _httpClientAutoRedirect != autoRedirect)
             {
+                if (_httpClient != null)
+                {
+                    _httpClient.Dispose();
+                }
                 HttpClientHandler handler = new HttpClientHandler
                 {
-                    AllowAutoRedirect = true,
+                    AllowAutoRedirect = autoRedirect,
                     CookieContainer = cookieJar?? new CookieContainer()
                 };
 
                 _httpClient = new HttpClient(handler);
+                _httpClientAutoRedirect = autoRedirect;
 
                 return _httpClient;
             }
@@ -300,7 +306,7 @@ namespace Melnoza.BrinoTra.Data.Web.Cas
                 // A reply without Set-Cookie makes ToList throw here.
                 this._setCookie = httpResponse.Headers.Where(h => h.Key.Equals("Set-Cookie")).FirstOrDefault().Value.ToList().FirstOrDefault();
 
-                return httpResponse.Headers.Where(h => h.Key.Equals("Location")).FirstOrDefault().Value.ToString();
+                return httpResponse.Headers.Where(h => h.Key.Equals("Location")).FirstOrDefault().Value.FirstOrDefault();
             }
             catch (Exception ex)
             {
@@ -354,7 +360,7 @@ namespace Melnoza.BrinoTra.Data.Web.Cas
         /// <summary>
         /// Posts form fields. The JSESSIONID value, the text after the first '=' in the stored
         /// pair, goes into a cookie container handed to GetHttpClient. That container is used only
-        /// if the client has not been built yet.
+        /// if GetHttpClient builds a new client.
         /// </summary>
         private async System.Threading.Tasks.Task<HttpResponseMessage> PostAsync(String url, IDictionary<String, Object> parameters,bool redirect)
         {
@@ -380,10 +386,9 @@ namespace Melnoza.BrinoTra.Data.Web.Cas
                     message.Headers.Add("Cookie", this._jSession);
                 }
 
-                // SerializeObject on a string yields a quoted JSON string. The form text a=1&b=2
-                // is therefore sent as "a=1&b=2", quotes included, with type application/json.
-                Object json = JsonConvert.SerializeObject(uriString);
-                message.Content = new StringContent(json.ToString(), System.Text.Encoding.UTF8, "application/json");
+                // The form text a=1&b=2 is sent as the body with type
+                // application/x-www-form-urlencoded.
+                message.Content = new StringContent(uriString, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded");
 
                 HttpResponseMessage httpResponse = await GetHttpClient(redirect,container).SendAsync(message);
                 // 302 and 307 replies are returned, not thrown, so the caller can read Location.
@@ -483,6 +488,7 @@ namespace Melnoza.BrinoTra.Data.Web.Cas
                 };
 
                 _httpClient = new HttpClient(handler);
+                _httpClientAutoRedirect = true;
 
                 HttpResponseMessage httpResponse = await GetHttpClient(redirect).SendAsync(message);
                 if (!httpResponse.IsSuccessStatusCode && httpResponse.StatusCode != HttpStatusCode.Redirect && httpResponse.StatusCode != HttpStatusCode.RedirectKeepVerb)
@@ -499,7 +505,7 @@ namespace Melnoza.BrinoTra.Data.Web.Cas
 
         /// <summary>
         /// Joins pairs as key=value with '&amp;' in dictionary order, e.g.
-        /// username=u&amp;database=3. Values are written with ToString() and no escaping, and a
+        /// username=u&amp;database=3. Values are written with ToString() and UTF-8 URL-encoded, and a
         /// null value throws NullReferenceException.
         /// </summary>
         private String ConvertDictionaryToString(IDictionary<String, Object> parameters)
@@ -513,7 +519,7 @@ namespace Melnoza.BrinoTra.Data.Web.Cas
                 }
                 builder.Append(kv.Key);
                 builder.Append("=");
-                builder.Append(kv.Value.ToString());
+                builder.Append(HttpUtility.UrlEncode(kv.Value.ToString(), System.Text.Encoding.UTF8));
             }
             return builder.ToString();
         }
