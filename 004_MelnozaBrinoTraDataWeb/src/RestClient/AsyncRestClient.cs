@@ -34,6 +34,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestClient
         /// </summary>
         public void InitializeHttpClient()
         {
+            _httpClient?.Dispose();
             HttpClientHandler h = new HttpClientHandler();
 
             _httpClient = new HttpClient(h);
@@ -45,6 +46,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestClient
 
         public void InitializeHttpClient(IDictionary<string, string> defaultHeaders)
         {
+            _httpClient?.Dispose();
             HttpClientHandler h = new HttpClientHandler();
 
             _httpClient = new HttpClient(h);
@@ -57,6 +59,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestClient
 
         public void InitializeHttpClientwithToken(string token)
         {
+            _httpClient?.Dispose();
             HttpClientHandler h = new HttpClientHandler();
 
             _httpClient = new HttpClient(h);
@@ -70,6 +73,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestClient
 
         public void InitializeHttpClientwithAuthBasic(string usuario, string senha)
         {
+            _httpClient?.Dispose();
             HttpClientHandler h = new HttpClientHandler();
 
             _httpClient = new HttpClient(h);
@@ -87,6 +91,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestClient
 
         public void InitializeHttpClientBasicAuth(string authorisation)
         {
+            _httpClient?.Dispose();
             HttpClientHandler h = new HttpClientHandler();
 
             _httpClient = new HttpClient(h);
@@ -124,9 +129,12 @@ namespace Melnoza.BrinoTra.Data.Web.RestClient
                 request.Content = new StringContent(jsonContent, Encoding.UTF8, "application/json");
             }
 
-            // These headers go into the client's defaults rather than the request. They stay for
-            // later calls, and sending the same key again throws RestException.
-            SetRequestHeaders(requestHeaders);
+            // These headers go into this request only, so they do not carry over to later calls.
+            if (requestHeaders != null)
+            {
+                foreach (KeyValuePair<string, string> header in requestHeaders)
+                    request.Headers.Add(header.Key, header.Value);
+            }
 
             return request;
         }
@@ -241,6 +249,10 @@ namespace Melnoza.BrinoTra.Data.Web.RestClient
             {
                 throw new AppException("Não foi possível completar a requisição. Por favor tente novamente.");
             }
+            catch (AppException)
+            {
+                throw;
+            }
             catch (Exception)
             {
                 throw new InternetConnectionException("Não foi possível completar a requisição. Por favor tente novamente.");
@@ -261,7 +273,8 @@ namespace Melnoza.BrinoTra.Data.Web.RestClient
 
         protected override void DisposePrivateMembers()
         {
-            // Only the reference is dropped here.
+            // The client is disposed and the reference dropped here.
+            _httpClient?.Dispose();
             _httpClient = null;
             base.DisposePrivateMembers();
         }
