@@ -43,7 +43,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
                         // exception message.
                         if (result.Codigo == 400)
                         {
-                            throw new RestException(result.errors.FirstOrDefault().description);
+                            throw new RestException(result.errors?.FirstOrDefault()?.description ?? GenericErrorMessage);
                         }
                         else if (result.Codigo.Equals(200) || result.Codigo.Equals(201) || result.Codigo.Equals(202))
                         {
@@ -120,7 +120,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
                     {
                         if (result.Codigo == 400)
                         {
-                            throw new RestException(result.errors.FirstOrDefault().description);
+                            throw new RestException(result.errors?.FirstOrDefault()?.description ?? GenericErrorMessage);
                         }
                         else if (result.Codigo.Equals(200) || result.Codigo.Equals(201) || result.Codigo.Equals(202))
                         {
