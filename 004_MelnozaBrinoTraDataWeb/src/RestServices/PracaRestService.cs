@@ -32,7 +32,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
                     var response = await _client.SendAsync(method, url, Headers);
                     if (response == null) throw new RestException(GenericErrorMessage);
                     // A 400 reports the description of the first error the service returned.
-                    if (response.codigo == 400) throw new RestException(response.errors.FirstOrDefault().description);
+                    if (response.codigo == 400) throw new RestException(response.errors?.FirstOrDefault()?.description ?? GenericErrorMessage);
                     // Only 200, 201 and 202 pass. Any other code, besides the 400 handled above,
                     // becomes the generic error rather than the service's message.
                     if (response.codigo.Equals(200)) { }
@@ -67,7 +67,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
                     _client.InitializeHttpClient();
                     var response = await _client.SendAsync(method, url, Headers);
                     if (response == null) throw new RestException(GenericErrorMessage);
-                    if (response.codigo == 400) throw new RestException(response.errors.FirstOrDefault().description);
+                    if (response.codigo == 400) throw new RestException(response.errors?.FirstOrDefault()?.description ?? GenericErrorMessage);
                     if (response.codigo.Equals(200)) { }
                     else if (response.codigo.Equals(201)) { }
                     else if (response.codigo.Equals(202)) { }
