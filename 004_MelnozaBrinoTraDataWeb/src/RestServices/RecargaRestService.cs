@@ -218,7 +218,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
                     catId = categoriaCartao
                     ,
                     pedidoValor = valor,
-                    quantidade = 1
+                    quantidade = quantidade
                     ,
                     datAgendamento = dataAgendamento,
                     tipoPagamentoId = formaPagamento.Codigo
