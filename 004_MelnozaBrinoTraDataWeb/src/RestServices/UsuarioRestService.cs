@@ -709,6 +709,9 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
                     if (_resultado == null)
                         throw new RestException(MelnozaRestServices.GenericErrorMessage);
 
+                    if (_resultado.values.Count == 0)
+                        throw new RestException(MelnozaRestServices.NotFoundMessage);
+
                     // Only the first entry of values is read. Each FirstOrDefault call returns
                     // that same element.
                     EmailAdmDTO _email = new EmailAdmDTO
@@ -748,6 +751,9 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
 
                     if (_resultado == null)
                         throw new RestException(MelnozaRestServices.GenericErrorMessage);
+
+                    if (_resultado.values.Count == 0)
+                        throw new RestException(MelnozaRestServices.NotFoundMessage);
 
                     ConsultarSiteDTO _popUpSite = new ConsultarSiteDTO
                     {
