@@ -45,7 +45,7 @@ namespace Melnoza.BrinoTra.Domain.Services
                 }
                 IEnumerable<CartaoDTO> cartoes = await _cartaoRestService.ConsultarCartoes(urlBase, pracaSeguranca, usuarioId, numeroSerieCartao);
 
-                return await ProcessarCartoesUsuario(cartoes, tiposPermitidos, true, areaPrioritaria);
+                return await ProcessarCartoesUsuario(cartoes, tiposPermitidos, true, areaPrioritaria, usuarioId);
               
           
             }
@@ -56,7 +56,7 @@ namespace Melnoza.BrinoTra.Domain.Services
 
         }
 
-        private async Task<IEnumerable<CartaoDTO>> ProcessarCartoesUsuario(IEnumerable<CartaoDTO> cartoes,  ICollection<int> tiposPermitidos, bool permiteRecarga, bool areaPrioritaria)
+        private async Task<IEnumerable<CartaoDTO>> ProcessarCartoesUsuario(IEnumerable<CartaoDTO> cartoes,  ICollection<int> tiposPermitidos, bool permiteRecarga, bool areaPrioritaria, string usuarioId)
         {
             try
             {
@@ -65,7 +65,7 @@ namespace Melnoza.BrinoTra.Domain.Services
                 foreach (CartaoDTO cartao in cartoes)
                 {
                   IEnumerable<CartaoDTO>  cartoesRemotos = await _cartoesRepository.FindAllAsync();
-                    CartaoDTO cartaoCadastrado = cartoesRemotos?.LastOrDefault(c => c.NumeroSerieCartao == cartao.NumeroSerieCartao);
+                    CartaoDTO cartaoCadastrado = cartoesRemotos?.LastOrDefault(c => (c.UsuarioId == usuarioId || c.UsuarioId == cartao.UsuarioId) && c.NumeroSerieCartao == cartao.NumeroSerieCartao);
                     cartao.Nome = cartaoCadastrado?.Nome ?? "Insira o Nome";
 
                     ICollection<AreaDTO> areas = cartao.Areas;
@@ -236,7 +236,7 @@ namespace Melnoza.BrinoTra.Domain.Services
 
                 List<int> tiposPermitidosInt = tiposPermitidos.Select(c => c.id)?.ToList();
 
-                return await ProcessarCartoesUsuario(cartoes, tiposPermitidosInt, false, false);
+                return await ProcessarCartoesUsuario(cartoes, tiposPermitidosInt, false, false, usuarioId);
             }
             catch (Exception e)
             {
@@ -258,7 +258,7 @@ namespace Melnoza.BrinoTra.Domain.Services
 
                 List<int> tiposPermitidosInt = tiposPermitidos.Select(c => c.id)?.ToList();
 
-                return await ProcessarCartoesUsuario(cartoes, tiposPermitidosInt, false, false);
+                return await ProcessarCartoesUsuario(cartoes, tiposPermitidosInt, false, false, usuarioId);
             }
             catch (Exception e)
             {
@@ -277,7 +277,7 @@ namespace Melnoza.BrinoTra.Domain.Services
 
                 List<int> tiposPermitidosInt = tiposPermitidos.Select(c => c.id)?.ToList();
 
-                return await ProcessarCartoesUsuario(cartoes, tiposPermitidosInt, true, areaPrioritaria);
+                return await ProcessarCartoesUsuario(cartoes, tiposPermitidosInt, true, areaPrioritaria, usuarioId);
             }
             catch (Exception e)
             {
