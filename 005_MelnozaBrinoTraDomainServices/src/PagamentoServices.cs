@@ -196,7 +196,7 @@ namespace Melnoza.BrinoTra.Domain.Services
                 var mensagemErro = string.Empty;
                 if (!ValidarCamposRede(nome, cpf, email, telefone, numero, cep, bairro, cidade, estado, out mensagemErro))
                     throw new DomainValidationException(mensagemErro);
-                return await _pagamentoRestService.RedeAutorizarPagamentoDebito(urlBase, pracaSeguranca, pedidoId, pedidoIdCompl, tipoPedido.Codigo, valor, tipoPedido.Descricao + " - " + valor.ToString("C") + " - SI.GO - " + FormaPagamentoEnum.CartaoCredito.Descricao, creditCardNumber.Replace(" ", ""), expMonth, expYear, holderName, securityCode, nome, email, 4, "00", telefone, cpf.Replace(".", string.Empty).Replace("-", string.Empty), rua, numero, cep.Replace("-", string.Empty), bairro, cidade, estado, rua, numero, cep.Replace("-", string.Empty), bairro, cidade, estado, threeDSecureBrowserUserAgent, threeDSecureSuccessUrl, threeDSecureFailureUrl);
+                return await _pagamentoRestService.RedeAutorizarPagamentoDebito(urlBase, pracaSeguranca, pedidoId, pedidoIdCompl, tipoPedido.Codigo, valor, tipoPedido.Descricao + " - " + valor.ToString("C") + " - SI.GO - " + FormaPagamentoEnum.CartaoDebito.Descricao, creditCardNumber.Replace(" ", ""), expMonth, expYear, holderName, securityCode, nome, email, 4, ddd, telefone, cpf.Replace(".", string.Empty).Replace("-", string.Empty), rua, numero, cep.Replace("-", string.Empty), bairro, cidade, estado, rua, numero, cep.Replace("-", string.Empty), bairro, cidade, estado, threeDSecureBrowserUserAgent, threeDSecureSuccessUrl, threeDSecureFailureUrl);
             }
             catch (Exception ex)
             {
@@ -286,7 +286,7 @@ namespace Melnoza.BrinoTra.Domain.Services
                     || String.IsNullOrEmpty(holderName) || String.IsNullOrWhiteSpace(holderName)
                     || String.IsNullOrEmpty(securityCode) || String.IsNullOrWhiteSpace(securityCode))
                     throw new DomainValidationException("Informe os dados do cartão.");
-                return await _pagamentoRestService.CieloAutorizarPagamentoCartao(urlBase, pracaSeguranca, fpg, pedidoId.ToString(), pedidoIdCompl, tipoPedido, valor, string.Format("{0} - {1} - SI.GO - {2}", tipoPedido.Codigo, valor.ToString("C"), FormaPagamentoEnum.CartaoCredito.Descricao), creditCardNumber.Replace(" ", ""), expMonth, expYear, holderName, securityCode);
+                return await _pagamentoRestService.CieloAutorizarPagamentoCartao(urlBase, pracaSeguranca, fpg, pedidoId.ToString(), pedidoIdCompl, tipoPedido, valor, string.Format("{0} - {1} - SI.GO - {2}", tipoPedido.Descricao, valor.ToString("C"), FormaPagamentoEnum.CartaoCredito.Descricao), creditCardNumber.Replace(" ", ""), expMonth, expYear, holderName, securityCode);
             }
             catch (Exception ex)
             {
