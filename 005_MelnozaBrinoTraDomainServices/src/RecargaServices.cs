@@ -69,7 +69,7 @@ namespace Melnoza.BrinoTra.Domain.Services
 
                 foreach (var pedido in pedidosBruto)
                 {
-                    if (statusPedidos != null && statusPedidos.Count() > 0 && statusPedidos.Count(s => s.Alias.Equals(pedido.Status)) > 0)
+                    if (statusPedidos == null || statusPedidos.Count() <= 0 || statusPedidos.Count(s => s.Alias.Equals(pedido.Status)) > 0)
                     {
                         listaRetorno.Add(pedido);
                     }
