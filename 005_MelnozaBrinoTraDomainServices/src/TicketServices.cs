@@ -160,7 +160,7 @@ namespace Melnoza.BrinoTra.Domain.Services
                     pedido.IsHoraMarcadaVeiculo = pedido.isHoraMarcada && pedido.isVehicle;
                     pedido.IsHoraMarcadaPedestre = pedido.isHoraMarcada && !pedido.isVehicle;
                     pedido.IsReagendamentoHMVeiculo = pedido.isHoraMarcada && pedido.isVehicle && (pedido.status.ToUpper().Equals(StatusPedidoTicketEnum.Reagendado.CodigoIngles) || pedido.status.ToUpper().Equals(StatusPedidoTicketEnum.ReagendadoNovamente.CodigoIngles));
-                    pedido.IsHoraMarcadaPedestre = pedido.isHoraMarcada && !pedido.isVehicle && (pedido.status.ToUpper().Equals(StatusPedidoTicketEnum.Reagendado.CodigoIngles) || pedido.status.ToUpper().Equals(StatusPedidoTicketEnum.ReagendadoNovamente.CodigoIngles));
+                    pedido.IsHoraMarcadaPedestre = pedido.IsHoraMarcadaPedestre || pedido.isHoraMarcada && !pedido.isVehicle && (pedido.status.ToUpper().Equals(StatusPedidoTicketEnum.Reagendado.CodigoIngles) || pedido.status.ToUpper().Equals(StatusPedidoTicketEnum.ReagendadoNovamente.CodigoIngles));
 
                     //INDICADOR DE BARCAS OU ONIBUS
                     pedido.IsBarcas = pedido.IsHoraMarcadaVeiculo || pedido.IsHoraMarcadaPedestre || pedido.IsReagendamentoHMVeiculo || pedido.IsHoraMarcadaPedestre;
@@ -252,7 +252,7 @@ namespace Melnoza.BrinoTra.Domain.Services
                     pedido.IsHoraMarcadaVeiculo = pedido.isHoraMarcada && pedido.isVehicle;
                     pedido.IsHoraMarcadaPedestre = pedido.isHoraMarcada && !pedido.isVehicle;
                     pedido.IsReagendamentoHMVeiculo = pedido.isHoraMarcada && pedido.isVehicle && (pedido.status.ToUpper().Equals(StatusPedidoTicketEnum.Reagendado.CodigoIngles) || pedido.status.ToUpper().Equals(StatusPedidoTicketEnum.ReagendadoNovamente.CodigoIngles));
-                    pedido.IsHoraMarcadaPedestre = pedido.isHoraMarcada && !pedido.isVehicle && (pedido.status.ToUpper().Equals(StatusPedidoTicketEnum.Reagendado.CodigoIngles) || pedido.status.ToUpper().Equals(StatusPedidoTicketEnum.ReagendadoNovamente.CodigoIngles));
+                    pedido.IsHoraMarcadaPedestre = pedido.IsHoraMarcadaPedestre || pedido.isHoraMarcada && !pedido.isVehicle && (pedido.status.ToUpper().Equals(StatusPedidoTicketEnum.Reagendado.CodigoIngles) || pedido.status.ToUpper().Equals(StatusPedidoTicketEnum.ReagendadoNovamente.CodigoIngles));
 
                     //INDICADOR DE BARCAS OU ONIBUS
                     pedido.IsBarcas = pedido.IsHoraMarcadaVeiculo || pedido.IsHoraMarcadaPedestre || pedido.IsReagendamentoHMVeiculo || pedido.IsHoraMarcadaPedestre;
@@ -392,7 +392,7 @@ namespace Melnoza.BrinoTra.Domain.Services
 
                     if (apenasOnibus && ticket.IsBarcas || apenasBarcas && ticket.IsOnibus)
                     {
-                        break;
+                        continue;
                     }
                 }
 
@@ -747,7 +747,7 @@ namespace Melnoza.BrinoTra.Domain.Services
         /// </summary>
         public async Task<TimeSpan> ObterTempoExpiracaoTicket(TicketDTO ticket, CultureInfo culture)
         {
-            TimeSpan tempoExpiracao = ticket.ExpirationDate.TimeOfDay.Subtract(DateTime.UtcNow.TimeOfDay);
+            TimeSpan tempoExpiracao = ticket.ExpirationDate.Subtract(DateTime.UtcNow);
             return tempoExpiracao;
         }
 
@@ -756,7 +756,7 @@ namespace Melnoza.BrinoTra.Domain.Services
         /// </summary>
         public async Task<TimeSpan> ObterTempoExpiracaoTicketHoraMarcada(TicketDTO ticket, CultureInfo culture)
         {
-            TimeSpan tempoExpiracao = ticket.ValidadeTicketHoraMarcada.DataMaxima.TimeOfDay.Subtract(DateTime.UtcNow.TimeOfDay);
+            TimeSpan tempoExpiracao = ticket.ValidadeTicketHoraMarcada.DataMaxima.Subtract(DateTime.UtcNow);
             return tempoExpiracao;
         }
 
