@@ -96,7 +96,7 @@ namespace Melnoza.BrinoTra.Domain.Services
                     sb.AppendLine("Informe o E-mail");
                 }
 
-                if (!email.Contains("@") || !email.Contains("."))
+                if (email == null || !email.Contains("@") || !email.Contains("."))
                 {
                     sb.AppendLine("Informe um email válido");
                 }
@@ -181,7 +181,7 @@ namespace Melnoza.BrinoTra.Domain.Services
                     sb.AppendLine("Informe o E-mail");
                 }
 
-                if (!email.Contains("@") || !email.Contains("."))
+                if (email == null || !email.Contains("@") || !email.Contains("."))
                 {
                     sb.AppendLine("Informe um email válido");
                 }
@@ -269,7 +269,7 @@ namespace Melnoza.BrinoTra.Domain.Services
                     sb.AppendLine("Informe o E-mail");
                 }
 
-                if (!email.Contains("@") || !email.Contains("."))
+                if (email == null || !email.Contains("@") || !email.Contains("."))
                 {
                     sb.AppendLine("Informe um email válido");
                 }
