@@ -46,7 +46,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
 
                     if (response?.Codigo == 400)
                     {
-                        throw new RestException(response.errors.FirstOrDefault().description);
+                        throw new RestException(response.errors?.FirstOrDefault()?.description ?? MelnozaRestServices.GenericErrorMessage);
                     }
 
                     if (!response.Codigo.Equals(200) &&
@@ -86,7 +86,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
 
                     if (response?.Codigo == 400)
                     {
-                        throw new RestException(response.errors.FirstOrDefault().description);
+                        throw new RestException(response.errors?.FirstOrDefault()?.description ?? MelnozaRestServices.GenericErrorMessage);
                     }
 
                     if (!response.Codigo.Equals(200) &&
@@ -124,7 +124,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
 
                     if (response?.Codigo == 400)
                     {
-                        throw new RestException(response.errors.FirstOrDefault().description);
+                        throw new RestException(response.errors?.FirstOrDefault()?.description ?? MelnozaRestServices.GenericErrorMessage);
                     }
 
                     if (!response.Codigo.Equals(200) &&
@@ -171,7 +171,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
 
                     if (response?.codigo == 400)
                     {
-                        throw new RestException(response.errors.FirstOrDefault().description);
+                        throw new RestException(response.errors?.FirstOrDefault()?.description ?? MelnozaRestServices.GenericErrorMessage);
                     }
 
                     if (!response.codigo.Equals(200) &&
@@ -255,7 +255,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
 
                     if (response?.Codigo == 400)
                     {
-                        throw new RestException(response.erros.FirstOrDefault());
+                        throw new RestException(response.erros?.FirstOrDefault() ?? MelnozaRestServices.GenericErrorMessage);
                     }
 
                     if (!response.Codigo.Equals(200) &&
@@ -493,7 +493,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
 
                     if (response?.Codigo == 400)
                     {
-                        throw new RestException(response.errors.FirstOrDefault().description);
+                        throw new RestException(response.errors?.FirstOrDefault()?.description ?? MelnozaRestServices.GenericErrorMessage);
                     }
 
                     if (!response.Codigo.Equals(200) &&
@@ -595,7 +595,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
 
                     if (response?.codigo == 400)
                     {
-                        throw new RestException(response.errors.FirstOrDefault().description);
+                        throw new RestException(response.errors?.FirstOrDefault()?.description ?? MelnozaRestServices.GenericErrorMessage);
                     }
 
                     if (!response.codigo.Equals(200) &&
