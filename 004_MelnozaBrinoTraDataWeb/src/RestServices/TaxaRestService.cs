@@ -44,7 +44,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
                     // thrown instead of the generic message.
                     if (response.codigo == 400)
                     {
-                        throw new RestException(response.errors.FirstOrDefault().description);
+                        throw new RestException(response.errors?.FirstOrDefault()?.description ?? GenericErrorMessage);
                     }
 
                     // Only 200, 201 and 202 count as success; any other code gets the generic
