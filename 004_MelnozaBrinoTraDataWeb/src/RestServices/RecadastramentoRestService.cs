@@ -421,7 +421,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
                     if (!_result._success)
                     {
                         // Only the first error is inspected.
-                        if (_result.errors.FirstOrDefault() != null)
+                        if (_result.errors?.FirstOrDefault() != null)
                         {
                             // A first error whose source key contains "20101" is reported as a
                             // saved record with id 1. That record has no photo or documents, and
