@@ -37,6 +37,17 @@ namespace Melnoza.BrinoTra.Tests.Data
         }
 
         [Fact]
+        public async Task ErrorReplyWithoutErrorsGivesTheGenericError()
+        {
+            using (var server = new ReplyServer("{\"codigo\":400,\"errors\":[]}"))
+            {
+                var ex = await Assert.ThrowsAsync<RestException>(() => new PracaRestService().BuscarPraca(server.Url, "123", "device", 1));
+
+                Assert.Equal("Houve um problema, tente novamente.", ex.Message);
+            }
+        }
+
+        [Fact]
         public async Task BodyThatDoesNotParseGivesTheGenericError()
         {
             using (var server = new ReplyServer("<html>erro</html>"))
