@@ -174,6 +174,20 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
+        public void APedestrianBookingIsListedInMyTickets()
+        {
+            var (email, id) = NovoUsuario();
+            var p = PedidoHoraMarcada(id);
+            lock (Store.Gate) { p.isVehicle = false; p.plate = null; p.items.RemoveAt(0); }
+            using (var phone = Entrar(email))
+            {
+                phone.Run("tap Tickets");
+                phone.Run("tap \"Meus Tickets\"");
+                Assert.Contains("Hora Marcada Pedestre", phone.Screen());
+            }
+        }
+
+        [Fact]
         public void UsingABookingInsideItsWindowShowsTheTicketAndAfterItSaysItExpired()
         {
             var (email, id) = NovoUsuario();
