@@ -256,7 +256,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                 _device = IoCContainer.Container.Resolve<IDevice>();
 
                 _ticketServices = IoCContainer.Container.Resolve<ITicketServices>();
-            });
+            }).Wait();
 
             SearchBarIOS10OrMinorVisible = PlatformTools.CheckiOSSystemVersion(10, 3);
         }
