@@ -269,6 +269,30 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
+        public void ATicketValidForMoreThanADayIsNotCalledExpiredWithAWholeDayLeft()
+        {
+            var (email, id) = NovoUsuario();
+            var pedido = NovoPedido(id, pago: true);
+            using (var phone = Entrar(email))
+            {
+                phone.Run("tap Tickets");
+                phone.Run("tap \"Meus Tickets\"");
+            }
+            // Opened on a new phone, the ticket comes from the backend with its day and seconds of validity.
+            using (var phone = Entrar(email))
+            {
+                phone.Run("tap Tickets");
+                phone.Run("tap \"Meus Tickets\"");
+                phone.Run("tap Atendido");
+                lock (Store.Gate) Store.Current.Tickets.Single(t => t.orderId == pedido.id).expirationDate = DateTime.UtcNow.AddDays(1).AddSeconds(6);
+                phone.Run("sim");
+                phone.Run("wait 8");
+                Assert.DoesNotContain("O prazo de utilização do Ticket expirou", string.Join("\n", phone.DialogTexts));
+                Assert.Equal("UsarTicketPage", phone.CurrentPage.GetType().Name);
+            }
+        }
+
+        [Fact]
         public void WhereThePracaOffersNfcTheTicketIsReadByTheValidator()
         {
             _ = BackendServer.Url;
