@@ -493,9 +493,9 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
                         },
                         cardType = new
                         {
-                            id = linhaTarifa.Tarifa.cardType.id
+                            id = (linhaTarifa.Tarifa ?? linhaTarifa.rates[0]).cardType.id
                         },
-                        rate = linhaTarifa.Tarifa.rate
+                        rate = (linhaTarifa.Tarifa ?? linhaTarifa.rates[0]).rate
                     });
                 }
 
@@ -548,9 +548,9 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
                     },
                     cardType = new
                     {
-                        id = trecho.Tarifa.cardType.id
+                        id = (trecho.Tarifa ?? trecho.rates[0]).cardType.id
                     },
-                    rate = trecho.Tarifa.rate
+                    rate = (trecho.Tarifa ?? trecho.rates[0]).rate
                 });
 
                 using (var _client = new AsyncRestClient<SolicitarPedidoTicketResponseDTO>())
