@@ -112,6 +112,24 @@ namespace Melnoza.BrinoTra.Tests.Jobs
             }
         }
 
+        [Fact]
+        public void ASecondFilterSearchesAllTheLines()
+        {
+            var (email, _) = NovoUsuario();
+            using (var phone = Entrar(email))
+            {
+                phone.Run("tap Tickets");
+                phone.Run("tap \"Comprar Tickets\"");
+                phone.Run("type \"Filtrar por\" Icara");
+                phone.Run("submit \"Filtrar por\"");
+                phone.Run("type \"Filtrar por\" 101");
+                phone.Run("submit \"Filtrar por\"");
+                var tela = phone.Screen();
+                Assert.Contains("101 - Centro", tela);
+                Assert.DoesNotContain("202 - Icaraí / Centro", tela);
+            }
+        }
+
         private static void Login(PhoneHost phone, string email)
         {
             if (phone.Screen().Contains("Selecione")) { phone.Run("tap Selecione"); phone.Run($"pick {Praca}"); }
@@ -385,6 +403,20 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                 Assert.Contains("TICKET 2D", tela);
                 Assert.Contains("Vendido em:", tela);
                 Assert.Contains("R$ 4,70", tela);
+            }
+        }
+
+        [Fact]
+        public void PullingTheStatementDownShowsATicketUsedMeanwhile()
+        {
+            using (var phone = ComTicketEmitido(out var pedido))
+            {
+                phone.Run("back");
+                phone.Run("tap \"Extrato de Tickets\"");
+                Assert.DoesNotContain("Utilizado", phone.Screen());
+                lock (Store.Gate) Store.Current.Tickets.Single(t => t.id == pedido.items[0].ticketId).status = "USED";
+                phone.Run("refresh 5");
+                Assert.Contains("Utilizado", phone.Screen());
             }
         }
 
