@@ -102,6 +102,29 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
+        public void AnsweringNoToTheUpdateKeepsTheBookingsTotal()
+        {
+            var (email, _) = NovoUsuario();
+            using (var phone = Entrar(email))
+            {
+                AteOVeiculo(phone);
+                phone.Run("pick Marca Fiat");
+                phone.Run("pick Modelo Uno");
+                phone.Run("type Passageiros 2");
+                phone.Run("type 6 ABC-1D23");
+                phone.Run("tap Confirmar");
+                phone.Run("type Passageiros 1");
+                phone.Run("tap \"Atualizar Informações\"");
+                Assert.Contains("As informações da compra serão atualizadas, continuar?", Dialogos(phone));
+                phone.Run("não");
+                Assert.Contains("Total: R$ 123,10", phone.Screen());
+                phone.Run("tap \"Atualizar Informações\"");
+                phone.Run("sim");
+                Assert.DoesNotContain("Total: R$ 123,10", phone.Screen());
+            }
+        }
+
+        [Fact]
         public void BookingStepsGiveTheAppsMessagesForAPastDateTooManyPassengersAndAnInvalidPlate()
         {
             var (email, _) = NovoUsuario();
