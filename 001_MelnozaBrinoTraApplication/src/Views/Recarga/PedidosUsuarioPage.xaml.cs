@@ -70,7 +70,7 @@ namespace Melnoza.BrinoTra.Application.Views.Recarga
         }
         void txtSearch_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (e.NewTextValue == null)
+            if (string.IsNullOrEmpty(e.NewTextValue))
                 this.ViewModel?.FiltroCommand?.Execute("");
         }
     }
