@@ -65,8 +65,8 @@ namespace Melnoza.BrinoTra.Application.Views.Recarga.SelecionarCartaoBloqueio
 
         private void txtSearch_TextChanged(object sender, TextChangedEventArgs e)
         {
-            // Only a null text resets the filter, by running FiltroCommand with an empty string.
-            if (e.NewTextValue == null)
+            // Only an empty or null text resets the filter, by running FiltroCommand with an empty string.
+            if (string.IsNullOrEmpty(e.NewTextValue))
             {
                 ViewModel?.FiltroCommand?.Execute("");
             }
