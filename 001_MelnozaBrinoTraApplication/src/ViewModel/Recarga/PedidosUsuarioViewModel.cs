@@ -407,7 +407,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
 				if (Pedido.Status.Equals(StatusPedidoRecargaEnum.AguardandoPagamento.Descricao))
 				{
 					this.FormasPagamento = new ObservableCollection<FormasPagamentoDTO>(GlobalResources.Current.Usuario?.funcionalidade
-					                                                                    ?.recarga?.formasPagamento);
+					                                                                    ?.recarga?.formasPagamento ?? Enumerable.Empty<FormasPagamentoDTO>());
 					var formaPagamento = FormaPagamentoEnum.GetEnumDescricao(Pedido.charging.FirstOrDefault().formaPagamento);
 					foreach (FormasPagamentoDTO formaPg in this.FormasPagamento)
 					{
