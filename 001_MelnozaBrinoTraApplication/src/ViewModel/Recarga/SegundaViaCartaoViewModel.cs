@@ -241,6 +241,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
         private string Descricao;
         private string IdRestricao;
         private SalvarPedidoDTO _pedido;
+        private bool _alertaExibido;
 
         private string TextoFiltro
         {
@@ -496,7 +497,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                 {
                     _pedido = await SolicitarPedido();
 
-                    if (_pedido == null)
+                    if (_pedido == null && !_alertaExibido)
                     {
                         DisplayErrorAlert("Atenção!", "Não foi possível criar o pedido. Tente novamente.");
                     }
@@ -521,6 +522,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
         {
             try
             {
+                _alertaExibido = false;
                 var usuario = await _usuarioServices.ConsultarUsuPeloUss(GlobalResources.Current.Praca.host, GlobalResources.Current.Praca.RawDescriptografado, int.Parse(GlobalResources.Current.Usuario.usuarioId));
                 var response = await _recargaServices.SolicitarSegundaVia(GlobalResources.Current.Usuario.funcionalidade.recarga.host, GlobalResources.Current.Praca.RawDescriptografado,
                    usuario.usuId, int.Parse(GlobalResources.Current.Usuario.usuarioId), usuario.orgId,
@@ -544,6 +546,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
 
                 if (response.codigo == 400 && response.mensagem.Contains("existe um pedido"))
                 {
+                    _alertaExibido = true;
                     var stringSplit = response.mensagem.Split(':');
                     var pedidoId = stringSplit[2];
                     var status = stringSplit[4];
@@ -588,6 +591,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                 }
                 else if (response.codigo == 400)
                 {
+                    _alertaExibido = true;
                     await DisplayAlertAsync("Atenção!", response.mensagem, "OK");
                 }
                 else if (Convert.ToUInt64(response.pedidos.FirstOrDefault().id) > 0)
