@@ -459,6 +459,23 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
+        public void BlockingACardAlreadyBlockedShowsTheRefusal()
+        {
+            var (email, _, cartao) = NovoUsuario(comCartao: true, praca: 1);
+            lock (Store.Gate) { cartao.Status = "D"; }
+            using (var phone = MenuCartoes(email, barcas: true))
+            {
+                phone.Run("tap \"Bloqueio de cartão\"");
+                phone.Run("pick 2-Roubo/Furto");
+                phone.Run("sim");
+                phone.Run("tap 3");
+                phone.Run("sim");
+                Assert.Contains("Este cartão já está bloqueado.", phone.Screen());
+                Assert.DoesNotContain("Sucesso!", phone.Screen());
+            }
+        }
+
+        [Fact]
         public void ABlockWithAFeeGoesToThePaymentChoiceWithItsAmount()
         {
             var (email, usuario, cartao) = NovoUsuario(comCartao: true);
