@@ -329,6 +329,26 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
+        public void BackFromAnotherFirstCardsPaymentReturnsToTheCardMenu()
+        {
+            var (email, usuario, _) = NovoUsuario(comCartao: false);
+            var vt = NovoCartao(Store.Current.PortadorDoUsuario(usuario).usuId, 3, "Vale-Transporte");
+            lock (Store.Gate) { usuario.cartoes.Add(vt.NumeroSerieCartao); }
+            using (var phone = MenuCartoes(email))
+            {
+                phone.Run("tap \"Solicitação de 1ª Via de Cartão\"");
+                phone.Run("pick 1");
+                phone.Run("sim");
+                Assert.Equal("PrimeiraViaCartaoPage", Pagina(phone));
+                // The menu reappearing clears the picker the card type was chosen from.
+                var saida = phone.Run("back");
+                saida += phone.Run("wait 1");
+                Assert.Equal("MenuCartaoPage", Pagina(phone));
+                Assert.DoesNotContain("unhandled exception", saida);
+            }
+        }
+
+        [Fact]
         public void BackOnTheFirstCardPaymentPageReturnsToTheCardMenu()
         {
             var (email, _, _) = NovoUsuario(comCartao: false);
