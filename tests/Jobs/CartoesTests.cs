@@ -561,6 +561,31 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
+        public void AnOrderPlacedMeanwhileAppearsWhenTheRequestsArePulled()
+        {
+            var (email, usuario, _) = NovoUsuario(comCartao: false);
+            using (var phone = MenuCartoes(email))
+            {
+                phone.Run("tap \"Solicitações de Cartão\"");
+                phone.Run("wait 1");
+                int pedidoId;
+                lock (Store.Gate)
+                {
+                    var s = Store.Current;
+                    pedidoId = s.NextId();
+                    s.PedidosRecarga.Add(new PedidoRecarga
+                    {
+                        PedidoId = pedidoId, pracaId = 2, usuarioSistemaId = usuario.id, tipoPedido = "segundaVia", status = "aguardandoAtendimento",
+                        DataPedido = DateTime.UtcNow, Itens = { new ItemPedido { idItem = s.NextId(), usuId = s.PortadorDoUsuario(usuario).usuId, tipoCartao = 1 } },
+                    });
+                }
+                phone.Run("refresh 7");
+                phone.Run("wait 1");
+                Assert.Contains($"Número do Pedido: {pedidoId}", phone.Screen());
+            }
+        }
+
+        [Fact]
         public void AFirstCopyWithoutABenefitRecordSaysSo()
         {
             var (email, usuario, _) = NovoUsuario(comCartao: false);
