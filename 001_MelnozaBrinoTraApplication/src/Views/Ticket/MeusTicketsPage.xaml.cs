@@ -80,7 +80,7 @@ namespace Melnoza.BrinoTra.Application.Views.Ticket
 
         private void txtSearch_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (e.NewTextValue == null)
+            if (string.IsNullOrEmpty(e.NewTextValue))
                 this.ViewModel?.FiltroCommand?.Execute("");
         }
 
