@@ -65,7 +65,7 @@ namespace Melnoza.BrinoTra.Application.Views.Ticket
 
         private void txtSearch_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (e.NewTextValue == null)
+            if (string.IsNullOrEmpty(e.NewTextValue))
             {
                 ViewModel?.FiltroCommand?.Execute("");
             }
