@@ -84,7 +84,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Localidade
                 _appServices = IoCContainer.Container.Resolve<IAppServices>();
                 _device = IoCContainer.Container.Resolve<IDevice>();
 
-            });
+            }).Wait();
         }
 
         public async Task Inicializar()
