@@ -58,7 +58,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
             {
                 NavigationService = IoCContainer.Container.Resolve<Infra.Application.Navigation.INavigationService>();
                 _usuarioServices = IoCContainer.Container.Resolve<IUsuarioServices>();
-            });
+            }).Wait();
         }
 
         #endregion
