@@ -65,7 +65,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
             Task.Run(() =>
             {
                 NavigationService = IoCContainer.Container.Resolve<INavigationService>();
-            });
+            }).Wait();
 
             _successUrl = successUrl;
             _failureUrl = failureUrl;
