@@ -500,7 +500,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
                 this._ticketServices = IoCContainer.Container.Resolve<ITicketServices>();
                 this._pagamentoServices = IoCContainer.Container.Resolve<IPagamentoServices>();
                 this._adyenService = IoCContainer.Container.Resolve<IAdyenService>();
-            });
+            }).Wait();
 
             this.TipoPedido = tipoPedido;
             this._integradorPagamento = integradorPagamento;
@@ -524,7 +524,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
                 this._ticketServices = IoCContainer.Container.Resolve<ITicketServices>();
                 this._pagamentoServices = IoCContainer.Container.Resolve<IPagamentoServices>();
                 this._adyenService = IoCContainer.Container.Resolve<IAdyenService>();
-            });
+            }).Wait();
 
             this.TipoPedido = tipoPedido;
             this._pedidoId = pedidoId;
