@@ -212,6 +212,43 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
+        public void TheBirthDateIsCheckedAgainOnSubmitAndTheCityIsNeeded()
+        {
+            using (var phone = AppSession.Start())
+            {
+                int n;
+                lock (Store.Gate) { n = Store.Current.NextId(); }
+                var email = $"adulto{n}@exemplo.com.br";
+                phone.Run("tap Selecione");
+                phone.Run($"pick {Praca}");
+                phone.Run("tap Cadastre-se");
+                phone.Run("type \"Data de Nascimento\" 10/05");
+                Assert.Contains("! Data de nascimento inválida", phone.Run("type Nome Pedro Alves"));
+                phone.Run("type \"Data de Nascimento\" 10/05/1990");
+                phone.Run($"type \"E-mail\" {email}");
+                phone.Run("type \"Data de Nascimento\" 10/05/2090");
+                phone.Run($"type CPF {Usuarios.Cpf(n)}");
+                phone.Run($"type \"Confirmação de e-mail\" {email}");
+                phone.Run("type Senha abc12345");
+                phone.Run("type \"Repita a senha\" abc12345");
+                phone.Run("type Celular 21999887766");
+                phone.Run("type CEP 24220000");
+                phone.Run("type Logradouro Rua A");
+                phone.Run("type Número 10");
+                phone.Run("type Bairro Centro");
+                phone.Run("toggle 23");
+                Assert.Contains("! Data de nascimento não pode ser maior que data atual!", phone.Run("tap Cadastrar"));
+                phone.Run("ok");
+
+                phone.Run("type \"Data de Nascimento\" 10/05/1990");
+                phone.Run("tap 18");
+                phone.Run("pick São Paulo");
+                Assert.Contains("! Preencha a Cidade", phone.Run("tap Cadastrar"));
+                lock (Store.Gate) { Assert.DoesNotContain(Store.Current.Usuarios, u => u.login == email); }
+            }
+        }
+
+        [Fact]
         public void ChoosingAnotherStateClearsTheCityAndTheCityNeedsAState()
         {
             using (var phone = AppSession.Start())
