@@ -55,7 +55,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel
                 _googleService = IoCContainer.Container.Resolve<IGoogleService>();
                 _recadastramentoService = IoCContainer.Container.Resolve<IRecadastramentoService>();
                 _cartaoServices = IoCContainer.Container.Resolve<ICartaoServices>();
-            });
+            }).Wait();
 
             Icon = "ic_menu.png";
 
