@@ -55,7 +55,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Inicio
                 NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                 _enderecoServices = IoCContainer.Container.Resolve<IEnderecoServices>();
                 _keyboardHelper = IoCContainer.Container.Resolve<IKeyboardHelper>();
-             });
+             }).Wait();
         }
 
         public async Task Inicializar()
