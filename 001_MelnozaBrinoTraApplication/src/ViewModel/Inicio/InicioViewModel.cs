@@ -61,7 +61,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Inicio
                 _recargaServices = IoCContainer.Container.Resolve<IRecargaServices>();
                 _usuarioServices = IoCContainer.Container.Resolve<IUsuarioServices>();
                 _recadastramentoService = IoCContainer.Container.Resolve<IRecadastramentoService>();
-            });
+            }).Wait();
         }
 
         public async Task Inicializar()
