@@ -659,7 +659,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Inicio
                 _usuarioServices = IoCContainer.Container.Resolve<IUsuarioServices>();
                 _recadastramentoService = IoCContainer.Container.Resolve<IRecadastramentoService>();
                 _taxaServices = IoCContainer.Container.Resolve<ITaxaServices>();
-            });
+            }).Wait();
             // Starts true. Inicializar recalculates it only when the user has cards and
             // re-registration is enabled.
             PermiteRecadastramentoEstudantil = true;
