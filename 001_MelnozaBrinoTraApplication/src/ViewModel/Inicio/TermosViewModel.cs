@@ -56,7 +56,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Inicio
             {
                 NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                 _device = IoCContainer.Container.Resolve<IDevice>();
-            });
+            }).Wait();
         }
         #endregion
 
