@@ -206,7 +206,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                 _cartaoServices = IoCContainer.Container.Resolve<ICartaoServices>();
                 _keyboardHelper = IoCContainer.Container.Resolve<IKeyboardHelper>();
                 _recadastramentoService = IoCContainer.Container.Resolve<IRecadastramentoService>();
-            });
+            }).Wait();
             SearchBarIOS10OrMinorVisible = PlatformTools.CheckiOSSystemVersion(10,3);
             AdicionarCartaoVisivel = false;
             SearchBarIOS10OrMinorVisible = PlatformTools.CheckiOSSystemVersion(10,3);
