@@ -136,7 +136,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                 _keyboardHelper = IoCContainer.Container.Resolve<IKeyboardHelper>();
                 _device = IoCContainer.Container.Resolve<IDevice>();
                 #endregion
-            });
+            }).Wait();
             
             SearchBarIOS10OrMinorVisible = PlatformTools.CheckiOSSystemVersion(10, 3);
         }
