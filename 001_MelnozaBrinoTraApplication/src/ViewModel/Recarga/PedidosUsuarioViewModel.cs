@@ -172,7 +172,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
 				_recargaServices = IoCContainer.Container.Resolve<IRecargaServices>();
 				_keyboardHelper = IoCContainer.Container.Resolve<IKeyboardHelper>();
 				_device = IoCContainer.Container.Resolve<IDevice>();
-			});
+			}).Wait();
 			
 			SearchBarIOS10OrMinorVisible = PlatformTools.CheckiOSSystemVersion(10, 3);
 		}
