@@ -365,7 +365,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                 _recargaServices = IoCContainer.Container.Resolve<IRecargaServices>();
 
                 _pagamentoServices = IoCContainer.Container.Resolve<IPagamentoServices>();
-            });
+            }).Wait();
             Valor = valor;
             Taxas = taxas;
             ValorTaxa = valorTaxa;
@@ -390,7 +390,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                 _recargaServices = IoCContainer.Container.Resolve<IRecargaServices>();
 
                 _pagamentoServices = IoCContainer.Container.Resolve<IPagamentoServices>();
-            });
+            }).Wait();
             UsuarioId = usuId;
             TipoPedido = tipoPedido;
             Valor = valor;
