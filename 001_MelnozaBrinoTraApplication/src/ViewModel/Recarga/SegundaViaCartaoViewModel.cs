@@ -267,7 +267,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                 _pagamentoServices = IoCContainer.Container.Resolve<IPagamentoServices>();
                 _taxaServices = IoCContainer.Container.Resolve<ITaxaServices>();
                 _usuarioServices = IoCContainer.Container.Resolve<IUsuarioServices>();
-            });
+            }).Wait();
 
             //Recebe os dados da 2º Via
             Valor = valor;
@@ -291,7 +291,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                 _pagamentoServices = IoCContainer.Container.Resolve<IPagamentoServices>();
                 _taxaServices = IoCContainer.Container.Resolve<ITaxaServices>();
                 _usuarioServices = IoCContainer.Container.Resolve<IUsuarioServices>();
-            });
+            }).Wait();
 
             //Recebe os dados da 2º Via
             Descricao = nome;
@@ -317,7 +317,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                 _pagamentoServices = IoCContainer.Container.Resolve<IPagamentoServices>();
                 _taxaServices = IoCContainer.Container.Resolve<ITaxaServices>();
                 _usuarioServices = IoCContainer.Container.Resolve<IUsuarioServices>();
-            });
+            }).Wait();
 
             //Recebe os dados da 2º Via
             Valor = valor;
