@@ -115,7 +115,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                                 _ticketServices =
                                         IoCContainer.Container.Resolve<Melnoza.BrinoTra.Infra.Business.Interfaces.Domain.ITicketServices
                                         >();
-                        });
+                        }).Wait();
 
                         DataViagem = DateTime.Now;
 
