@@ -33,7 +33,7 @@ namespace Melnoza.BrinoTra.Application.Converter
 
                 if (pedido.ItemPedidoTicket.ticketExpirationDate.HasValue)
                 {
-                    DateTime DTViagem = pedido.ItemPedidoTicket.ticketExpirationDate.Value;
+                    DateTime DTViagem = pedido.ItemPedidoTicket.ticketExpirationDate.Value.ToLocalTime();
                     string data       = DTViagem.ToString("dd/MM/yy", CultureInfo.CurrentCulture);
                     string hora       = DTViagem.ToString("HH:mm:ss", CultureInfo.CurrentCulture);
 
