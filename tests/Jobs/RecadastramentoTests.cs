@@ -428,6 +428,23 @@ namespace Melnoza.BrinoTra.Tests.Jobs
             }
         }
 
+        [Fact]
+        public void F5_AHolderWithNoStateStoredGetsTheFormLoaded()
+        {
+            var (email, p, _) = NovoEstudante(2);
+            lock (Store.Gate)
+            {
+                p.estadoId = 0;
+                p.nomeMae = null;
+            }
+            using (var phone = Ate(email, "DadosCadastraisPage"))
+            {
+                phone.Run("wait 1");
+                phone.Run("type \"Nome da mãe\" Mãe Teste");
+                Assert.Contains("\"Nome da mãe\" = \"Mãe Teste\"", phone.Screen());
+            }
+        }
+
         // ---- F6 school, F7 selfie, F8 documents ----
 
         [Fact]
