@@ -670,7 +670,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
                 _enderecoServices = IoCContainer.Container.Resolve<IEnderecoServices>();
 
                 _recargaServices = IoCContainer.Container.Resolve<IRecargaServices>();
-            });
+            }).Wait();
         }
 
         public async Task Inicializar()
