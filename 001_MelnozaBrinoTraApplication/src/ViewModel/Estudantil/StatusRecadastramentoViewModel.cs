@@ -437,7 +437,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
                 _recadastramentoService = IoCContainer.Container.Resolve<IRecadastramentoService>();
                 _enderecoServices = IoCContainer.Container.Resolve<IEnderecoServices>();
                 _recargaServices = IoCContainer.Container.Resolve<IRecargaServices>();                
-            });
+            }).Wait();
         }
 
         public async Task Inicializar()
