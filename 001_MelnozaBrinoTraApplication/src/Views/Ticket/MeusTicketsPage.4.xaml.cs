@@ -9,7 +9,7 @@ namespace Melnoza.BrinoTra.Application.Views.Ticket
 {
 public partial class MeusTicketsPage: SearchPage, IViewFor<MeusTicketsViewModel>
 {
-  private sealed class TicketItemTemplate
+  private sealed class TicketOnibusItemTemplate
   {
     internal object[] parentValues;
 

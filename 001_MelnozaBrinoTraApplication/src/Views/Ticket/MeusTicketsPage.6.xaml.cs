@@ -16,7 +16,7 @@ namespace Melnoza.BrinoTra.Application.Views.Ticket
 {
     public partial class MeusTicketsPage : SearchPage, IViewFor<MeusTicketsViewModel>
     {
-        private sealed partial class ItemTemplateLoader
+        private sealed partial class TicketBarcasItemTemplate
         {
             internal object[] parentValues;
 

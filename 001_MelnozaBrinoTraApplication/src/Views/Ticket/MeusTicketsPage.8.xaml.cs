@@ -8,7 +8,7 @@ namespace Melnoza.BrinoTra.Application.Views.Ticket
 {
 	public partial class MeusTicketsPage : SearchPage, IViewFor<MeusTicketsViewModel>
 	{
-		private sealed partial class s
+		private sealed partial class TicketBarcasHoraMarcadaItemTemplate
 		{
 			internal object[] parentValues;
 

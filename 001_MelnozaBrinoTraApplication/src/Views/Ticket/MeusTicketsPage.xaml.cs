@@ -23,9 +23,9 @@ namespace Melnoza.BrinoTra.Application.Views.Ticket
         {
             InitializeComponent();
             var seletor = (MeusTicketsTemplateSelector)Resources["meusTicketsItemTemplate"];
-            seletor.TicketOnibusTemplate = new DataTemplate(new TicketItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
-            seletor.TicketBarcasTemplate = new DataTemplate(new ItemTemplateLoader { parentValues = new object[] { this } }.LoadDataTemplate);
-            seletor.TicketBarcasHoraMarcadaTemplate = new DataTemplate(new s { parentValues = new object[] { this } }.LoadDataTemplate);
+            seletor.TicketOnibusTemplate = new DataTemplate(new TicketOnibusItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
+            seletor.TicketBarcasTemplate = new DataTemplate(new TicketBarcasItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
+            seletor.TicketBarcasHoraMarcadaTemplate = new DataTemplate(new TicketBarcasHoraMarcadaItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
             IoCContainer.Container.Resolve<IDevice>().SetStatusBarColor((Color) Xamarin.Forms.Application.Current.Resources["Primary"]);
 
             On<iOS>().SetLargeTitleDisplay(LargeTitleDisplayMode.Always);
