@@ -13,17 +13,17 @@ namespace Melnoza.BrinoTra.Application
 {
     public partial class App : Xamarin.Forms.Application
     {
-        private INavigationService bak;
+        private INavigationService _navigationService;
 
         public INavigationService NavigationService
         {
-            get { return bak; }
+            get { return _navigationService; }
             private set
             {
-                if (object.Equals(bak, value))
+                if (object.Equals(_navigationService, value))
                     return;
 
-                bak = value;
+                _navigationService = value;
                 OnPropertyChanged(nameof(NavigationService));
             }
         }

@@ -13,17 +13,17 @@ namespace Melnoza.BrinoTra.Application.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MainPage : MasterDetailPage, IViewFor<MainViewModel>
     {
-        private INavigationService bal;
+        private INavigationService _navigationServiceField;
 
         protected INavigationService _navigationService
         {
-            get { return bal; }
+            get { return _navigationServiceField; }
             set
             {
-                if (object.Equals(bal, value))
+                if (object.Equals(_navigationServiceField, value))
                     return;
 
-                bal = value;
+                _navigationServiceField = value;
                 OnPropertyChanged(nameof(_navigationService));
             }
         }
