@@ -72,7 +72,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
 
         private static string Pagina(PhoneHost phone) => phone.CurrentPage.GetType().Name;
 
-        // ---- C0 card menu ----
+        // ---- card menu ----
 
         [Fact]
         public void TheCardMenuShowsTheEntriesTheUsersParametersAllow()
@@ -122,7 +122,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
             }
         }
 
-        // ---- C1 my cards ----
+        // ---- my cards ----
 
         [Fact]
         public void MyCardsListsTheCardsWithTheirBalancesAndTheSearchNarrowsThem()
@@ -156,7 +156,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
             }
         }
 
-        // ---- C2 add a card ----
+        // ---- add a card ----
 
         [Fact]
         public void AddingACardBySerialNumberListsIt()
@@ -200,7 +200,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
             }
         }
 
-        // ---- C3 rename, C4 remove ----
+        // ---- rename, remove ----
 
         [Fact]
         public void ARenamedCardKeepsItsNicknameWhenTheAppStartsAgain()
@@ -259,7 +259,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
             }
         }
 
-        // ---- C7 usage statement ----
+        // ---- usage statement ----
 
         [Fact]
         public void TheUsageStatementListsTheEventsAndTheOriginFilterNarrowsThem()
@@ -280,7 +280,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
             }
         }
 
-        // ---- C10 / C11 first copy ----
+        // ---- first copy ----
 
         [Fact]
         public void APaidFirstCardOpensThePaymentPageWithItsOrderAndAmount()
@@ -377,7 +377,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
             }
         }
 
-        // ---- C14 pickup photo (after a free first copy of a type that asks for it: praça 1's) ----
+        // ---- pickup photo (after a free first copy of a type that asks for it: praça 1's) ----
 
         [Fact]
         public void AFreeFirstCardAsksForThePickupPhotoAndSavesIt()
@@ -407,7 +407,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
             }
         }
 
-        // ---- C12 second copy ----
+        // ---- second copy ----
 
         [Fact]
         public void ASecondCopyShowsItsFeeAndOpensPaymentForTheChosenCard()
@@ -456,7 +456,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
             }
         }
 
-        // ---- C13 block ----
+        // ---- block ----
 
         [Fact]
         public void AFreeBlockBlocksTheChosenCard()
@@ -524,7 +524,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
             }
         }
 
-        // ---- C9 card requests ----
+        // ---- card requests ----
 
         [Fact]
         public void CardRequestsListTheOrdersAndAFirstCopyOpensItsStatus()

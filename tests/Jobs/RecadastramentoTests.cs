@@ -202,10 +202,10 @@ namespace Melnoza.BrinoTra.Tests.Jobs
             return dia;
         }
 
-        // ---- F1 / F2 start and routing ----
+        // ---- start and routing ----
 
         [Fact]
-        public void F1_TheCardMenuTakesTheHolderOfOneStudentCardToPersonalData()
+        public void TheCardMenuTakesTheHolderOfOneStudentCardToPersonalData()
         {
             var (email, _, cartoes) = NovoEstudante(2);
             using (var phone = PeloMenuCartoes(email))
@@ -219,7 +219,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
-        public void F1_StartIsRefusedWithoutAStudentCardOutsideThePeriodAndForABlockedCard()
+        public void StartIsRefusedWithoutAStudentCardOutsideThePeriodAndForABlockedCard()
         {
             // Only a "Comum" card: no card of a re-registration type.
             var (comum, _, _) = NovoEstudante(1);
@@ -266,7 +266,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
-        public void F2_TheSideMenuRoutesLikeTheCardMenuAndTheChosenCardIsSent()
+        public void TheSideMenuRoutesLikeTheCardMenuAndTheChosenCardIsSent()
         {
             var (email, p, cartoes) = NovoEstudante(2, 2);
             using (var phone = AppSession.LoggedIn(email, "senha123", Praca))
@@ -292,7 +292,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
-        public void F4_OfTwoStudentCardsOneMustBeChosen()
+        public void OfTwoStudentCardsOneMustBeChosen()
         {
             var (email, _, cartoes) = NovoEstudante(2, 2);
             using (var phone = PeloMenuCartoes(email))
@@ -310,10 +310,10 @@ namespace Melnoza.BrinoTra.Tests.Jobs
             }
         }
 
-        // ---- F3 status ----
+        // ---- status ----
 
         [Fact]
-        public void F3_AnExistingRecordOpensTheStatusWithItsReasonAndTheWaysToEditOrChangeCard()
+        public void AnExistingRecordOpensTheStatusWithItsReasonAndTheWaysToEditOrChangeCard()
         {
             var (email, p, cartoes) = NovoEstudante(2, 2);
             NovoRegistro(p, cartoes[0], "RECUSADO", "Foto ilegível");
@@ -330,7 +330,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
-        public void F3_EditAndChangeCardOpenTheirPages()
+        public void EditAndChangeCardOpenTheirPages()
         {
             // Seeded: two student cards, the first one's record refused.
             using (var phone = PeloMenuCartoes("lucas@exemplo.com.br"))
@@ -347,7 +347,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
-        public void F3_AnApprovedRecordShowsTheServicePostAndNoEdit()
+        public void AnApprovedRecordShowsTheServicePostAndNoEdit()
         {
             var (email, p, cartoes) = NovoEstudante(2);
             NovoRegistro(p, cartoes[0], "APROVADO");
@@ -360,10 +360,10 @@ namespace Melnoza.BrinoTra.Tests.Jobs
             }
         }
 
-        // ---- F5 personal data ----
+        // ---- personal data ----
 
         [Fact]
-        public void F5_PersonalDataLooksTheCepUpAndIsSavedWithTheStateAndCityChosen()
+        public void PersonalDataLooksTheCepUpAndIsSavedWithTheStateAndCityChosen()
         {
             var (email, p, _) = NovoEstudante(2);
             using (var phone = Ate(email, "DadosCadastraisPage"))
@@ -400,7 +400,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
-        public void F5_EachMissingFieldGetsItsMessageAndNothingIsSaved()
+        public void EachMissingFieldGetsItsMessageAndNothingIsSaved()
         {
             var (email, p, _) = NovoEstudante(2);
             lock (Store.Gate)
@@ -429,7 +429,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
-        public void F5_AHolderWithNoStateStoredGetsTheFormLoaded()
+        public void AHolderWithNoStateStoredGetsTheFormLoaded()
         {
             var (email, p, _) = NovoEstudante(2);
             lock (Store.Gate)
@@ -445,10 +445,10 @@ namespace Melnoza.BrinoTra.Tests.Jobs
             }
         }
 
-        // ---- F6 school, F7 selfie, F8 documents ----
+        // ---- school, selfie, documents ----
 
         [Fact]
-        public void F6_TheSchoolIsChosenFromTheFilteredList()
+        public void TheSchoolIsChosenFromTheFilteredList()
         {
             var (email, _, _) = NovoEstudante(2);
             using (var phone = Ate(email, "SelecaoEscolaPage"))
@@ -468,7 +468,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
-        public void F7_TheSelfieIsRequiredAndComesFromTheGallery()
+        public void TheSelfieIsRequiredAndComesFromTheGallery()
         {
             var (email, _, _) = NovoEstudante(2);
             using (var phone = Ate(email, "FotoPage"))
@@ -487,7 +487,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
-        public void F8_EveryRequiredDocumentMustBeAttached()
+        public void EveryRequiredDocumentMustBeAttached()
         {
             var (email, _, _) = NovoEstudante(2);
             using (var phone = Ate(email, "AnexarDocumentosPage"))
@@ -528,10 +528,10 @@ namespace Melnoza.BrinoTra.Tests.Jobs
             }
         }
 
-        // ---- F9 appointment ----
+        // ---- appointment ----
 
         [Fact]
-        public void F9_TheAppointmentNeedsPlaceDateAndTimeAndOnlyOfferedDates()
+        public void TheAppointmentNeedsPlaceDateAndTimeAndOnlyOfferedDates()
         {
             var (email, _, _) = NovoEstudante(2);
             using (var phone = Ate(email, "AgendamentoPage"))
@@ -565,10 +565,10 @@ namespace Melnoza.BrinoTra.Tests.Jobs
             }
         }
 
-        // ---- F10 review and submit, then F3 ----
+        // ---- review and submit, then status ----
 
         [Fact]
-        public void F10_TheReviewedReRegistrationIsSentAndThenShownAsUnderAnalysis()
+        public void TheReviewedReRegistrationIsSentAndThenShownAsUnderAnalysis()
         {
             var (email, p, cartoes) = NovoEstudante(2);
             using (var phone = Ate(email, "ResumoPage"))
@@ -604,10 +604,10 @@ namespace Melnoza.BrinoTra.Tests.Jobs
             }
         }
 
-        // ---- F11 external site ----
+        // ---- external site ----
 
         [Fact]
-        public void F11_TheSitePopupLeadsOnToTheReRegistration()
+        public void TheSitePopupLeadsOnToTheReRegistration()
         {
             var (email, _, _) = NovoEstudante(2);
             var praca = Store.Current.Praca(2);

@@ -89,7 +89,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
-        public void C5_D3_RecargaPorPixMostraOCodigoCopiaEAindaNaoPaga()
+        public void RecargaPorPixMostraOCodigoCopiaEAindaNaoPaga()
         {
             var (email, u, _) = NovoUsuario();
             using (var phone = RecargaDoCartao(email))
@@ -126,7 +126,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
-        public void C5_C6_PixPagoConfirmaARecargaEOExtratoAMostra()
+        public void PixPagoConfirmaARecargaEOExtratoAMostra()
         {
             var (email, u, c) = NovoUsuario();
             using (var phone = RecargaDoCartao(email))
@@ -157,7 +157,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
-        public void C5_RegrasDoPedido_ValorFormaDePagamentoECompraMaxima()
+        public void RegrasDoPedido_ValorFormaDePagamentoECompraMaxima()
         {
             var (email, u, _) = NovoUsuario();
             using (var phone = RecargaDoCartao(email))
@@ -175,7 +175,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
-        public void D1_CartaoDeCreditoValidaOFormularioEMostraARecusa()
+        public void CartaoDeCreditoValidaOFormularioEMostraARecusa()
         {
             var (email, u, _) = NovoUsuario();
             using (var phone = RecargaDoCartao(email))
@@ -211,7 +211,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
-        public void D2_DebitoRedePassaPelo3DSEVoltaRecusado()
+        public void DebitoRedePassaPelo3DSEVoltaRecusado()
         {
             var (email, u, _) = NovoUsuario();
             using (var phone = RecargaDoCartao(email))
@@ -232,7 +232,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
-        public void D4_C6_BoletoGeradoEAbertoDoExtrato()
+        public void BoletoGeradoEAbertoDoExtrato()
         {
             var (email, u, _) = NovoUsuario();
             using (var phone = RecargaDoCartao(email))
@@ -319,7 +319,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
-        public void C8_MeusPedidosReabreOPagamentoOuPedeQueAguarde()
+        public void MeusPedidosReabreOPagamentoOuPedeQueAguarde()
         {
             var (email, u, c) = NovoUsuario();
             var (pix, cobranca, credito, atendimento) = Pedidos(u, c);
@@ -357,7 +357,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
-        public void C8_UmPedidoPagoNoMeioTempoApareceAoPuxarALista()
+        public void UmPedidoPagoNoMeioTempoApareceAoPuxarALista()
         {
             var (email, u, c) = NovoUsuario();
             var (_, cobranca, _, _) = Pedidos(u, c);
@@ -373,7 +373,7 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
-        public void C5_CartaoBloqueadoOuComRestricaoNaoAbreARecarga()
+        public void CartaoBloqueadoOuComRestricaoNaoAbreARecarga()
         {
             var (email, _, _) = NovoUsuario("D");
             using (var phone = RecargaDoCartao(email))
