@@ -680,7 +680,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
                 ShowLoading("Carregando...");
                 this.Busy();
 
-                Item = Pedido.Itens.FirstOrDefault() as ItemPedidoDTO;
+                Item = Pedido.Itens.FirstOrDefault();
 
                 if (Item != null) 
                 {

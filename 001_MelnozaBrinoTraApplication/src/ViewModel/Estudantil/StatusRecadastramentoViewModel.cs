@@ -628,7 +628,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
                     GlobalResources.Current.ParametrosCas.CasUrl,
                     GlobalResources.Current.ParametrosCas.CasDatabase,
                     GlobalResources.Current.Usuario.funcionalidade.recadastramento.host,
-                    (int?)PeriodoRec.id
+                    PeriodoRec.id
                 );
 
                 ListaPostoAtendimento = new ObservableCollection<PostoAtendimentoDTO>(postos);

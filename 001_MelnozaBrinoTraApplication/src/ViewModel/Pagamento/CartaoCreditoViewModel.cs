@@ -69,7 +69,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
             get => this._deviceField;
             set
             {
-                if (object.Equals((object)this._deviceField, (object)value))
+                if (object.Equals(this._deviceField, value))
                 {
                     return;
                 }
@@ -83,7 +83,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
             get => this._tipoPedido;
             set
             {
-                if (object.Equals((object)this._tipoPedido, (object)value))
+                if (object.Equals(this._tipoPedido, value))
                 {
                     return;
                 }
@@ -97,7 +97,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
             get => this._produtoBarcas;
             set
             {
-                if (object.Equals((object)this._produtoBarcas, (object)value))
+                if (object.Equals(this._produtoBarcas, value))
                 {
                     return;
                 }
@@ -111,7 +111,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
             get => this._pedidoRecarga;
             set
             {
-                if (object.Equals((object)this._pedidoRecarga, (object)value))
+                if (object.Equals(this._pedidoRecarga, value))
                 {
                     return;
                 }
@@ -125,7 +125,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
             get => this._pedidoTicket;
             set
             {
-                if (object.Equals((object)this._pedidoTicket, (object)value))
+                if (object.Equals(this._pedidoTicket, value))
                 {
                     return;
                 }
@@ -139,7 +139,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
             get => this._integradorPagamentoField;
             set
             {
-                if (object.Equals((object)this._integradorPagamentoField, (object)value))
+                if (object.Equals(this._integradorPagamentoField, value))
                 {
                     return;
                 }
@@ -153,7 +153,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
             get => this._formaPagamentoField;
             set
             {
-                if (object.Equals((object)this._formaPagamentoField, (object)value))
+                if (object.Equals(this._formaPagamentoField, value))
                 {
                     return;
                 }
@@ -170,7 +170,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
             get => this._mesesValidade;
             set
             {
-                if (object.Equals((object)this._mesesValidade, (object)value))
+                if (object.Equals(this._mesesValidade, value))
                 {
                     return;
                 }
@@ -184,7 +184,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
             get => this._mesValidade;
             set
             {
-                if (object.Equals((object)this._mesValidade, (object)value))
+                if (object.Equals(this._mesValidade, value))
                 {
                     return;
                 }
@@ -212,7 +212,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
             get => this._anosValidade;
             set
             {
-                if (object.Equals((object)this._anosValidade, (object)value))
+                if (object.Equals(this._anosValidade, value))
                 {
                     return;
                 }
