@@ -321,7 +321,7 @@ namespace Melnoza.BrinoTra.Backend
                 var max = Cmm(s, praca, area);
                 if (valor > max) return Erro($"O valor máximo permitido para compra é R${max:0.00}.");
                 var forma = Api.Int(b, "tipoPagamentoId");
-                var formas = (s.Praca(praca).funcionalidade?["recarga"]?["formasPagamento"] as JsonArray)?.Select(x => (int?)x?["id"]?.GetValue<int>()).ToList() ?? new List<int?>();
+                var formas = (s.Praca(praca).funcionalidade?["recarga"]?["formasPagamento"] as JsonArray)?.Select(x => x?["id"]?.GetValue<int>()).ToList() ?? new List<int?>();
                 if (!formas.Contains(forma)) return Erro("Forma de pagamento não disponível.");
                 // The fee the app shows: the payment method's, else (no fee lines for it) the general one.
                 var (taxa, linhas) = CalcularTaxa(s, s.Praca(praca), "recarga", valor, forma);

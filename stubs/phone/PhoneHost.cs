@@ -161,7 +161,7 @@ namespace Melnoza.BrinoTra.Phone
             string urlBase = AppEnviromentEnum.ProdExterno.UrlBase;
             _previousProxy = HttpClient.DefaultProxy;
             HttpClient.DefaultProxy = new LoopbackOnlyProxy(Report, Uri.TryCreate(urlBase, UriKind.Absolute, out Uri baseUri) ? baseUri.Host : null);
-            _work = new BackgroundWork(Options.NetLog ? Report : (Action<string>)null);
+            _work = new BackgroundWork(Options.NetLog ? Report : null);
 
             Device = new PhoneDevice(this);
             AppVersion = new PhoneAppVersion(Options.Version, Options.Build);

@@ -20,7 +20,7 @@ namespace Melnoza.BrinoTra.Infra.Library.Json
             bool nullable = objectType == typeof(T?);
             if (reader.TokenType == JsonToken.Null || (reader.TokenType == JsonToken.String && string.IsNullOrWhiteSpace((string)reader.Value)))
             {
-                return nullable ? (object)null : default(T);
+                return nullable ? null : default(T);
             }
             string text = Convert.ToString(reader.Value, CultureInfo.InvariantCulture).Trim();
             if (reader.TokenType == JsonToken.String && text.Contains(",") && !text.Contains("."))
