@@ -413,7 +413,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
 					{
 						if (formaPg.id == formaPagamento.Codigo)
 						{
-							if(formaPg.id != 25)
+							if(formaPg.id != FormaPagamentoEnum.LivreDeCobranca.Codigo)
 								this._integradorPagamento = IntegradorPagamentoEnum.GetEnum(formaPg.integrador.id);
 						}
 					}

@@ -482,7 +482,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
 
                     foreach (var item in FormasPagamento)
                     {
-                        if (item.id == formaPagamento.Codigo && item.id != 25)
+                        if (item.id == formaPagamento.Codigo && item.id != FormaPagamentoEnum.LivreDeCobranca.Codigo)
                         {
                             _integradorPagamento = IntegradorPagamentoEnum.GetEnum(item.integrador.id);
                         }
