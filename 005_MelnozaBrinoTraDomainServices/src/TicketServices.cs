@@ -729,7 +729,7 @@ namespace Melnoza.BrinoTra.Domain.Services
             {
                 ReemitirTicketDTO reemissaoTicket = await _ticketRestService.ReemitirTicket(urlBase, pracaSeguranca, ticketId, transactionId);
 
-                if (reemissaoTicket.statusCode == 2)
+                if (reemissaoTicket.statusCode == (int)RequestStatusResultEnum.Erro)
                 {
                     throw new DomainValidationException("Não foi possível reemitir o ticket.");
                 }
