@@ -441,7 +441,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
                     // one-element list whose only ticket has the unavailability message in its id
                     // instead of a real ticket id, so callers must not treat every returned id as
                     // a ticket.
-                    if (result == null || result.responseCode == 3)
+                    if (result == null || result.responseCode == (int)RequestStatusResultEnum.Indisponivel)
                     {
                         result = new GerarTicketsPedidoResponseDTO
                         {
@@ -504,7 +504,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
                     _client.InitializeHttpClientBasicAuth(pracaSeguranca.Authorization);
                     var result = await _client.SendAsync(httpMethod, url, body: body, headers: Headers, asList: false);
 
-                    if (result == null || result.responseCode == 3)
+                    if (result == null || result.responseCode == (int)RequestStatusResultEnum.Indisponivel)
                     {
                         throw new RestException(GenericErrorMessage);
                     }
@@ -558,7 +558,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
                     _client.InitializeHttpClientBasicAuth(pracaSeguranca.Authorization);
                     var result = await _client.SendAsync(httpMethod, url, body: body, headers: Headers, asList: false);
 
-                    if (result == null || result.responseCode == 3)
+                    if (result == null || result.responseCode == (int)RequestStatusResultEnum.Indisponivel)
                     {
                         throw new RestException(GenericErrorMessage);
                     }
@@ -637,7 +637,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
                     _client.InitializeHttpClientBasicAuth(pracaSeguranca.Authorization);
                     var result = await _client.SendAsync(httpMethod, url, body: body, headers: Headers, asList: false);
 
-                    if (result == null || result.responseCode == 3)
+                    if (result == null || result.responseCode == (int)RequestStatusResultEnum.Indisponivel)
                     {
                         throw new RestException(GenericErrorMessage);
                     }
@@ -722,7 +722,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
 
                     // responseCode 3 is checked only after the success flag, so it can still fail
                     // a response marked successful.
-                    if (result.responseCode == 3)
+                    if (result.responseCode == (int)RequestStatusResultEnum.Indisponivel)
                     {
                         throw new RestException(GenericErrorMessage);
                     }
@@ -763,7 +763,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
                         return null;
                     }
 
-                    if (result.responseCode == 3)
+                    if (result.responseCode == (int)RequestStatusResultEnum.Indisponivel)
                     {
                         throw new RestException(GenericErrorMessage);
                     }
@@ -813,7 +813,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
 
                    
 
-                    if (result != null && result.responseCode == 3)
+                    if (result != null && result.responseCode == (int)RequestStatusResultEnum.Indisponivel)
                     {
                         throw new RestException(GenericErrorMessage);
                     }
@@ -855,7 +855,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
                     }
 
 
-                    if (result.responseCode == 3)
+                    if (result.responseCode == (int)RequestStatusResultEnum.Indisponivel)
                     {
                         throw new RestException(GenericErrorMessage);
                     }
@@ -888,7 +888,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
                         throw new RestException(result == null ? GenericErrorMessage : result._messages?.FirstOrDefault()?.description);
                     }
 
-                    if (result.responseCode == 3)
+                    if (result.responseCode == (int)RequestStatusResultEnum.Indisponivel)
                     {
                         throw new RestException(GenericErrorMessage);
                     }
@@ -960,7 +960,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
 
                     // Any of a null result, a failed flag or responseCode 3 ends in the same
                     // generic error.
-                    if (result == null || !result._Success || result.ResponseCode == 3)
+                    if (result == null || !result._Success || result.ResponseCode == (int)RequestStatusResultEnum.Indisponivel)
                     {
                         throw new RestException(GenericErrorMessage);
                     }
@@ -997,7 +997,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
 
                     // responseCode 3 counts only when a code is present. A missing code with a
                     // successful flag is accepted.
-                    if (result == null || !result._Success || result.ResponseCode.HasValue && result.ResponseCode == 3)
+                    if (result == null || !result._Success || result.ResponseCode.HasValue && result.ResponseCode == (int)RequestStatusResultEnum.Indisponivel)
                     {
                         throw new RestException(GenericErrorMessage);
                     }
@@ -1034,7 +1034,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
                         throw new RestException(result == null ? GenericErrorMessage : result._messages?.FirstOrDefault()?.description);
                     }
 
-                    if (result.responseCode == 3)
+                    if (result.responseCode == (int)RequestStatusResultEnum.Indisponivel)
                     {
                         throw new RestException(GenericErrorMessage);
                     }
@@ -1079,7 +1079,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
                     }
 
 
-                    if (result.responseCode == 3)
+                    if (result.responseCode == (int)RequestStatusResultEnum.Indisponivel)
                     {
                         throw new RestException(GenericErrorMessage);
                     }
@@ -1123,7 +1123,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
                     }
 
 
-                    if (result.responseCode == 3)
+                    if (result.responseCode == (int)RequestStatusResultEnum.Indisponivel)
                     {
                         throw new RestException(GenericErrorMessage);
                     }
@@ -1180,7 +1180,7 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
                     _client.InitializeHttpClientBasicAuth(pracaSeguranca.Authorization);
                     var result = await _client.SendAsync(httpMethod, url, body: body, headers: Headers, asList: false);
 
-                    if (result == null || result.responseCode == 3)
+                    if (result == null || result.responseCode == (int)RequestStatusResultEnum.Indisponivel)
                     {                        
                         throw new RestException(GenericErrorMessage);
                     }
