@@ -1,6 +1,7 @@
 using Melnoza.BrinoTra.Data.Web.DataTransportEntities;
 using Melnoza.BrinoTra.Data.Web.RestClient;
 using Melnoza.BrinoTra.Infra.Business.Entities;
+using Melnoza.BrinoTra.Infra.Business.Entities.Enums;
 using Melnoza.BrinoTra.Infra.Business.Interfaces.Data.Web.Rest;
 using Melnoza.BrinoTra.Infra.Library.ExtendedException;
 using System;
@@ -161,11 +162,11 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
                     {
                         // Codigo here is a service result code, not an HTTP status. 2 maps to
                         // NotFoundMessage and 3 passes the service's own message through.
-                        if (result.Codigo == 2)
+                        if (result.Codigo == (int)CodeRestResultEnum.NotFound)
                         {
                             throw new RestException(NotFoundMessage);
                         }
-                        else if (result.Codigo == 3)
+                        else if (result.Codigo == (int)CodeRestResultEnum.Error)
                         {
                             throw new RestException(result.Mensagem);
                         }
@@ -206,11 +207,11 @@ namespace Melnoza.BrinoTra.Data.Web.RestServices
                     }
                     else
                     {
-                        if (result.Codigo == 2)
+                        if (result.Codigo == (int)CodeRestResultEnum.NotFound)
                         {
                             throw new RestException(NotFoundMessage);
                         }
-                        else if (result.Codigo == 3)
+                        else if (result.Codigo == (int)CodeRestResultEnum.Error)
                         {
                             throw new RestException(GenericErrorMessage);
                         }

@@ -1,7 +1,7 @@
 namespace Melnoza.BrinoTra.Infra.Business.Entities.Enums
 {
     /// <summary>
-    /// Result codes of the user service replies (codigo). Same numbers as the literals in
+    /// Result codes of the user service replies (codigo), as read by UsuarioRestService and
     /// CartaoRestService: 2 = not found, 3 = error.
     /// </summary>
     public enum CodeRestResultEnum
