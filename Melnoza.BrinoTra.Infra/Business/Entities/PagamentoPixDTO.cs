@@ -1,4 +1,4 @@
-// Namespace Entities.Enums: PixViewModel (001) reaches this type only through that using.
+// Namespace Entities.Enums: PixViewModel (Application) reaches this type only through that using.
 namespace Melnoza.BrinoTra.Infra.Business.Entities.Enums
 {
     public class PagamentoPixDTO
