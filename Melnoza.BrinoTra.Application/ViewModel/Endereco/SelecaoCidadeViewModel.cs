@@ -40,8 +40,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Endereco
 
         protected IKeyboardHelper _keyboardHelper;
 
-        private readonly Task _resolucaoTask;
-
         /* DTO */
         private EstadoDTO Estado
         {
@@ -123,12 +121,12 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Endereco
         public SelecaoCidadeViewModel(EstadoDTO estado)
         {
             Title = "Cidade";
-            _resolucaoTask = Task.Run(() =>
+            Task.Run(() =>
             {
                 NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                 _enderecoServices = IoCContainer.Container.Resolve<IEnderecoServices>();
                 _keyboardHelper = IoCContainer.Container.Resolve<IKeyboardHelper>();
-            });
+            }).Wait();
             Estado = estado;
         }
 
@@ -145,7 +143,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Endereco
             {
                 Busy();
                 Refreshing();
-                await _resolucaoTask;
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     _keyboardHelper.HideKeyboard();

@@ -121,11 +121,11 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
         }
         private void InitializeIoC()
         {
-            new Action(() =>
+            Task.Run(() =>
             {               
                 NavigationService = IoCContainer.Container.Resolve<INavigationService>();                
                 _recadastramentoService = IoCContainer.Container.Resolve<IRecadastramentoService>();                
-            }).Invoke();
+            }).Wait();
         }
         private async Task ValidarDistancia()
         {

@@ -376,7 +376,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
 
                 Busy();
                 
-                await iocTask;
                 await CarregarEstados();
                 await ObterDadosUsuario();
                 await CalcHeightListView();
@@ -406,13 +405,13 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
         #region IoC
         private void InitializeIoC()
         {
-            iocTask = Task.Run(() =>
+            Task.Run(() =>
             {
                 NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                 _recadastramentoService = IoCContainer.Container.Resolve<IRecadastramentoService>();
                 _enderecoServices = IoCContainer.Container.Resolve<IEnderecoServices>();
                 _recargaServices = IoCContainer.Container.Resolve<IRecargaServices>();
-            });
+            }).Wait();
         }
 
         #endregion
@@ -698,6 +697,5 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Estudantil
         private EstadoDTO estado;
         private ICollection<CidadeDTO> cidades;
         private CidadeDTO cidade;
-        private Task iocTask;
     }
 }

@@ -22,7 +22,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
         private string _passwordError;
         private UsuarioDTO _dadosUsuario;
         private ObservableCollection<EmailAdmDTO> _emailDestinatario;
-        private Task _resolucaoServicos;
 
         public string UsernameError
         {
@@ -92,12 +91,12 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
         {
             Title = "Configuração da conta";
 
-            _resolucaoServicos = Task.Run(() =>
+            Task.Run(() =>
             {
                 NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                 _keyboardHelper = IoCContainer.Container.Resolve<IKeyboardHelper>();
                 _usuarioServices = IoCContainer.Container.Resolve<IUsuarioServices>();
-            });
+            }).Wait();
         }
 
         public async Task Inicializar()
@@ -142,7 +141,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
             {
                 ShowLoading("Carregando...");
                 Busy();
-                await _resolucaoServicos;
 
                 if (ValidarFormulario())
                 {

@@ -28,7 +28,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
         private IRecargaServices _recargaServices;
         private IAdyenService _adyenService;
         private readonly IntegradorPagamentoEnum _integradorPagamento;
-        private readonly Task _servicosResolvidos;
 
         private string _nome;
         public string Nome
@@ -542,13 +541,13 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
         {
             Title = "Boleto";
 
-            _servicosResolvidos = Task.Run(() =>
+            Task.Run(() =>
             {
                 NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                 _recargaServices = IoCContainer.Container.Resolve<IRecargaServices>();
                 _pagamentoServices = IoCContainer.Container.Resolve<IPagamentoServices>();
                 _adyenService = IoCContainer.Container.Resolve<IAdyenService>();
-            });
+            }).Wait();
 
             _integradorPagamento = integradorPagamento;
             IsStone = integradorPagamento.Codigo == IntegradorPagamentoEnum.Stone.Codigo;
@@ -567,7 +566,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
 
         public async Task Inicializar()
         {
-            await _servicosResolvidos;
 
             if (IsBusy)
                 return;
@@ -672,7 +670,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
 
         public virtual async Task ExecutePagarCommand()
         {
-            await _servicosResolvidos;
 
             if (IsBusy)
                 return;

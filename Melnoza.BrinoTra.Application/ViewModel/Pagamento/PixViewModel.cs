@@ -30,8 +30,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
 
         private IPagamentoServices _pagamentoServices;
 
-        private Task _resolverServicosTask;
-
         private PagamentoPixDTO _pixResponse;
         private PagamentoPixDTO PixResponse
         {
@@ -273,12 +271,12 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
             bool horaMarcada,
             bool reagendamento)
         {
-            _resolverServicosTask = Task.Run(() =>
+            Task.Run(() =>
             {
                 _device = IoCContainer.Container.Resolve<IDevice>();
                 NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                 _pagamentoServices = IoCContainer.Container.Resolve<IPagamentoServices>();
-            });
+            }).Wait();
 
             TipoPedido = tipoPedido;
             _formaPagamento = formaPagamento;
@@ -301,12 +299,12 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
             string dataEmissao
             )
         {
-            _resolverServicosTask = Task.Run(() =>
+            Task.Run(() =>
             {
                 _device = IoCContainer.Container.Resolve<IDevice>();
                 NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                 _pagamentoServices = IoCContainer.Container.Resolve<IPagamentoServices>();
-            });
+            }).Wait();
 
             TipoPedido = tipoPedido;
             _formaPagamento = formaPagamento;
@@ -329,7 +327,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
 
             try
             {
-                await _resolverServicosTask;
 
                 PhotoPix = "img_pix.png";
 

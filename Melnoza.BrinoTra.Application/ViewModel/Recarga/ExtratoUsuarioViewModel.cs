@@ -26,17 +26,16 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
         protected IRecargaServices _recargaServices;
         protected IKeyboardHelper _keyboardHelper;
         private IUsuarioServices _usuarioServices;
-        private Task _resolucaoServicos;
 
         public ExtratoUsuarioViewModel()
         {
             Title = "Extrato do Usuário";
-            _resolucaoServicos = Task.Run(() =>
+            Task.Run(() =>
             {
                 this.NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                 _recargaServices = IoCContainer.Container.Resolve<IRecargaServices>();
                 _usuarioServices = IoCContainer.Container.Resolve<IUsuarioServices>();
-            });
+            }).Wait();
         }
 
         private ObservableCollection<ExtratoUsuarioDTO> _extratos;
@@ -245,7 +244,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
         {
             try
             {
-                await _resolucaoServicos;
 
                 var usu = await _usuarioServices.ConsultarUsuPeloUss(GlobalResources.Current.Praca.host, GlobalResources.Current.Praca.RawDescriptografado, Int32.Parse(GlobalResources.Current.Usuario.usuarioId));
 

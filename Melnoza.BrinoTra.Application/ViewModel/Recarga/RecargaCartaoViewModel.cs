@@ -16,24 +16,22 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
     public class RecargaCartaoViewModel: NavigationViewModel, INotifyPropertyChanged
     {
         private IDevice _deviceInstance;
-        private readonly Task _resolveTask;
         private IDevice _device { get => _deviceInstance; set { if (Equals(_deviceInstance, value)) return; _deviceInstance = value; OnPropertyChanged(nameof(_device)); } }
         #region Construtor
 
         public RecargaCartaoViewModel()
         {            
             Title = "Recarga de cartão";
-            _resolveTask = Task.Run(() =>
+            Task.Run(() =>
             {
                 NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                 _device = IoCContainer.Container.Resolve<IDevice>();
-            });            
+            }).Wait();            
         }
 
         #endregion
         public void MinimizeApp()
         {            
-            _resolveTask.Wait();
             _device.MinimizeApp();
         }
         #region Command Meus Cartões
@@ -48,7 +46,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
             {
                 Busy();
 
-                await _resolveTask;
                 await NavigationService.PushAsync(new CartoesViewModel());
 
                 NotBusy();
@@ -77,7 +74,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
             {
                 Busy();
 
-                await _resolveTask;
                 await NavigationService.PushAsync(new ExtratoRecargaViewModel());
 
                 NotBusy();

@@ -41,7 +41,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
         private StatusPrimeiraViaDTO _statusPrimeiraVia;
         private ObservableCollection<FormasPagamentoDTO> _formasPagamento;
         private IntegradorPagamentoEnum _integrador;
-        private Task _resolucaoServicos;
 
         private IDevice _device
         {
@@ -191,13 +190,13 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
         {
             Title = "Solicitações do Usuário";
 
-            _resolucaoServicos = Task.Run(() =>
+            Task.Run(() =>
             {
                 NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                 _recargaServices = IoCContainer.Container.Resolve<IRecargaServices>();
                 _keyboardHelper = IoCContainer.Container.Resolve<IKeyboardHelper>();
                 _device = IoCContainer.Container.Resolve<IDevice>();
-            });
+            }).Wait();
 
             SearchBarIOS10OrMinorVisible = PlatformTools.CheckiOSSystemVersion(10, 3);
         }
@@ -215,7 +214,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
 
             try
             {
-                await _resolucaoServicos;
                 ShowLoading("Carregando...");
                 Busy();
                 SetHasRecords();

@@ -24,7 +24,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
 
         protected ITicketServices _ticketServices;
         protected ICadastrosOperacionaisService _cadastrosOperacionaisService;
-        private readonly Task _servicosResolvidos;
 
         private DateTime _dataHoraViagem;
         public DateTime DataHoraViagem
@@ -376,12 +375,12 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
             Vagas = vagas;
             TituloBotaoConfirmar = "Confirmar";
 
-            _servicosResolvidos = Task.Run(() =>
+            Task.Run(() =>
             {
                 NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                 _ticketServices = IoCContainer.Container.Resolve<ITicketServices>();
                 _cadastrosOperacionaisService = IoCContainer.Container.Resolve<ICadastrosOperacionaisService>();
-            });
+            }).Wait();
         }
 
         #region Métodos
@@ -395,7 +394,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                 ShowLoading("Carregando...");
                 Busy();
 
-                await _servicosResolvidos;
                 await CarregarMarcas();
 
                 HideLoading();

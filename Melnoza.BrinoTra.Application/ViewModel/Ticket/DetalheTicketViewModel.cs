@@ -17,8 +17,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
     {
         protected ITicketServices _ticketServices;
 
-        private readonly Task _resolucaoServicos;
-
         PedidoTicketBarcasDTO _pedidoTicket;
         public PedidoTicketBarcasDTO PedidoTicket
         {
@@ -199,11 +197,11 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
 
             Title = "Detalhe do Ticket";
 
-            _resolucaoServicos = Task.Run(() =>
+            Task.Run(() =>
             {
                 NavigationService = Autofac.ResolutionExtensions.Resolve<Infra.Application.Navigation.INavigationService>(IoCContainer.Container);
                 _ticketServices = Autofac.ResolutionExtensions.Resolve<ITicketServices>(IoCContainer.Container);
-            });
+            }).Wait();
 
             PedidoTicket = pedidoTicket;
             Viagem = PedidoTicket.trip.FirstOrDefault();
@@ -211,7 +209,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
 
         public async Task Inicializar()
         {
-            await _resolucaoServicos;
 
             if (IsBusy)
                 return;

@@ -15,8 +15,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
     {
         protected ITicketServices _ticketServices;
 
-        private readonly Task _resolucaoServicos;
-
         PedidoTicketBarcasDTO _pedidoTicket;
         public PedidoTicketBarcasDTO PedidoTicket
         {
@@ -126,17 +124,16 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
         {
             Title = "Extrato - Detalhe";
 
-            _resolucaoServicos = Task.Run(() =>
+            Task.Run(() =>
             {
                 NavigationService = Autofac.ResolutionExtensions.Resolve<Infra.Application.Navigation.INavigationService>(IoCContainer.Container);
                 _ticketServices = Autofac.ResolutionExtensions.Resolve<ITicketServices>(IoCContainer.Container);
-            });
+            }).Wait();
             _itemExtrato = itemExtrato;
         }
 
         public async Task Inicializar()
         {
-            await _resolucaoServicos;
 
             if (IsBusy)
                 return;

@@ -58,8 +58,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
 
         protected IKeyboardHelper _keyboardHelper;
 
-        private readonly Task _servicosResolvidos;
-
         private IEnumerable<ItemExtratoTicketDTO> _extratoBruto;
 
         private ObservableCollection<ItemExtratoTicketDTO> _extrato;
@@ -323,7 +321,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
 
 
 
-			_servicosResolvidos = Task.Run(() =>
+			Task.Run(() =>
 
 				{
 
@@ -333,7 +331,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
 
 					_keyboardHelper = IoCContainer.Container.Resolve<IKeyboardHelper>();
 
-				});
+				}).Wait();
 
 
 
@@ -367,7 +365,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
 
         public async Task Inicializar()
         {
-            await _servicosResolvidos;
 
             if (IsBusy)
             {

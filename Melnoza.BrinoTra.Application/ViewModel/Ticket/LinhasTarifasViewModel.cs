@@ -19,17 +19,16 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
     {        
         protected ITicketServices _ticketServices;
         protected IKeyboardHelper _keyboardHelper;
-        private readonly Task _servicosResolvidos;
 
         public LinhasTarifasViewModel()
         {
             Title = "Comprar Tickets";
-            _servicosResolvidos = Task.Run(() =>
+            Task.Run(() =>
             {
                 NavigationService = IoC.Container.Resolve<INavigationService>();
                 _ticketServices = IoC.Container.Resolve<ITicketServices>();
                 _keyboardHelper = IoC.Container.Resolve<IKeyboardHelper>();
-            });
+            }).Wait();
         }
       
         protected override void SetHasRecords()
@@ -170,7 +169,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
 
         public async Task Inicializar()
         {
-            await _servicosResolvidos;
 
             try
             {

@@ -44,12 +44,12 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
         public TrechosAvulsoViewModel()
         {
             this.Title = "Comprar Ticket Avulso";
-            _servicosTask = Task.Run(() =>
+            Task.Run(() =>
             {
                 this.NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                 _ticketServices = IoCContainer.Container.Resolve<ITicketServices>();
 
-            });
+            }).Wait();
         }
 
         protected override void SetHasRecords()
@@ -93,7 +93,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
         {
             try
             {
-                await _servicosTask;
                 var trechos = await this._ticketServices
                         .ConsultarLinhasTarifasBarcas(GlobalResources.Current.Usuario.funcionalidade.ticket2d.host,
                                                     GlobalResources.Current.Praca.RawDescriptografado,
@@ -162,6 +161,5 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
         private ICommand _comprarCommand;
         private ObservableCollection<LinhaTarifaDTO> _trechos;
         private LinhaTarifaDTO _trecho;
-        private readonly Task _servicosTask;
     }
 }

@@ -206,16 +206,14 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
 
         #endregion
 
-        private readonly Task _resolverServicos;
-
         public TrechosHoraMarcadaViewModel()
         {
-            _resolverServicos = Task.Run(() =>
+            Task.Run(() =>
             {
                 NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                 _ticketServices = IoCContainer.Container.Resolve<ITicketServices>();
                 _cadastrosOperacionaisService = IoCContainer.Container.Resolve<ICadastrosOperacionaisService>();
-            });
+            }).Wait();
         }
 
         /// <summary>
@@ -265,7 +263,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                 ShowLoading("Carregando...");
                 Busy();
 
-                await _resolverServicos;
                 await CarregarTrechos();
                 // The calendar must be loaded before any search. CarregarViagens filters
                 // departures against DatasReagendamento when rescheduling.

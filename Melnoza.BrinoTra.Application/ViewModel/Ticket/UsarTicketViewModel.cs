@@ -288,8 +288,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
 
         private int _tempoGerarTicketNFC;
 
-        private Task _servicosResolvidos;
-
         private bool processandoUsoTicket;
         private bool _processandoUsoTicket
         {
@@ -310,7 +308,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
         {
             Title = "Meus Tickets";
 
-            _servicosResolvidos = Task.Run(() =>
+            Task.Run(() =>
             {
                 NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                 _ticketServices = IoCContainer.Container.Resolve<ITicketServices>(); 
@@ -319,7 +317,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                 {
                     _nfcService = IoCContainer.Container.Resolve<INFCService>();
                 }
-            });
+            }).Wait();
 
             PedidoTicket = pedidoTicket;
             Ticket = ticket;
@@ -340,7 +338,6 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
             try
             {
                 Busy();
-                await _servicosResolvidos;
                 
                 if (PedidoTicket.IsBarcas == false)
                 {
