@@ -160,7 +160,7 @@ namespace Melnoza.BrinoTra.Domain.Services
                     pedido.IsHoraMarcadaVeiculo = pedido.isHoraMarcada && pedido.isVehicle;
                     pedido.IsHoraMarcadaPedestre = pedido.isHoraMarcada && !pedido.isVehicle;
                     pedido.IsReagendamentoHMVeiculo = pedido.isHoraMarcada && pedido.isVehicle && (pedido.status.ToUpper().Equals(StatusPedidoTicketEnum.Reagendado.CodigoIngles) || pedido.status.ToUpper().Equals(StatusPedidoTicketEnum.ReagendadoNovamente.CodigoIngles));
-                    pedido.IsHoraMarcadaPedestre = pedido.IsHoraMarcadaPedestre || pedido.isHoraMarcada && !pedido.isVehicle && (pedido.status.ToUpper().Equals(StatusPedidoTicketEnum.Reagendado.CodigoIngles) || pedido.status.ToUpper().Equals(StatusPedidoTicketEnum.ReagendadoNovamente.CodigoIngles));
+                    pedido.IsReagendamentoHMPedestre = pedido.isHoraMarcada && !pedido.isVehicle && (pedido.status.ToUpper().Equals(StatusPedidoTicketEnum.Reagendado.CodigoIngles) || pedido.status.ToUpper().Equals(StatusPedidoTicketEnum.ReagendadoNovamente.CodigoIngles));
 
                     //INDICADOR DE BARCAS OU ONIBUS
                     pedido.IsBarcas = pedido.IsHoraMarcadaVeiculo || pedido.IsHoraMarcadaPedestre || pedido.IsReagendamentoHMVeiculo || pedido.IsHoraMarcadaPedestre;
@@ -252,7 +252,7 @@ namespace Melnoza.BrinoTra.Domain.Services
                     pedido.IsHoraMarcadaVeiculo = pedido.isHoraMarcada && pedido.isVehicle;
                     pedido.IsHoraMarcadaPedestre = pedido.isHoraMarcada && !pedido.isVehicle;
                     pedido.IsReagendamentoHMVeiculo = pedido.isHoraMarcada && pedido.isVehicle && (pedido.status.ToUpper().Equals(StatusPedidoTicketEnum.Reagendado.CodigoIngles) || pedido.status.ToUpper().Equals(StatusPedidoTicketEnum.ReagendadoNovamente.CodigoIngles));
-                    pedido.IsHoraMarcadaPedestre = pedido.IsHoraMarcadaPedestre || pedido.isHoraMarcada && !pedido.isVehicle && (pedido.status.ToUpper().Equals(StatusPedidoTicketEnum.Reagendado.CodigoIngles) || pedido.status.ToUpper().Equals(StatusPedidoTicketEnum.ReagendadoNovamente.CodigoIngles));
+                    pedido.IsReagendamentoHMPedestre = pedido.isHoraMarcada && !pedido.isVehicle && (pedido.status.ToUpper().Equals(StatusPedidoTicketEnum.Reagendado.CodigoIngles) || pedido.status.ToUpper().Equals(StatusPedidoTicketEnum.ReagendadoNovamente.CodigoIngles));
 
                     //INDICADOR DE BARCAS OU ONIBUS
                     pedido.IsBarcas = pedido.IsHoraMarcadaVeiculo || pedido.IsHoraMarcadaPedestre || pedido.IsReagendamentoHMVeiculo || pedido.IsHoraMarcadaPedestre;
