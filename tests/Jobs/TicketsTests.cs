@@ -88,6 +88,11 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                 var tela = phone.Screen();
                 Assert.Contains("202 - Icaraí / Centro", tela);
                 Assert.DoesNotContain("101 - Centro", tela);
+                phone.Run("type \"Filtrar por\" 101");
+                phone.Run("submit \"Filtrar por\"");
+                tela = phone.Screen();
+                Assert.Contains("101 - Centro", tela);
+                Assert.DoesNotContain("202 - Icaraí / Centro", tela);
             }
             var opcoes = new PhoneOptions { UrlBase = BackendServer.Url, Reset = true };
             using (var phone = PhoneHost.Start(opcoes))
@@ -109,24 +114,6 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                 Assert.Contains("ic_favorito.png", tela);
                 phone.Run("tap 7");
                 Assert.Contains("Remover linha da lista de favoritas?", string.Join("\n", phone.DialogTexts));
-            }
-        }
-
-        [Fact]
-        public void ASecondFilterSearchesAllTheLines()
-        {
-            var (email, _) = NovoUsuario();
-            using (var phone = Entrar(email))
-            {
-                phone.Run("tap Tickets");
-                phone.Run("tap \"Comprar Tickets\"");
-                phone.Run("type \"Filtrar por\" Icara");
-                phone.Run("submit \"Filtrar por\"");
-                phone.Run("type \"Filtrar por\" 101");
-                phone.Run("submit \"Filtrar por\"");
-                var tela = phone.Screen();
-                Assert.Contains("101 - Centro", tela);
-                Assert.DoesNotContain("202 - Icaraí / Centro", tela);
             }
         }
 
