@@ -442,7 +442,7 @@ namespace Melnoza.BrinoTra.Backend
                     {
                         ["id"] = pedido.PedidoId, ["carId"] = carId, ["usuarioId"] = usuId, ["rua"] = posto.logradouro, ["numero"] = int.TryParse(posto.numero, out var n) ? n : 0,
                         ["bairro"] = posto.bairro, ["cep"] = posto.cep, ["cidade"] = cid?.descricao, ["estado"] = uf?.sigla, ["itens"] = pedido.Itens[0].idItem,
-                        ["organizacao"] = new { entEnd = posto.logradouro, entBairro = posto.bairro, entCEP = posto.cep, entCidade = cid?.descricao, entCGC = posto.numero, entNome = posto.name },
+                        ["organizacao"] = new { entEnd = posto.logradouro, entBairro = posto.bairro, entCEP = posto.cep, entCidade = cid?.descricao, entCGC = posto.cnpj, entNome = posto.name },
                     } },
                 };
                 return Api.Reply(resp, 201);

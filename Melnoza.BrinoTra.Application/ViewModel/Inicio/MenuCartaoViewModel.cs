@@ -1419,16 +1419,15 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Inicio
         }
         /// <summary>
         /// Builds the pickup address from the first order only, as "rua, numero, bairro, cidade -
-        /// estado - cep". numero comes from organizacao.entCGC through int.Parse, which throws
-        /// FormatException when that text is not an integer. estado comes from the order, not the
-        /// organization. pedidos must hold at least one order.
+        /// estado - cep". numero and estado come from the order, not the organization.
+        /// pedidos must hold at least one order.
         /// </summary>
         public string endereçoRetirada(SolicitarPrimeiraViaDTO response)
         {
 
             PedidoViaCartaoDTO endereco = new PedidoViaCartaoDTO();
             endereco.rua = response.pedidos.FirstOrDefault().organizacao.entEnd;
-            endereco.numero = int.Parse(response.pedidos.FirstOrDefault().organizacao.entCGC);
+            endereco.numero = response.pedidos.FirstOrDefault().numero;
             endereco.bairro = response.pedidos.FirstOrDefault().organizacao.entBairro;
             endereco.cidade = response.pedidos.FirstOrDefault().organizacao.entCidade;
             endereco.estado = response.pedidos.FirstOrDefault().estado;

@@ -716,7 +716,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
             PedidoViaCartaoDTO endereco = new PedidoViaCartaoDTO();
 
             endereco.rua = response.pedidos.FirstOrDefault().organizacao.entEnd;
-            endereco.numero = int.Parse(response.pedidos.FirstOrDefault().organizacao.entCGC);
+            endereco.numero = response.pedidos.FirstOrDefault().numero;
             endereco.bairro = response.pedidos.FirstOrDefault().organizacao.entBairro;
             endereco.cidade = response.pedidos.FirstOrDefault().organizacao.entCidade;
             endereco.estado = response.pedidos.FirstOrDefault().estado;
