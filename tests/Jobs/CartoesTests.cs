@@ -435,6 +435,11 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                 Assert.Equal(26.5, cobranca.amount);
                 // The Pix charge carries the second copy's order type.
                 Assert.Equal(Store.Current.Codes.TipoPedidoMelnoza["segundaVia"], cobranca.orderType);
+
+                // Once paid, the pickup address the order came back with.
+                lock (Store.Gate) { Store.Current.MarcarCobrancaPaga(cobranca.id); }
+                phone.Run("tap \"Verificar pagamento\"");
+                Assert.Contains("retirar seu cartão. Avenida Visconde do Rio Branco, 500, Centro", string.Join("\n", phone.DialogTexts));
             }
         }
 

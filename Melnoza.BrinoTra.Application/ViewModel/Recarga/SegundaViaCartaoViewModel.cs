@@ -540,7 +540,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                     pedidoViaCartaoDTO.carId = response.pedidos.FirstOrDefault().carId;
                     pedidoViaCartaoDTO.id = response.pedidos.FirstOrDefault().id;
                     pedidoViaCartaoDTO.usuarioId = response.pedidos.FirstOrDefault().usuarioId;
-                    string end = pedidoViaCartaoDTO.rua + ", " + pedidoViaCartaoDTO.numero + ", " + pedidoViaCartaoDTO.bairro + ", " + pedidoViaCartaoDTO.cidade + " - " + pedidoViaCartaoDTO.estado + " - " + pedidoViaCartaoDTO.cep;
+                    Endereco = pedidoViaCartaoDTO.rua + ", " + pedidoViaCartaoDTO.numero + ", " + pedidoViaCartaoDTO.bairro + ", " + pedidoViaCartaoDTO.cidade + " - " + pedidoViaCartaoDTO.estado + " - " + pedidoViaCartaoDTO.cep;
                 }
                 
 
