@@ -556,7 +556,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                                     StatusPedidoTicketEnum.AguardandoAtendimento,
                                     StatusPedidoTicketEnum.Atendido);
 
-                var pedido = pedidos.FirstOrDefault();
+                var pedido = pedidos.FirstOrDefault(p => p.id.Equals(_pedidoTicket.PedidoID));
                 return pedido != null;
             }
             catch (AppException ex)
