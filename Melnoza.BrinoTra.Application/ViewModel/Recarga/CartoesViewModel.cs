@@ -614,7 +614,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
         private async Task<ICollection<GetRecadastramentoDTO>> getRecadastramentos(int carId) {
             try
             {
-                if (GlobalResources.Current.Usuario.funcionalidade.recadastramento.Recadastramentos == null)
+                var recadastramentos = GlobalResources.Current.Usuario.funcionalidade.recadastramento.Recadastramentos;
+                if (recadastramentos == null || !recadastramentos.Any() || recadastramentos.Any(r => r.cartao?.id != carId))
                 {
                     GlobalResources.Current.UsuarioIdRecadastramento = Cartao.UsuarioId;
 
