@@ -80,7 +80,7 @@ namespace Melnoza.BrinoTra.Domain.Services
                     }
 
                     foreach (AreaDTO area in areas)
-                        if (tiposPermitidos?.Where(t => t == area?.TipoCartaoId).Count() > 0)
+                        if (tiposPermitidos == null || tiposPermitidos.Where(t => t == area?.TipoCartaoId).Count() > 0)
                         {
                             CartaoDTO c = cartao.Clone();
                             c.AreaPermiteRecarga = area;
