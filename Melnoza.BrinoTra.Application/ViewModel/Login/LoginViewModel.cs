@@ -142,7 +142,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Login
                 _recadastramentoService = IoCContainer.Container.Resolve<IRecadastramentoService>();
                 _cadastrosOperacionaisService = IoCContainer.Container.Resolve<ICadastrosOperacionaisService>();
                 _pracaServices = IoCContainer.Container.Resolve<IPracaServices>();
-            });
+            }).Wait();
         }
 
         public void MinimizeApp()

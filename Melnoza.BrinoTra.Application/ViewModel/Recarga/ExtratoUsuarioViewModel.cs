@@ -35,6 +35,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                 this.NavigationService = IoCContainer.Container.Resolve<INavigationService>();
                 _recargaServices = IoCContainer.Container.Resolve<IRecargaServices>();
                 _usuarioServices = IoCContainer.Container.Resolve<IUsuarioServices>();
+                _device = IoCContainer.Container.Resolve<IDevice>();
             }).Wait();
         }
 
