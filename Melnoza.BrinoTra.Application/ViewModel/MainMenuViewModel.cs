@@ -441,7 +441,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel
                     NotBusy();
                 }
             }
-            catch (AppException ex)
+            catch (Exception ex)
             {
                 HideLoading();
                 NotBusy();

@@ -812,7 +812,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Pagamento
                 HideLoading();
                 NotBusy();
             }
-            catch (AppException ex)
+            catch (Exception ex)
             {
                 HideLoading();
                 NotBusy();

@@ -206,7 +206,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
 				NotBusy();
 				SetHasRecords();
 			}
-			catch (AppException ex)
+			catch (Exception ex)
 			{
 				HideLoading();
 				NotBusy();
