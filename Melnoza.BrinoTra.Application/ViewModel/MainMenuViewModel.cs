@@ -118,7 +118,8 @@ namespace Melnoza.BrinoTra.Application.ViewModel
         {
             try
             {
-                if(GlobalResources.Current.Usuario.funcionalidade.recadastramento.Recadastramentos == null)
+                var cache = GlobalResources.Current.Usuario.funcionalidade.recadastramento.Recadastramentos;
+                if(cache == null || !cache.Any() || cache.Any(r => r.cartao?.id != carId))
                 {
                     var recadastramento = GlobalResources.Current.Usuario.funcionalidade.recadastramento;
                     var recadastramentos = await _recadastramentoService.getRecadastramentos(
