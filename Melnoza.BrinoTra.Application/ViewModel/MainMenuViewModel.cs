@@ -358,6 +358,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel
 
                     if (GlobalResources.Current.CartoesUsuario == null || GlobalResources.Current.CartoesUsuario.Count() == 0)
                     {
+                        GlobalResources.Current.CartoesUsuario = null;
                         GlobalResources.Current.CartoesUsuario = await ConsultarCartoes(false);                        
                         if (PermiteRecadastramentoEstudantil)
                         {

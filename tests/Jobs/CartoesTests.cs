@@ -122,6 +122,30 @@ namespace Melnoza.BrinoTra.Tests.Jobs
             }
         }
 
+        [Fact]
+        public void WithoutReRegistrationInThePracaTheCardMenuStillLoadsTheBlockReasons()
+        {
+            var (email, _, _) = NovoUsuario(comCartao: true);
+            var funcionalidade = Store.Current.Praca(2).funcionalidade;
+            System.Text.Json.Nodes.JsonNode recadastramento;
+            lock (Store.Gate) { recadastramento = funcionalidade["recadastramento"]; funcionalidade.Remove("recadastramento"); }
+            try
+            {
+                using (var phone = Entrar(email, barcas: false))
+                {
+                    var saida = phone.Run("tap Cartões");
+                    saida += phone.Run("wait 1");
+                    Assert.DoesNotContain("unhandled exception", saida);
+                    phone.Run("tap \"Bloqueio de cartão\"");
+                    Assert.Contains("1-Perda", phone.Screen());
+                }
+            }
+            finally
+            {
+                lock (Store.Gate) funcionalidade["recadastramento"] = recadastramento;
+            }
+        }
+
         // ---- my cards ----
 
         [Fact]
@@ -134,6 +158,11 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                 Assert.Contains("0001234567", tela);
                 Assert.Contains("Saldo: R$ 23,50", tela);
                 Assert.Contains("0009876543", tela);
+
+                // A search sent before anything is typed keeps every card.
+                phone.Run("submit \"Filtrar por\"");
+                Assert.DoesNotContain("-- loading:", phone.Screen());
+                Assert.Contains("0001234567", phone.Screen());
 
                 phone.Run("type \"Filtrar por\" Estudante");
                 phone.Run("submit \"Filtrar por\"");
@@ -248,6 +277,15 @@ namespace Melnoza.BrinoTra.Tests.Jobs
             var (email, usuario, cartao) = NovoUsuario(comCartao: true);
             using (var phone = MeusCartoes(email))
             {
+                // Removed meanwhile elsewhere: the refusal is shown and the screen freed.
+                lock (Store.Gate) usuario.cartoes.Clear();
+                phone.Run("tap Remover");
+                phone.Run("sim");
+                Assert.Contains("Não Encontrado.", phone.Screen());
+                phone.Run("ok");
+                Assert.DoesNotContain("-- loading:", phone.Screen());
+                lock (Store.Gate) usuario.cartoes.Add(cartao.NumeroSerieCartao);
+
                 phone.Run("tap Remover");
                 Assert.Contains($"Você quer desassociar o cartão {cartao.NumeroSerieCartao}?", phone.Screen());
                 phone.Run("sim");
@@ -256,6 +294,45 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                 phone.Run("wait 1");
                 Assert.DoesNotContain(cartao.NumeroSerieCartao, phone.Screen());
                 Assert.Empty(usuario.cartoes);
+            }
+        }
+
+        [Fact]
+        public void WithTheFrequentListMyCardsKeepTheHoldersStudentCardAndOneWithoutARecordStaysListed()
+        {
+            // The holder's student card (with a "Comum" area too), found by the CPF only: not on the account.
+            var (email, usuario, _) = NovoUsuario(comCartao: true);
+            var estudante = NovoCartao(Store.Current.PortadorDoUsuario(usuario).usuId, 2, "Estudante");
+            lock (Store.Gate)
+            {
+                estudante.Areas.Add(new Area { TipoCartaoId = 1, TipoCartaoDesc = "Comum", Saldo = 1.0, dataAtualizacaoSaldo = DateTime.UtcNow });
+                Store.Current.Praca(2).listaFrequentes = true;
+            }
+            try
+            {
+                using (var phone = MeusCartoes(email))
+                {
+                    Assert.Contains(estudante.NumeroSerieCartao, phone.Screen());
+                    phone.Run("refresh 5");
+                    phone.Run("wait 1");
+                    Assert.Contains(estudante.NumeroSerieCartao, phone.Screen());
+                    phone.Run("type \"Filtrar por\" Estudante");
+                    phone.Run("submit \"Filtrar por\"");
+                    Assert.Contains(estudante.NumeroSerieCartao, phone.Screen());
+
+                    // In a re-registration period with no record: one alert, and the list stays.
+                    phone.Run("tap 6");
+                    phone.Run("wait 1");
+                    Assert.Contains("realize o recadastro de benefício", string.Join("\n", phone.DialogTexts));
+                    phone.Run("ok");
+                    phone.Run("wait 1");
+                    Assert.Empty(phone.DialogTexts);
+                    Assert.Equal("CartoesPage", Pagina(phone));
+                }
+            }
+            finally
+            {
+                lock (Store.Gate) Store.Current.Praca(2).listaFrequentes = false;
             }
         }
 
@@ -377,6 +454,39 @@ namespace Melnoza.BrinoTra.Tests.Jobs
             }
         }
 
+        [Fact]
+        public void AFirstCardTypeIsReadByItsWholeNameAndOneWithoutItsOrganizationStops()
+        {
+            // Listed before "Estudante", a type whose name holds it, awaiting approval with no organization.
+            var noturno = new System.Text.Json.Nodes.JsonObject
+            {
+                ["id"] = "4", ["nome"] = "Estudante Noturno", ["flagVerificaAprovacao"] = "1", ["permitePrimeiraViaNovamente"] = 0,
+                ["selecionaEscola"] = "0", ["valorOrganizacao"] = "0", ["verificarControleVisual"] = "0",
+            };
+            var (email, _, _) = NovoUsuario(comCartao: false);
+            lock (Store.Gate) Store.Current.Praca(2).cartoesPrimeiraVia.Insert(1, noturno);
+            try
+            {
+                using (var phone = MenuCartoes(email))
+                {
+                    phone.Run("tap \"Solicitação de 1ª Via de Cartão\"");
+                    phone.Run("pick 2");
+                    Assert.Contains("Não foi possivel carregar a organização parametrizada", string.Join("\n", phone.DialogTexts));
+                    phone.Run("ok");
+                    Assert.DoesNotContain("-- loading:", phone.Screen());
+
+                    phone.Run("tap \"Solicitação de 1ª Via de Cartão\"");
+                    phone.Run("pick 3");
+                    phone.Run("wait 1");
+                    Assert.Equal("DadosCadastraisPage", Pagina(phone));
+                }
+            }
+            finally
+            {
+                lock (Store.Gate) Store.Current.Praca(2).cartoesPrimeiraVia.Remove(noturno);
+            }
+        }
+
         // ---- pickup photo (after a free first copy of a type that asks for it: praça 1's) ----
 
         [Fact]
@@ -473,6 +583,9 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                 phone.Run("pick 2-Roubo/Furto");
                 Assert.Contains("Tem certeza que deseja continuar com o bloqueio de cartão?", phone.Screen());
                 phone.Run("sim");
+                // A search sent before anything is typed keeps the card.
+                phone.Run("submit \"Filtrar por\"");
+                Assert.DoesNotContain("-- loading:", phone.Screen());
                 // The card list's only item.
                 phone.Run("tap 3");
                 Assert.Contains($"bloquear o cartão {cartao.CartaoId} selecionado?", phone.Screen());

@@ -292,6 +292,23 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
+        public void TheSideMenuFindsTheAccountsStudentCardWhenTheCpfHasNone()
+        {
+            // The student card on the account is another holder's: the CPF finds none, the account finds it.
+            var (email, _, cartoes) = NovoEstudante(2);
+            var (_, outro, _) = NovoEstudante();
+            lock (Store.Gate) cartoes[0].usuId = outro.usuId;
+            using (var phone = AppSession.LoggedIn(email, "senha123", Praca))
+            {
+                phone.Run("menu");
+                phone.Run("tap \"Recadastramento Estudantil\"");
+                phone.Run("wait 2");
+                Assert.DoesNotContain("Você não possui cartão em período de recadastramento", Alerta(phone));
+                Assert.Contains("DadosCadastraisPage", phone.Screen());
+            }
+        }
+
+        [Fact]
         public void OfTwoStudentCardsOneMustBeChosen()
         {
             var (email, _, cartoes) = NovoEstudante(2, 2);

@@ -211,6 +211,21 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         }
 
         [Fact]
+        public void CartaoDeCreditoSemCidadeNoCadastroPedeQueSejaPreenchida()
+        {
+            var (email, u, _) = NovoUsuario();
+            lock (Store.Gate) u.cidadeId = 0;
+            using (var phone = RecargaDoCartao(email))
+            {
+                Pagar(phone, "2000", "1");
+                CartaoCredito.Pagar(phone, "MARIA A SOUZA");
+                phone.Run("wait 1");
+                Assert.Contains(phone.DialogTexts, d => d.Contains("É necessário que o(s) campo(s) Cidade, Estado do seu cadastro"));
+                Assert.Null(UltimaCobranca(UltimoPedido(u)));
+            }
+        }
+
+        [Fact]
         public void DebitoRedePassaPelo3DSEVoltaRecusado()
         {
             var (email, u, _) = NovoUsuario();

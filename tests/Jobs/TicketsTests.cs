@@ -59,6 +59,25 @@ namespace Melnoza.BrinoTra.Tests.Jobs
             return phone;
         }
 
+        // A paid order's ticket used on a new phone, so it comes from the backend with the validity left given.
+        private static PhoneHost UsadoEmOutroAparelho(TimeSpan validade)
+        {
+            var (email, id) = NovoUsuario();
+            var pedido = NovoPedido(id, pago: true);
+            using (var primeiro = Entrar(email))
+            {
+                primeiro.Run("tap Tickets");
+                primeiro.Run("tap \"Meus Tickets\"");
+            }
+            var phone = Entrar(email);
+            phone.Run("tap Tickets");
+            phone.Run("tap \"Meus Tickets\"");
+            phone.Run("tap Atendido");
+            lock (Store.Gate) Store.Current.Tickets.Single(t => t.orderId == pedido.id).expirationDate = DateTime.UtcNow.Add(validade);
+            phone.Run("sim");
+            return phone;
+        }
+
         [Fact]
         public void TicketHubOpensFromHomeAndFromTheSideMenu()
         {
@@ -213,6 +232,9 @@ namespace Melnoza.BrinoTra.Tests.Jobs
                 phone.Run("tap Tickets");
                 phone.Run("tap \"Meus Tickets\"");
                 Assert.Contains("Aguardando Pagamento", phone.Screen());
+                // A search sent before anything is typed keeps the order.
+                phone.Run("submit \"Filtrar por\"");
+                Assert.DoesNotContain("-- loading:", phone.Screen());
                 phone.Run("tap \"Aguardando Pagamento\"");
                 Assert.Contains("Deseja fazer uma nova compra?", string.Join("\n", phone.DialogTexts));
                 phone.Run("sim");
@@ -276,24 +298,24 @@ namespace Melnoza.BrinoTra.Tests.Jobs
         [Fact]
         public void ATicketValidForMoreThanADayIsNotCalledExpiredWithAWholeDayLeft()
         {
-            var (email, id) = NovoUsuario();
-            var pedido = NovoPedido(id, pago: true);
-            using (var phone = Entrar(email))
+            using (var phone = UsadoEmOutroAparelho(TimeSpan.FromDays(1).Add(TimeSpan.FromSeconds(6))))
             {
-                phone.Run("tap Tickets");
-                phone.Run("tap \"Meus Tickets\"");
-            }
-            // Opened on a new phone, the ticket comes from the backend with its day and seconds of validity.
-            using (var phone = Entrar(email))
-            {
-                phone.Run("tap Tickets");
-                phone.Run("tap \"Meus Tickets\"");
-                phone.Run("tap Atendido");
-                lock (Store.Gate) Store.Current.Tickets.Single(t => t.orderId == pedido.id).expirationDate = DateTime.UtcNow.AddDays(1).AddSeconds(6);
-                phone.Run("sim");
                 phone.Run("wait 8");
                 Assert.DoesNotContain("O prazo de utilização do Ticket expirou", string.Join("\n", phone.DialogTexts));
                 Assert.Equal("UsarTicketPage", phone.CurrentPage.GetType().Name);
+            }
+        }
+
+        [Fact]
+        public void ATicketLeftBeforeItExpiresDoesNotCloseTheListLater()
+        {
+            using (var phone = UsadoEmOutroAparelho(TimeSpan.FromSeconds(5)))
+            {
+                phone.Run("wait 1");
+                phone.Run("up");
+                phone.Run("wait 6");
+                Assert.DoesNotContain("O prazo de utilização do Ticket expirou", string.Join("\n", phone.DialogTexts));
+                Assert.Equal("MeusTicketsPage", phone.CurrentPage.GetType().Name);
             }
         }
 

@@ -777,7 +777,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Inicio
                     // MenuPrimeiraVia is turned off and first copy again is evaluated only when
                     // re-registration is enabled. Otherwise the values from the recharge settings
                     // stay.
-                    if (GlobalResources.Current.Usuario.funcionalidade.recadastramento.habilitaRecadastramento)
+                    if (GlobalResources.Current.Usuario.funcionalidade.recadastramento?.habilitaRecadastramento == true)
                     {
                         // Requires a positive id and a non-empty host.
                         PermiteRecadastramentoEstudantil = (GlobalResources.Current.Usuario.funcionalidade.recadastramento != null &&
@@ -1090,16 +1090,16 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Inicio
         {
             int flagOrganizacaoCadastramento = 0;
             //pegar o valor da organizacao selecionada
-            string[] parametroOrganizacaoCadastramento = this.selecionarOrganizacao.FirstOrDefault(item => item.Contains(nome)).ToString().Split('-');
+            string[] parametroOrganizacaoCadastramento = this.selecionarOrganizacao.FirstOrDefault(item => item.EndsWith("- " + nome.Trim())).ToString().Split('-');
             flagOrganizacaoCadastramento = int.Parse(parametroOrganizacaoCadastramento[0]);
 
             //CRIADO PARA IMPLEMENTAÇÃO DA ORGANIZAÇÃO DO CARTÃO
-            var flagOrganizacaoDefault = selecionarOrganizacaoTipoCartao.FirstOrDefault(item => item.Contains(nome));
+            var flagOrganizacaoDefault = selecionarOrganizacaoTipoCartao.FirstOrDefault(item => item.EndsWith("- " + nome.Trim()));
             string[] parametroOrganizacaoDefault = flagOrganizacaoDefault.ToString().Split('-');
             // The approval flag is kept as text and parsed where it is checked.
             flagOrganizacaoDefault = parametroOrganizacaoDefault[0];
             // CRIADO PARA IMPLEMENTAÇÃO DA FOTO
-            string[] parametroControlePost = controleVisual.FirstOrDefault(item => item.Contains(nome)).ToString().Split('-');
+            string[] parametroControlePost = controleVisual.FirstOrDefault(item => item.EndsWith("- " + nome.Trim())).ToString().Split('-');
             // A value of 1 enables the photo steps later in this flow.
             int ControleVisual = int.Parse(parametroControlePost[0]);
             ShowLoading("Carregando informações  do usuário...");
@@ -1119,12 +1119,13 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Inicio
             // global keeps that 0 until it is set again.
             if (int.Parse(flagOrganizacaoDefault) == 1)
             {
-                string[] parametroValorOrganizacaoDefault = valorOrganizacaoTipoCartao.FirstOrDefault(item => item.Contains(nome)).ToString().Split('-');
+                string[] parametroValorOrganizacaoDefault = valorOrganizacaoTipoCartao.FirstOrDefault(item => item.EndsWith("- " + nome.Trim())).ToString().Split('-');
                 GlobalResources.Current.organizacaoId = int.Parse(parametroValorOrganizacaoDefault[0]);
                 StatusAguardarAprovacao = true;
                 if (GlobalResources.Current.organizacaoId == 0 )
                 {
                     await DisplayAlertAsync("Não foi possivel carregar a organização parametrizada, tente novamente mais tarde.");
+                    HideLoading();
                     return;
                 }
             }

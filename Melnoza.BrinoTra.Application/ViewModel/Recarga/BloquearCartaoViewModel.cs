@@ -304,7 +304,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
 
                 SetHasRecords();
 
-                TextoFiltro = obj?.ToString();
+                TextoFiltro = obj?.ToString() ?? string.Empty;
 
                 await FiltrarCartoes(TextoFiltro);
 

@@ -409,7 +409,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
         private async Task FiltrarCartoesFrequentesAtivo(string filtro) {
             await Task.Run(() =>
             {
-                Cartoes = new ObservableCollection<CartaoDTO>();
+                var cartoes = new ObservableCollection<CartaoDTO>();
                 foreach ( var item in CartoesCpf.Where(p =>
                   (p.NumeroSerieCartao != null && p.NumeroSerieCartao.ToLower().Contains(filtro.ToLower())) ||
                   (p.AreaPermiteRecarga?.TipoCartaoDesc != null && p.AreaPermiteRecarga.TipoCartaoDesc.ToLower().Contains(filtro.ToLower())) ||
@@ -417,7 +417,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                   (p.AreaPermiteRecarga?.Saldo != null &&
                    p.AreaPermiteRecarga.Saldo.ToString("C").ToLower().Contains(filtro.ToLower())))) {
                     item.verificarRecadastramento = true;
-                    Cartoes.Add(item);
+                    cartoes.Add(item);
                 }
 
                 foreach (var cartao in CartoesBruto.Where(p => 
@@ -427,11 +427,13 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                   (p.AreaPermiteRecarga?.Saldo != null &&
                    p.AreaPermiteRecarga.Saldo.ToString("C").ToLower().Contains(filtro.ToLower())))) {
 
-                    if (!Cartoes.Any(item => item.CartaoId.Equals(cartao.CartaoId)))
+                    if (!cartoes.Any(item => item.CartaoId.Equals(cartao.CartaoId)))
                     {
-                        Cartoes.Add(cartao);
+                        cartoes.Add(cartao);
                     }
                 }
+
+                Cartoes = cartoes;
             });
 
                 
@@ -502,6 +504,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                                     });
                                     HideLoading();
                                     NotBusy();
+                                    return;
                                 }
                                 else
                                 {
@@ -649,8 +652,12 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                 if (parametroControleFrequencia != null && parametroControleFrequencia.active)
                 {
                     await ConsultarCartoesCpf();
+                    await FiltrarCartoesFrequentesAtivo(TextoFiltro);
                 }
-                await FiltrarCartoes(TextoFiltro);
+                else
+                {
+                    await FiltrarCartoes(TextoFiltro);
+                }
                 NotRefreshing();
                 SetHasRecords();
             }
@@ -779,6 +786,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
             }
             catch (AppException ex)
             {
+                HideLoading();
                 NotBusy();
                 
                 Device.BeginInvokeOnMainThread(async () =>
@@ -804,9 +812,16 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                 ShowLoading("Carregando...");
                 Busy();
                 SetHasRecords();
-                TextoFiltro = obj?.ToString();
+                TextoFiltro = obj?.ToString() ?? string.Empty;
                 
-                await FiltrarCartoes(TextoFiltro);
+                if (parametroControleFrequencia != null && parametroControleFrequencia.active)
+                {
+                    await FiltrarCartoesFrequentesAtivo(TextoFiltro);
+                }
+                else
+                {
+                    await FiltrarCartoes(TextoFiltro);
+                }
 
                 Device.BeginInvokeOnMainThread(() => { _keyboardHelper.HideKeyboard(); });
                 HideLoading();

@@ -519,7 +519,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                 HideLoading();
                 NotBusy();
             }
-            catch (AppException ex)
+            catch (Exception ex)
             {
                 HideLoading();
                 NotBusy();

@@ -267,6 +267,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                 _pagamentoServices = IoCContainer.Container.Resolve<IPagamentoServices>();
                 _taxaServices = IoCContainer.Container.Resolve<ITaxaServices>();
                 _usuarioServices = IoCContainer.Container.Resolve<IUsuarioServices>();
+                _device = IoCContainer.Container.Resolve<IDevice>();
             }).Wait();
 
             //Recebe os dados da 2º Via
@@ -291,6 +292,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                 _pagamentoServices = IoCContainer.Container.Resolve<IPagamentoServices>();
                 _taxaServices = IoCContainer.Container.Resolve<ITaxaServices>();
                 _usuarioServices = IoCContainer.Container.Resolve<IUsuarioServices>();
+                _device = IoCContainer.Container.Resolve<IDevice>();
             }).Wait();
 
             //Recebe os dados da 2º Via
@@ -317,6 +319,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                 _pagamentoServices = IoCContainer.Container.Resolve<IPagamentoServices>();
                 _taxaServices = IoCContainer.Container.Resolve<ITaxaServices>();
                 _usuarioServices = IoCContainer.Container.Resolve<IUsuarioServices>();
+                _device = IoCContainer.Container.Resolve<IDevice>();
             }).Wait();
 
             //Recebe os dados da 2º Via
@@ -594,7 +597,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
                     _alertaExibido = true;
                     await DisplayAlertAsync("Atenção!", response.mensagem, "OK");
                 }
-                else if (Convert.ToUInt64(response.pedidos.FirstOrDefault().id) > 0)
+                else if (Convert.ToUInt64(response.pedidos?.FirstOrDefault()?.id) > 0)
                 {
                     IdPedido = response.pedidos.FirstOrDefault().id.ToString();
 
@@ -657,6 +660,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Recarga
 
                 await DisplayAlertAsync("Sucesso", "Dirija-se a ao posto de atendimento para retirar seu cartão. " + Endereco + ", portando seu documento de idenficação."
                    , "OK");
+                HideLoading();
 
                 Device.BeginInvokeOnMainThread(async () =>
                 {

@@ -303,7 +303,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                 NotBusy();
                 SetHasRecords();
             }
-            catch (AppException exception)
+            catch (Exception exception)
             {
                 HideLoading();
                 NotBusy();
@@ -937,7 +937,7 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                 Busy();
                 SetHasRecords();
 
-                var filtro = obj?.ToString();
+                var filtro = obj?.ToString() ?? string.Empty;
 
                 await FiltrarPedidos(filtro);
 

@@ -10,6 +10,7 @@ using Melnoza.BrinoTra.Infra.Platform.Services;
 using System;
 using System.ComponentModel;
 using System.Globalization;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading.Tasks;
@@ -507,6 +508,9 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                 //Invoca o evento para o time recursivo de segundo em segundo a cada 1 segundo
                 Device.StartTimer(TimeSpan.FromSeconds(1), () =>
                 {
+                    if (NavigationService.NavigationStack?.Any(p => p.BindingContext == this) != true)
+                        return false;
+
                     var timeToShowOnUi = ContarTempo(Ticket.ExpirationDate);
 
                     if (timeToShowOnUi <= TimeSpan.Zero)
@@ -554,6 +558,9 @@ namespace Melnoza.BrinoTra.Application.ViewModel.Ticket
                 //Invoca o evento para o time recursivo de segundo em segundo a cada 1 segundo
                 Device.StartTimer(TimeSpan.FromSeconds(1), () =>
                 {
+                    if (NavigationService.NavigationStack?.Any(p => p.BindingContext == this) != true)
+                        return false;
+
                     TicketEstaNoPeriodoUtilizacao = _ticketServices.ValidarTicketHoraMarcadaEstaPeriodoUtilizacao(this.Ticket.ValidadeTicketHoraMarcada);
 
                     if (TicketEstaNoPeriodoUtilizacao == false)
